@@ -1,0 +1,22 @@
+using Maperitive.Gui.Views.Notices;
+
+namespace Maperitive.Gui.Services
+{
+    /// <summary>
+    /// A service that manages the presentation of common notifications.
+    /// </summary>
+    public interface INoticeBoard
+    {
+        /// <summary>
+        /// Hides the notice view.
+        /// </summary>
+        /// <param name="noticeView">The notice view.</param>
+        void HideNotice(INoticeView noticeView);
+
+        /// <summary>
+        /// Shows the notice view.
+        /// </summary>
+        /// <param name="noticeView">The notice view.</param>
+        void ShowNotice(INoticeView noticeView);
+    }
+}

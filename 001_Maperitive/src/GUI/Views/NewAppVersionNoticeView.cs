@@ -1,0 +1,22 @@
+using System;
+using Brejc.Common.FileSystem;
+using Maperitive.Gui.Services;
+using Maperitive.Gui.Views.Notices;
+
+namespace Maperitive.Gui.Views
+{
+	public class NewAppVersionNoticeView : BuildableNoticeViewBase, INewAppVersionNoticeView
+	{
+		public event EventHandler DownloadButtonClicked;
+
+		public NewAppVersionNoticeView(INoticeBoard noticeBoard, IThemeProvider themeProvider, 
+			IApplicationInfo applicationInfo) : base(noticeBoard, themeProvider, applicationInfo) { }
+
+		protected override void Build()
+		{
+			AddMessageLabel();
+			AddButton("Download", DownloadButtonClicked);
+			AddCloseButton("Not Now");
+		}
+	}
+}

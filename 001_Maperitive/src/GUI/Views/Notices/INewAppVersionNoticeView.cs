@@ -1,0 +1,15 @@
+using System;
+
+namespace Maperitive.Gui.Views.Notices
+{
+    /// <summary>
+    /// An interface that defines the methods that a new version notice class must implement.
+    /// </summary>
+    public interface INewAppVersionNoticeView : INoticeView, IDisposable
+    {
+        /// <summary>
+        /// Occurs when the download button is clicked.
+        /// </summary>
+        event EventHandler DownloadButtonClicked;
+    }
+}

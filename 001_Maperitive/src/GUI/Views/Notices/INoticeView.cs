@@ -1,0 +1,30 @@
+using System;
+
+namespace Maperitive.Gui.Views.Notices
+{
+    /// <summary>
+    /// An interface that defines the methods that a notification wiew class must implement.
+    /// </summary>
+    public interface INoticeView : IDisposable
+    {
+        /// <summary>
+        /// Occurs when the close button is clicked.
+        /// </summary>
+        event EventHandler CloseButtonClicked;
+        /// <summary>
+        /// Hides the notice.
+        /// </summary>
+        void HideNotice();
+        /// <summary>
+        /// Shows the notice.
+        /// </summary>
+        void ShowNotice();
+
+        /// <summary>
+        /// Sets the message going to be displayed.
+        /// </summary>
+        /// <param name="format">The format.</param>
+        /// <param name="args">The arguments.</param>
+        void SetMessage(string format, params object[] args);
+    }
+}

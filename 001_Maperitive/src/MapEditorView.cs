@@ -1,0 +1,38 @@
+using Brejc.Common.Collections;
+using Brejc.Common.Events;
+using Brejc.Common.Tasks;
+using Deska.Desktop.Wizard;
+using Deska.Mvp;
+using Deska.Texo;
+using Brejc.Common.Maps;
+using Maperitive.Gui.Models;
+using Maperitive.Gui.Rendering;
+using Maperitive.Gui.Services;
+using Brejc.Common.FileSystem;
+using Maperitive.Processing;
+using Maperitive.Processing.Tasks;
+using Deska.Theming;
+using Deska.Infrastructure;
+using Maperitive.ScriptCompletion;
+using System.Diagnostics.CodeAnalysis;
+using Deska.Utils;
+using Karta.Presenters;
+using Karta.Symbols;
+using Karta.Geometries;
+using Karta;
+using Deska.Texo.FastColoredTextBox;
+using Brejc.Common.IO;
+using Maperitive.Tasks.Rendering;
+
+namespace Maperitive.Gui.Views
+{
+	[SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly")]
+	public class MapEditorView : DockableViewBase, IMapEditorView
+	{
+		public override void Build(IDockablePanel container)
+		{
+			base.Build(container);
+			container.PrepareContentPanel(this, string.Empty);
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using Valtenor.Common.FileSystem;
+using Deska.Theming;
+using Maperitive.Gui.Services;
+
+namespace Maperitive.Gui.Views.Notices
+{
+    public class CommonTopNoticeView : BuildableTopNoticeViewBase, ICommonTopNoticeView
+    {
+        public CommonTopNoticeView(INoticeboard noticeboard, IThemeProvider themeProvider, IApplicationInfo applicationInfo)
+            : base(noticeboard, themeProvider, applicationInfo)
+        {
+        }
+
+        protected override void Build()
+        {
+            this.AddMessageLabel();
+            this.AddCloseButton("Close");
+        }
+    }
+}

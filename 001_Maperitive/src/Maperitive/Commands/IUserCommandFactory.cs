@@ -1,0 +1,9 @@
+using Brejc.Common.Misc;
+
+namespace Maperitive.Commands
+{
+    public interface ICommandFactory : IFactory
+    {
+        ZoomBoundsCommand CreateZoomBoundsCommand();
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using Valtenor.Common.Commands;
+using Valtenor.Common.Tasks;
+using System.ComponentModel;
+using System.Drawing;
+using Valtenor.Common;
+
+namespace Maperitive.Commands
+{
+    [UserCommand(Alias = CommandAlias, Description = "displays a list of all fonts installed on the computer")]
+    public class ListFontsCommand : UserCommandBase
+    {
+        public const string CommandAlias = "list-fonts";
+
+        [UserCommandArgument(Name = "filter", Description = "font name filter", Optional = true)]
+        public string Filter { get; set; }
+
+        public override void Execute(ITaskExecutionContext context)
+        {
+            string loweredFilter = null;
+            if (this.Filter != null)
+            {
+                loweredFilter = this.Filter.ToLowerInvariant();
+            }
+            foreach (FontFamily font in FontFamily.Families)
+            {
+                if (String.IsNullOrEmpty(loweredFilter) || font.Name.ToLowerInvariant().Contains(loweredFilter))
+                {
+                    context.Write(font.Name);
+                }
+            }
+        }
+    }
+}

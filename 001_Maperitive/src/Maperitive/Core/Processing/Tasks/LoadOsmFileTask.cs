@@ -1,0 +1,28 @@
+using Valtenor.Common.Tasks;
+
+namespace Maperitive.Processing.Tasks
+{
+    public class LoadOsmFileTask : TaskBase
+    {
+        public override TaskType TaskType
+        {
+            get
+            {
+                return TaskType.Asynchronous;
+            }
+        }
+
+        public override string Title
+        {
+            get
+            {
+                return "Loading OSM File";
+            }
+        }
+
+        public override bool RequiresUserInput()
+        {
+            return false;
+        }
+    }
+}

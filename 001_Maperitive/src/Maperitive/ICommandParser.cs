@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using Brejc.Common;
+
+namespace Maperitive
+{
+    public interface ICommandParser
+    {
+        IList<Type> CommandTypes { get; }
+
+        ICommand Parse(string commandText);
+        ICommand CreateCommand<TCommand>() where TCommand : ICommand;
+
+        void RegisterCommandType(Type commandType, string[] aliases);
+        void RegisterCommandType<TCommand>(string[] aliases) where TCommand : ICommand;
+
+        /// <summary>
+        /// Sets and returns the command alias that contains
+        /// the specified substring.
+        /// 
+        /// If exact match is not found, the method returns the current value.
+        /// 
+        /// If more than one aliases starts with the value, the shortest one gets returned;
+        /// </summary>
+        /// <param name="value"></param>
+        /// <returns></returns>
+        string AutoCompleteAlias(string value);
+    }
+}

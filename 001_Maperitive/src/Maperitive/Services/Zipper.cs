@@ -1,0 +1,99 @@
+using System.IO;
+using ICSharpCode.SharpZipLib.Core;
+using ICSharpCode.SharpZipLib.Zip;
+
+namespace Maperitive.Services
+{
+    public class Zipper : IZipper
+    {
+        private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(Zipper));
+
+        private byte[] buffer;
+        private string destinationDir;
+        private ZipFile zipFile;
+
+        #region IZipper Members
+
+        /// <summary>
+        /// Unzips the specified zip file.
+        /// </summary>
+        /// <param name="zipFileName">Name of the zip file.</param>
+        /// <param name="destinationDir">The destination directory.</param>
+        public void Unzip(string zipFileName, string destinationDir)
+        {
+            this.destinationDir = destinationDir;
+            using (zipFile = new ZipFile(zipFileName))
+            {
+                foreach (ZipEntry entry in zipFile)
+                {
+                    if (entry.IsFile)
+                    {
+                        //extract files
+                        ExtractEntry(entry);
+                    }
+                    else if (entry.IsDirectory)
+                    {
+                        //extract directory
+                        ExtractEntry(entry);
+                    }
+                }
+            }
+        }
+
+        private void ExtractEntry(ZipEntry entry)
+        {
+            bool doExtractCurrentEntry = entry.IsCompressionMethodSupported();
+            string targetName = entry.Name;
+
+            if (doExtractCurrentEntry)
+            {
+                targetName = Path.Combine(destinationDir, entry.Name);
+
+                if (log.IsDebugEnabled)
+                {
+                    log.DebugFormat("Unzipping '{0}' to '{1}'", entry.Name, targetName);
+                }
+
+                doExtractCurrentEntry = !string.IsNullOrEmpty(targetName);
+            }
+            string extractionFolderPath = null;
+            if (doExtractCurrentEntry)
+            {
+                if (entry.IsDirectory)
+                {
+                    extractionFolderPath = targetName;
+                }
+                else
+                {
+                    extractionFolderPath = Path.GetDirectoryName(Path.GetFullPath(targetName));
+                }
+            }
+            //create target folder if it does not exist
+            if (doExtractCurrentEntry && (Directory.Exists(extractionFolderPath) == false))
+            {
+                Directory.CreateDirectory(extractionFolderPath);
+            }
+
+            //extract file data if current entry is a file
+            if (doExtractCurrentEntry && entry.IsFile)
+            {
+                ExtractFileEntry(entry, targetName);
+            }
+        }
+
+
+        private void ExtractFileEntry(ZipEntry entry, string targetName)
+        {
+            using (FileStream outputStream = File.Create(targetName))
+            {
+                if (buffer == null)
+                {
+                    buffer = new byte[4096];
+                }
+                StreamUtils.Copy(zipFile.GetInputStream(entry), outputStream, buffer);
+            }
+            File.SetLastWriteTime(targetName, entry.DateTime);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+using Deska.Mvp;
+using Brejc.Common.Props;
+
+namespace Maperitive.Gui.Services
+{
+    public interface IMaperitiveDesktop : IDesktop, IUserSettingsConsumer
+    {
+        void ActivateMapPanel();
+    }
+}

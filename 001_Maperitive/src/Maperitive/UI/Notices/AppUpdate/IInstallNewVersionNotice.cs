@@ -1,0 +1,7 @@
+namespace Maperitive.Gui.Presenters.AppUpdatePresenters
+{
+	public interface IInstallNewVersionNotice : INotice
+	{
+		string InstallFileName { get; set; }
+	}
+}

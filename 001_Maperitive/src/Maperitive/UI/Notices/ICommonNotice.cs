@@ -1,0 +1,9 @@
+using Maperitive.Gui.Views.Notices;
+
+namespace Maperitive.Gui.Presenters.Notices
+{
+	public interface ICommonNotice : INotice
+	{
+		void SetMessage(string value);
+	}
+}

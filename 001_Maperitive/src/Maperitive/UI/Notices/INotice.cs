@@ -1,0 +1,10 @@
+using Maperitive.Gui.Presenters.Notices;
+using System;
+
+namespace Maperitive.Gui.Presenters
+{
+	public interface INotice : IDisposable
+	{
+		void Show();
+	}
+}

@@ -1,0 +1,9 @@
+using Karta;
+
+namespace Maperitive.Commands
+{
+    public interface ISaveMapScriptHelper
+    {
+        void MoveSourceOutOfTempStorage(IFileBased fileBasedSource, string scriptDir);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Maperitive.Commands
+{
+    public enum OpenSourcesDefaultFileType
+    {
+        OsmFile,
+        ImageFile,
+        GpxFile
+    }
+}

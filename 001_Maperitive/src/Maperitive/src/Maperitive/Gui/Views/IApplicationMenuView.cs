@@ -1,0 +1,10 @@
+using Deska.Mvp;
+using Deska.Texo;
+
+namespace Maperitive.Gui.Views
+{
+    public interface IApplicationMenuView : IDocumentView
+    {
+        ITexoMenuStrip MenuStrip { get; }
+    }
+}

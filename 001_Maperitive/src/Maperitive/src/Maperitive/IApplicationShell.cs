@@ -1,0 +1,9 @@
+namespace Maperitive
+{
+    public interface IApplicationShell
+    {
+        bool ConsoleMode { get; }
+
+        int Run();
+    }
+}

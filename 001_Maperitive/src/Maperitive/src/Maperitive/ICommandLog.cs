@@ -1,0 +1,9 @@
+using Brejc.Common.Tasks;
+
+namespace Maperitive
+{
+    public interface ICommandLog
+    {
+        void Write(int indent, TaskReportVerbosityLevel level, string message);
+    }
+}

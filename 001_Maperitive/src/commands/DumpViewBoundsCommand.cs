@@ -1,0 +1,25 @@
+using Brejc.Geometry;
+using Karta.MapProjections;
+
+namespace Maperitive.Commands
+{
+	/// <summary>
+	/// Dumps the map's current view bounds to the command log.
+	/// </summary>
+	[MaperitiveCommand(Alias = "dump-bounds", Description = "dumps the map view bounds to the command log")]
+	public class DumpViewBoundsCommand : CommandBase
+	{
+		private readonly MapObserver mapObserver;
+
+		public DumpViewBoundsCommand(MapObserver mapObserver)
+		{
+			this.mapObserver = mapObserver;
+		}
+
+		public override void Execute(CommandExecutionContext context)
+		{
+			Bounds2 mapBounds = this.mapObserver.MapBounds;
+			context.Write("minX = {0}, minY = {1}, maxX = {2}, maxY = {3}", mapBounds.MinX, mapBounds.MinY, mapBounds.MaxX, mapBounds.MaxY);
+		}
+	}
+}

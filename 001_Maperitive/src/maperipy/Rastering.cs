@@ -1,0 +1,16 @@
+using System.CodeDom.Compiler;
+
+using Microsoft.Scripting;
+using Microsoft.Scripting.Runtime;
+using Valtenor.Rasters;
+using Valtenor.Geometry;
+using Maperitive.Packaging;
+
+namespace maperipy
+{
+[GeneratedCode("python", "1.0")]
+[MaperipyDocsIgnore]
+public static class Rastering // session 'session'
+{
+}
+}

@@ -1,0 +1,17 @@
+using Brejc.Common.FileSystem;
+using Maperitive.Gui.Services;
+
+namespace Maperitive.Gui.Views.Notices
+{
+	public class CommonNoticeView : BuildableNoticeViewBase, ICommonNoticeView
+	{
+		public CommonNoticeView(INoticeBoard noticeBoard, IThemeProvider themeProvider, 
+			IApplicationInfo applicationInfo) : base(noticeBoard, themeProvider, applicationInfo) { }
+
+		protected override void Build()
+		{
+			AddMessageLabel();
+			AddCloseButton("Close");
+		}
+	}
+}
