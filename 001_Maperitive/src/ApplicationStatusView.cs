@@ -1,4 +1,3 @@
-using Deska.Desktop.Wizard;
 using Deska.Infrastructure;
 using Deska.Mvp;
 using Deska.Texo;
@@ -9,7 +8,6 @@ using Maperitive.Properties;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Brejc.Common;
-using Brejc.Common.Maps;
 using Brejc.Common.Tasks;
 using Maperitive.Gui.Rendering;
 using Brejc.Common.FileSystem;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Brejc.Common.Collections;
 using Brejc.Common.Commands;
 using Brejc.Common.Events;
 using Brejc.Common.FileSystem;
@@ -19,7 +18,6 @@ using Maperitive.Processing.Tasks;
 using Maperitive.Gui.Rendering;
 using Deska.Infrastructure;
 using Maperitive.Gui.Wizards;
-using Deska.Desktop.Wizard;
 
 namespace Maperitive.Gui.Views
 {

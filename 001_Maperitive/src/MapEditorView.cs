@@ -1,10 +1,7 @@
-using Brejc.Common.Collections;
 using Brejc.Common.Events;
 using Brejc.Common.Tasks;
-using Deska.Desktop.Wizard;
 using Deska.Mvp;
 using Deska.Texo;
-using Brejc.Common.Maps;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Rendering;
 using Maperitive.Gui.Services;
@@ -15,13 +12,7 @@ using Deska.Theming;
 using Deska.Infrastructure;
 using Maperitive.ScriptCompletion;
 using System.Diagnostics.CodeAnalysis;
-using Deska.Utils;
-using Karta.Presenters;
-using Karta.Symbols;
-using Karta.Geometries;
 using Karta;
-using Deska.Texo.FastColoredTextBox;
-using Brejc.Common.IO;
 using Maperitive.Tasks.Rendering;
 
 namespace Maperitive.Gui.Views

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Valtenor.Common.Commands;
+using Brejc.Common.Commands;
 using System.Globalization;
 using TreasureChest;
-using Valtenor.Common.Misc;
+using Brejc.Common.Misc;
 using System.Linq;
 
 namespace Maperitive

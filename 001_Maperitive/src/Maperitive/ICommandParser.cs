@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Brejc.Common;
+using Brejc.Common.Commands;
+using Brejc.Common.Misc;
 
 namespace Maperitive
 {
@@ -8,11 +10,7 @@ namespace Maperitive
     {
         IList<Type> CommandTypes { get; }
 
-        ICommand Parse(string commandText);
-        ICommand CreateCommand<TCommand>() where TCommand : ICommand;
-
-        void RegisterCommandType(Type commandType, string[] aliases);
-        void RegisterCommandType<TCommand>(string[] aliases) where TCommand : ICommand;
+        FactoryLease<IUserCommand> Parse(string commandText);
 
         /// <summary>
         /// Sets and returns the command alias that contains

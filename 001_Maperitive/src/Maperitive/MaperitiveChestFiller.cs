@@ -1,10 +1,10 @@
 namespace Maperitive
 {
-    using Valtenor.Cartography;
-    using Valtenor.Common.Events;
-    using Valtenor.Common.Props;
-    using Valtenor.Geometry.Infrastructure;
-    using Valtenor.SpatialReferencing;
+    using Brejc.Cartography;
+    using Brejc.Common.Events;
+    using Brejc.Common.Props;
+    using Brejc.Geometry.Infrastructure;
+    using Brejc.SpatialReferencing;
     using Deska;
     using Deska.Infrastructure;
     using Deska.Mvp;
@@ -50,7 +50,7 @@ namespace Maperitive
             chest.InstallExtension(storeExt);
             var userSettingsExt = new UserSettingsExtension(typeof(PersistedUserSettings));
             userSettingsExt
-                .RegisterSettingsProvider<ValtenorGeometryUserSettingsBuilder>()
+                .RegisterSettingsProvider<BrejcGeometryUserSettingsBuilder>()
                 .RegisterSettingsProvider<DeskaUserSettingsProvider>()
                 .RegisterSettingsProvider<KartaUserSettingsBuilder>()
                 .RegisterSettingsProvider<RenderingPropertiesBuilder>()

@@ -1,6 +1,6 @@
 namespace Maperitive
 {
-    using Valtenor.OsmLibrary.Features;
+    using Brejc.OsmLibrary.Features;
     using Karta;
     using Karta.MapControlling;
     using Maperitive.Services;

@@ -4,9 +4,9 @@ namespace Maperitive
     using System.Diagnostics;
     using System.Globalization;
     using System.Windows.Forms;
-    using Valtenor.Common.FileSystem;
-    using Valtenor.Misc;
-    using Valtenor.Rdbms;
+    using Brejc.Common.FileSystem;
+    using Brejc.Misc;
+    using Brejc.Rdbms;
     using Karta;
     using Maperitive.CommandLine;
     using Maperitive.Services;
@@ -189,7 +189,7 @@ namespace Maperitive
             {
                 using (var lease = chest.Fetch<IAppDiagnosticsFactory>())
                 {
-                    using (var diag = new Valtenor.Common.Misc.FactoryLease<IAppDiagnostics>(lease.Instance.CreateAppDiagnostics(), lease.Instance))
+                    using (var diag = new Brejc.Common.Misc.FactoryLease<IAppDiagnostics>(lease.Instance.CreateAppDiagnostics(), lease.Instance))
                     {
                         var report = diag.Obj.CreateSnapshotReport();
                         log.DebugFormat("Startup diagnostics: {0}", report);

@@ -1,6 +1,6 @@
 namespace Maperitive
 {
-    using Valtenor.Common.Props;
+    using Brejc.Common.Props;
     using Karta;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using Valtenor.Common.Documents;
+using Brejc.Common.Documents;
 
 namespace Maperitive.Gui.Models
 {

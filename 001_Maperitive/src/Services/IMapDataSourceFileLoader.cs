@@ -1,3 +1,4 @@
+using Brejc.Common.Tasks;
 using Karta;
 
 namespace Maperitive.Services
@@ -21,7 +22,7 @@ namespace Maperitive.Services
         /// </summary>
         /// <param name="fileName">Name of the file.</param>
         /// <returns>An initialized and loaded instance of <see cref="IMapDataSource" />.</returns>
-        IMapDataSource Load(string fileName);
+        IMapDataSource Load(string fileName, ITaskExecutionContext context);
 
         IUpdateWatcher GetUpdateWatcher(IMapDataSource mapDataSource);
     }

@@ -1,3 +1,6 @@
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
+
 namespace Maperitive.Services
 {
     public interface IZipper
@@ -8,5 +11,10 @@ namespace Maperitive.Services
         /// <param name="zipFileName">Name of the zip file.</param>
         /// <param name="destinationDir">The destination directory.</param>
         void Unzip(string zipFileName, string destinationDir);
+
+        /// <summary>
+        /// Zips the files of the file set into the specified zip file, naming the entries relative to the set's base directory.
+        /// </summary>
+        void Zip(ITaskExecutionContext context, string zipFileName, FileSet files, int? compressionLevel);
     }
 }

@@ -1,3 +1,5 @@
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Brejc.Geometry;
 using Karta.MapProjections;
 
@@ -6,8 +8,8 @@ namespace Maperitive.Commands
 	/// <summary>
 	/// Dumps the map's current view bounds to the command log.
 	/// </summary>
-	[MaperitiveCommand(Alias = "dump-bounds", Description = "dumps the map view bounds to the command log")]
-	public class DumpViewBoundsCommand : CommandBase
+	[UserCommand(Alias = "dump-bounds", Description = "dumps the map view bounds to the command log")]
+	public class DumpViewBoundsCommand : UserCommandBase
 	{
 		private readonly MapObserver mapObserver;
 
@@ -16,7 +18,7 @@ namespace Maperitive.Commands
 			this.mapObserver = mapObserver;
 		}
 
-		public override void Execute(CommandExecutionContext context)
+		public override void Execute(ITaskExecutionContext context)
 		{
 			Bounds2 mapBounds = this.mapObserver.MapBounds;
 			context.Write("minX = {0}, minY = {1}, maxX = {2}, maxY = {3}", mapBounds.MinX, mapBounds.MinY, mapBounds.MaxX, mapBounds.MaxY);

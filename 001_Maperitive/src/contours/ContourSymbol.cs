@@ -24,7 +24,6 @@ using LabelPlacementSolution = Brejc.Cartography.AutoLabelPlacement.LabelPlaceme
 using System.Reflection;
 using System.CodeDom.Compiler;
 using log4net;
-using Brejc.Exceptions;
 
 namespace maperipy.contours
 {

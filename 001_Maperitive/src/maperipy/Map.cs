@@ -8,16 +8,15 @@ using System.IO;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
-using Valtenor.Common.Props;
-using Valtenor.Geometry;
-using Valtenor.MapProjections;
-using Valtenor.OsmLibrary.Properties;
-using Valtenor.SpatialReferencing;
+using Brejc.Common.Props;
+using Brejc.Geometry;
+using Brejc.MapProjections;
+using Brejc.OsmLibrary.Properties;
+using Brejc.SpatialReferencing;
 using Karta;
 using Karta.DataSources;
 using Karta.DataSources.WebMaps;
 using Karta.DataSources.WebMaps.Providers;
-using Karta.DefaultMapping;
 using Karta.Painting;
 using Karta.Scripting.Parameters;
 using Maperitive;
@@ -45,9 +44,9 @@ public static class Map // session 'session'
     private static Karta.DataSources.WebMaps.IWebMapProviderFactory webMapProviderFactory;
     private static Karta.DataSources.IMapDataLayerFactory mapDataLayerFactory;
     private static Maperitive.MappingShellContext mappingShellContext;
-    private static Valtenor.Common.Props.IUserSettings userSettings;
+    private static Brejc.Common.Props.IUserSettings userSettings;
     private static Karta.DataSources.WebMaps.IWebMapTilesDiskCache diskCache;
-    private static Valtenor.SpatialReferencing.ISrsRegistry srsRegistry;
+    private static Brejc.SpatialReferencing.ISrsRegistry srsRegistry;
     private static Karta.Scripting.Parameters.PrintingBoundsScriptingParameter printBoundsScriptingParameter;
     private static Karta.Painting.ITextFormatterFactory textFormatterFactory;
 

@@ -3,8 +3,8 @@ using System.CodeDom.Compiler;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
-using Valtenor.Geometry;
-using Valtenor.MapProjections;
+using Brejc.Geometry;
+using Brejc.MapProjections;
 using Maperitive;
 
 namespace maperipy

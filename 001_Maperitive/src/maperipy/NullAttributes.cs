@@ -6,8 +6,8 @@ using System.Linq;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
-using Valtenor.Geometry;
-using Valtenor.MapProjections;
+using Brejc.Geometry;
+using Brejc.MapProjections;
 using Maperitive;
 
 namespace maperipy

@@ -6,11 +6,11 @@ using System.Globalization;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
-using Valtenor.Rasters;
-using Valtenor.Geometry;
-using Valtenor.Geometry.ExternalFormats.EsriGrids;
+using Brejc.Rasters;
+using Brejc.Geometry;
+using Brejc.Geometry.ExternalFormats.EsriGrids;
 using Maperitive;
-using Valtenor.Geometry.ExternalFormats.XyzGrids;
+using Brejc.Geometry.ExternalFormats.XyzGrids;
 using Maperitive.Packaging;
 
 namespace maperipy

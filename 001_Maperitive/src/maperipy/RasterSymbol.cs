@@ -4,8 +4,8 @@ using System.CodeDom.Compiler;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
-using Valtenor.Cartography.AutoLabelPlacement;
-using Valtenor.Rasters;
+using Brejc.Cartography.AutoLabelPlacement;
+using Brejc.Rasters;
 using maperipy.Internal;
 
 namespace maperipy

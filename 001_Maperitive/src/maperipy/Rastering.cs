@@ -2,8 +2,8 @@ using System.CodeDom.Compiler;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
-using Valtenor.Rasters;
-using Valtenor.Geometry;
+using Brejc.Rasters;
+using Brejc.Geometry;
 using Maperitive.Packaging;
 
 namespace maperipy

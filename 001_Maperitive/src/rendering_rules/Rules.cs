@@ -8,7 +8,6 @@ using System.IO;
 using IronPython.Runtime.Operations;
 using IronPython.Hosting;
 using Brejc.Common.Parsing;
-using Brejc.Exceptions;
 using Karta.RenderingRules;
 using TreasureChest;
 using Maperitive;

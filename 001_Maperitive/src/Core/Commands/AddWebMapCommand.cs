@@ -1,10 +1,10 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
 
-using Valtenor.Cartography;
-using Valtenor.Common;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Cartography;
+using Brejc.Common;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 
 using Karta.DataSources;
 using Karta.DataSources.WebMaps;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Karta;
 using Karta.MapControlling;
 using Maperitive.Services;

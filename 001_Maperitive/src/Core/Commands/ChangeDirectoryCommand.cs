@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 
 namespace Maperitive.Commands
 {

@@ -1,6 +1,7 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Maperitive.Processing;
+using Maperitive.Processing.Tasks;
 using Maperitive.Updating;
 
 namespace Maperitive.Commands

@@ -1,7 +1,7 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
-using Valtenor.SpatialReferencing;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
+using Brejc.SpatialReferencing;
 using Karta.MapControlling;
 using Karta.Scripting;
 using Karta.Scripting.Parameters;

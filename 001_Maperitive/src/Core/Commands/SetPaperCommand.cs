@@ -1,8 +1,8 @@
-using Valtenor.Cartography.Printing;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Props;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
+using Brejc.Cartography.Printing;
+using Brejc.Common.Commands;
+using Brejc.Common.Props;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
 using Karta.Scripting.Parameters;
 
 namespace Maperitive.Commands

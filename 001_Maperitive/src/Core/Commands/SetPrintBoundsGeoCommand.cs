@@ -1,7 +1,7 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
-using Valtenor.MapProjections;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
+using Brejc.MapProjections;
 using Karta.MapControlling;
 using Karta.MapProjections.WebMercator;
 using Karta.Scripting.Parameters;

@@ -1,9 +1,9 @@
-using Valtenor.Cartography.Printing;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Props;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
-using Valtenor.MapProjections;
+using Brejc.Cartography.Printing;
+using Brejc.Common.Commands;
+using Brejc.Common.Props;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
+using Brejc.MapProjections;
 using Karta.MapControlling;
 using Karta.Scripting.Parameters;
 

@@ -1,7 +1,7 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Props;
-using Valtenor.Common.Props.PropertyTypes;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Props;
+using Brejc.Common.Props.PropertyTypes;
+using Brejc.Common.Tasks;
 
 namespace Maperitive.Commands
 {

@@ -2,13 +2,14 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 
-using Valtenor.Common;
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
+using Brejc.Common;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 
 using Karta.Scripting.Parameters;
 using Maperitive.Commands;
+using Maperitive.Services;
 
 namespace Maperitive.Commands
 {

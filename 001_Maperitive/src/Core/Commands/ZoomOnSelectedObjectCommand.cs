@@ -1,5 +1,5 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Karta.MapControlling;
 
 namespace Maperitive.Commands

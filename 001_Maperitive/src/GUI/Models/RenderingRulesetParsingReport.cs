@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Valtenor.Common.Documents;
-using Valtenor.Common.Parsing;
+using Brejc.Common.Documents;
+using Brejc.Common.Parsing;
 
 namespace Maperitive.Gui.Models
 {

@@ -1,12 +1,9 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using Valtenor.Geospatial.Geometries;
 using Deska.Mvp;
 using Deska.Texo;
-using Deska.Texo.Elements;
 using Deska.Texo.Menus;
-using Deska.Texo.Path;
 using Karta;
 using Karta.MapControlling;
 using Karta.Scripting.Parameters;

@@ -1,4 +1,4 @@
-using Valtenor.Common.Documents;
+using Brejc.Common.Documents;
 
 namespace Maperitive.Gui.Models
 {

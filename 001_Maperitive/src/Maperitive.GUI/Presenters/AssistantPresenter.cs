@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Events;
-using Valtenor.Common.FileSystem;
+using Brejc.Common.Commands;
+using Brejc.Common.Events;
+using Brejc.Common.FileSystem;
 using Deska.Infrastructure;
 using Deska.Mvp;
 using Maperitive.Gui.Models;

@@ -1,4 +1,4 @@
-using Valtenor.Common.Documents;
+using Brejc.Common.Documents;
 using Deska.Mvp;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Views;

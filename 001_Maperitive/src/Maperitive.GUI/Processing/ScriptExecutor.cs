@@ -73,7 +73,7 @@ namespace Maperitive.Scripting
 #if CODE_ANALYSIS
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
 #endif
-        public void ExecuteCommand(ICommand command)
+        public void ExecuteCommand(IUserCommand command)
         {
             Stopwatch sw = new Stopwatch();
             sw.Start();

@@ -1,9 +1,8 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Scripting;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Karta;
 using Karta.MapControlling;
-using Valtenor.Common;
+using Brejc.Common;
 using Maperitive.Gui.Services;
 
 namespace Maperitive.Commands

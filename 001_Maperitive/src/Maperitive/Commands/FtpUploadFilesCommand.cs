@@ -4,16 +4,15 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
-using Karta.Services.Logic;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 using System.Diagnostics;
 using System.Threading;
-using Valtenor.Misc;
-using Valtenor.Common.Ftp;
-using Valtenor.Common.Misc;
-using Valtenor.Common;
+using Brejc.Misc;
+using Brejc.Common.Ftp;
+using Brejc.Common.Misc;
+using Brejc.Common;
 
 namespace Maperitive.Commands
 {

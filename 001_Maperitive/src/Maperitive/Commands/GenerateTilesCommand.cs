@@ -10,10 +10,7 @@ using Brejc.Rasters;
 using Karta;
 using Karta.Services.Tiling;
 using Karta.MapControlling;
-using Karta.Rendering;
 using Karta.RenderingRules;
-using Karta.VectorData;
-using Karta.Visualization;
 using Maperitive.Processing;
 using Maperitive.Processing.Tasks;
 

@@ -1,9 +1,9 @@
 using System;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using System.ComponentModel;
 using System.Drawing;
-using Valtenor.Common;
+using Brejc.Common;
 
 namespace Maperitive.Commands
 {

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Valtenor.Common;
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
-using Karta.OsmRenderer;
+using Brejc.Common;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 using System.Diagnostics.CodeAnalysis;
 using Karta.Scripting.Parameters;
 

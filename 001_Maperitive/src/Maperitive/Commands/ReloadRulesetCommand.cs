@@ -1,6 +1,6 @@
-using Valtenor.Common;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Karta;
 using Maperitive.Services;
 using Maperitive.Services.Watchers;

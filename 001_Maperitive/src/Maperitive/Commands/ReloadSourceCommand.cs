@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Valtenor.Common;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Karta;
 using Karta.Commands;
 using Karta.MapControlling;

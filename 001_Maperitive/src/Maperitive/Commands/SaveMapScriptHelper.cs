@@ -1,5 +1,5 @@
 using System.IO;
-using Valtenor.Common.FileSystem;
+using Brejc.Common.FileSystem;
 using Karta;
 
 namespace Maperitive.Commands

@@ -1,6 +1,6 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
-using Valtenor.DemLibrary;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
+using Brejc.DemLibrary;
 
 namespace Maperitive.Commands
 {

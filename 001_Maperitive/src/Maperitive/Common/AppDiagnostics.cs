@@ -8,14 +8,12 @@ using System.Text;
 using Brejc.Cartography;
 using Brejc.Common;
 using Brejc.Common.FileSystem;
-using Brejc.Common.Logging;
 using Brejc.MapProjections;
 using Brejc.Common.Props;
 using Karta;
 using Karta.MapControlling;
 using log4net;
 using log4net.Repository.Hierarchy;
-using Brejc.Common.Geometry;
 using System.Reflection;
 
 namespace Maperitive.Services

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
-using Brejc.Common.Logging;
 using Brejc.Common.Parsing;
 using Brejc.Common.Persistence;
 using Brejc.Common.Props;

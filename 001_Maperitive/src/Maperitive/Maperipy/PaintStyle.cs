@@ -6,13 +6,13 @@ namespace maperipy
     [GeneratedCode("python", @"1.0")]
     public class PaintStyle
     {
-        private Valtenor.Cartography.PaintStyling inner = new Valtenor.Cartography.PaintStyling();
+        private Brejc.Cartography.PaintStyling inner = new Brejc.Cartography.PaintStyling();
 
         public PaintStyle()
         {
         }
 
-        internal PaintStyle(Valtenor.Cartography.PaintStyling inner)
+        internal PaintStyle(Brejc.Cartography.PaintStyling inner)
         {
             this.inner = inner;
         }
@@ -308,7 +308,7 @@ namespace maperipy
             }
         }
 
-        public Valtenor.Cartography.PaintStyling Inner
+        public Brejc.Cartography.PaintStyling Inner
         {
             get
             {

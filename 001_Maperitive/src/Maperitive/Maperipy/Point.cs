@@ -6,7 +6,7 @@ namespace maperipy
     using System.Diagnostics;
     using System.Globalization;
     using IronPython.Runtime;
-    using Valtenor.Geometry;
+    using Brejc.Geometry;
     [DebuggerDisplay("{_x},{_y}")]
     [GeneratedCode("python", @"1.0")]
     public class Point : Geometry, IEquatable<Point>

@@ -1,4 +1,6 @@
 using System.IO;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -35,6 +37,24 @@ namespace Maperitive.Services
                     {
                         //extract directory
                         ExtractEntry(entry);
+                    }
+                }
+            }
+        }
+
+        public void Zip(ITaskExecutionContext context, string zipFileName, FileSet files, int? compressionLevel)
+        {
+            using (ZipOutputStream zipStream = new ZipOutputStream(File.Create(zipFileName)))
+            {
+                zipStream.SetLevel(compressionLevel ?? 6);
+                foreach (string fileName in files.Files)
+                {
+                    string entryName = files.BaseDir != null && fileName.StartsWith(files.BaseDir, System.StringComparison.OrdinalIgnoreCase)
+                        ? fileName.Substring(files.BaseDir.Length).TrimStart('/', '\\') : Path.GetFileName(fileName);
+                    zipStream.PutNextEntry(new ZipEntry(ZipEntry.CleanName(entryName)) { DateTime = File.GetLastWriteTime(fileName) });
+                    using (FileStream fileStream = File.OpenRead(fileName))
+                    {
+                        StreamUtils.Copy(fileStream, zipStream, new byte[4096]);
                     }
                 }
             }

@@ -3,10 +3,10 @@ using Maperitive.Services;
 using Maperitive.Processing;
 using Maperitive.Processing.Tasks;
 using System.Diagnostics.CodeAnalysis;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
 
-using Valtenor.Common.Commands;
+using Brejc.Common.Commands;
 namespace Maperitive.Commands {
 	/// <summary>
 	/// Downloads OpenStreetMap data using XAPI.

@@ -6,7 +6,6 @@ using IronPython.Runtime;
 using Karta;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using TreasureChest;
 
 namespace maperipy {

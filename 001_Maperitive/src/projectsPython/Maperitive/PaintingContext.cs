@@ -12,7 +12,7 @@ namespace maperipy
     public class PaintingContext
     {
         private readonly Karta.IMapRenderingContext nativeContext;
-        private readonly Valtenor.MapProjections.IMapNavigator mapNavigator;
+        private readonly Brejc.MapProjections.IMapNavigator mapNavigator;
 
         private GeometryUtils geomUtils;
 
@@ -97,7 +97,7 @@ namespace maperipy
             }
         }
 
-        public Valtenor.MapProjections.IMapNavigator MapNavigator
+        public Brejc.MapProjections.IMapNavigator MapNavigator
         {
             get
             {
@@ -172,21 +172,21 @@ namespace maperipy
 
         public void draw_line(ViewPoint point1, ViewPoint point2)
         {
-            Valtenor.Geometry.PointF2Array points = new Valtenor.Geometry.PointF2Array(2);
+            Brejc.Geometry.PointF2Array points = new Brejc.Geometry.PointF2Array(2);
             points.SetPoint(0, point1.ToPointF2());
             points.SetPoint(1, point2.ToPointF2());
             nativeContext.Painter.DrawLines(points);
         }
 
         [MaperipyDocsIgnore]
-        public void draw_line_string(Valtenor.Geometry.IPointF2List points)
+        public void draw_line_string(Brejc.Geometry.IPointF2List points)
         {
             nativeContext.Painter.DrawLines(points);
         }
 
         public void draw_line_string(IList<ViewPoint> points)
         {
-            var lineString = new Valtenor.Geometry.PointF2List(points.Count);
+            var lineString = new Brejc.Geometry.PointF2List(points.Count);
             foreach (ViewPoint point in points)
             {
                 lineString.AddPoint(point.ToPointF2());
@@ -195,11 +195,11 @@ namespace maperipy
         }
 
         [MaperipyDocsIgnore]
-        public void draw_polygon(PaintOperation paintOperation, Valtenor.Geometry.IPointF2List exterior, IEnumerable<Valtenor.Geometry.IPointF2List> interiors)
+        public void draw_polygon(PaintOperation paintOperation, Brejc.Geometry.IPointF2List exterior, IEnumerable<Brejc.Geometry.IPointF2List> interiors)
         {
             Karta.Painting.PaintingPath path = new Karta.Painting.PaintingPath();
             path.AddOuterPolygon(exterior);
-            foreach (Valtenor.Geometry.IPointF2List interior in interiors)
+            foreach (Brejc.Geometry.IPointF2List interior in interiors)
             {
                 path.AddInnerPolygon(interior);
             }
@@ -207,7 +207,7 @@ namespace maperipy
         }
 
         [MaperipyDocsIgnore]
-        public void draw_polygon(PaintOperation paint_operation, Valtenor.Geometry.IPointF2List points)
+        public void draw_polygon(PaintOperation paint_operation, Brejc.Geometry.IPointF2List points)
         {
             nativeContext.Painter.PaintPolygon(ToNativePaintOperation(paint_operation), points);
         }
@@ -228,7 +228,7 @@ namespace maperipy
         }
 
         [MaperipyDocsIgnore]
-        public void draw_text(string text, Valtenor.Geometry.IPointF2List path_points,
+        public void draw_text(string text, Brejc.Geometry.IPointF2List path_points,
             float position, bool forward_direction, float text_compression, float line_offset, Alignment halign)
         {
             nativeContext.Painter.DrawText(text, path_points, position, forward_direction,
@@ -237,7 +237,7 @@ namespace maperipy
 
         public MapProjection get_projection(int srid)
         {
-            Valtenor.MapProjections.IMapProjection nativeProjection =
+            Brejc.MapProjections.IMapProjection nativeProjection =
                 this.nativeContext.MapProjection.GetProjectionForSrid(srid);
             return new MapProjection(nativeProjection);
         }
@@ -253,8 +253,8 @@ namespace maperipy
 
         public double scale_calc(string definition)
         {
-            Valtenor.OsmLibrary.Properties.NumericZoomableValue nzv =
-                Valtenor.OsmLibrary.Properties.NumericZoomableValue.Parse(definition);
+            Brejc.OsmLibrary.Properties.NumericZoomableValue nzv =
+                Brejc.OsmLibrary.Properties.NumericZoomableValue.Parse(definition);
             double scale = this.mapNavigator.GetMapScale(100);
             this.nativeContext.SetReferenceValue(scale);
             return nzv.CalculateValueUsingReferenceValue(this.nativeContext);
@@ -272,15 +272,15 @@ namespace maperipy
 
         public double zoom_calc(string definition)
         {
-            Valtenor.OsmLibrary.Properties.NumericZoomableValue nzv =
-                Valtenor.OsmLibrary.Properties.NumericZoomableValue.Parse(definition);
+            Brejc.OsmLibrary.Properties.NumericZoomableValue nzv =
+                Brejc.OsmLibrary.Properties.NumericZoomableValue.Parse(definition);
             this.nativeContext.SetReferenceValue(this.nativeContext.CurrentZoom);
             return nzv.CalculateValue(this.nativeContext);
         }
 
-        private static Valtenor.Geometry.IPointF2List ToPointF2List(IList<ViewPoint> points)
+        private static Brejc.Geometry.IPointF2List ToPointF2List(IList<ViewPoint> points)
         {
-            Valtenor.Geometry.PointF2Array pointArray = new Valtenor.Geometry.PointF2Array(points.Count);
+            Brejc.Geometry.PointF2Array pointArray = new Brejc.Geometry.PointF2Array(points.Count);
             for (int i = 0; i < points.Count; i++)
             {
                 pointArray.SetPoint(i, (float)points[i].x, (float)points[i].y);

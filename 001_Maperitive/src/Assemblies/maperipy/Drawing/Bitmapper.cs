@@ -1,10 +1,7 @@
 using IronPython.Runtime;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using TreasureChest;
-using Brejc.OsmLibrary.Rendering;
-using Brejc.OsmLibrary.Rendering.Icons;
 using Brejc.OsmLibrary;
 
 namespace maperipy {

@@ -1,11 +1,9 @@
 using IronPython.Runtime;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using TreasureChest;
 using Brejc.Cartography.Printing;
 using System.Drawing.Drawing2D;
-using Brejc.OsmLibrary.Rendering.Icons;
 using Brejc.OsmLibrary;
 
 namespace maperipy {

@@ -3,11 +3,9 @@ using System.Drawing;
 using IronPython.Runtime;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using TreasureChest;
 using Brejc.Cartography.Printing;
 using System.Drawing.Drawing2D;
-using Brejc.OsmLibrary.Rendering.Icons;
 using Brejc.OsmLibrary;
 
 namespace maperipy {

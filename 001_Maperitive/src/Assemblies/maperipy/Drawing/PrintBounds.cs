@@ -2,11 +2,9 @@ using System;
 using IronPython.Runtime;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using TreasureChest;
 using Brejc.Cartography.Printing;
 using System.Drawing.Drawing2D;
-using Brejc.OsmLibrary.Rendering.Icons;
 using Brejc.OsmLibrary;
 using Brejc.MapProjections;
 

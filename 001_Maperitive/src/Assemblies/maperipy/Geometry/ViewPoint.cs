@@ -4,7 +4,6 @@ using System.Drawing;
 using IronPython.Runtime;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using TreasureChest;
 using Brejc.Geometry;
 using System.Globalization;

@@ -1,7 +1,6 @@
 using IronPython.Runtime;
 using Maperitive;
 using Microsoft.Scripting.Runtime;
-using Microsoft.Scripting.Math;
 using Brejc.OsmLibrary.Properties;
 using TreasureChest;
 

@@ -1,7 +1,6 @@
 using System;
-using Valtenor.Common.Collections;
-using Valtenor.Common.Commands;
-using Valtenor.Geometry;
+using Brejc.Common.Commands;
+using Brejc.Geometry;
 using Deska.AutoGui.PropertyEditing;
 using Deska.Mvp;
 using Karta.Commands;

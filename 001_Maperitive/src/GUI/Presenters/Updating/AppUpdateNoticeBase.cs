@@ -1,5 +1,4 @@
 using System;
-using Valtenor.Common.Updating;
 using Deska.Infrastructure;
 using Maperitive.Gui.Views;
 

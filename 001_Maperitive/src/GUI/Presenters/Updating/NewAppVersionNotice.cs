@@ -1,8 +1,8 @@
+using Brejc.Common.Tasks;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Text;
-using Valtenor.Common.Updating;
 using Maperitive.Updating;
 using log4net;
 using Maperitive.Processing;
@@ -100,7 +100,7 @@ namespace Maperitive.Gui.Presenters.AppUpdatePresenters
             AppReleaseInfo downloadRelease = this.changeLog.FindLatestReleaseThat(x => true);
             task.Url = new Uri(downloadRelease.DownloadUrl);
             task.DownloadSuccessfulAction = this.OnDownloadSuccessful;
-            ITaskSensitiveExecutor executor = this.taskExecutorFactory.CreateExecutorForTask(
+            ITaskExecutor executor = this.taskExecutorFactory.CreateExecutorForTask(
                 task, true);
             executor.BeginTask(task);
         }

@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
-using Valtenor.MapProjections;
-using Valtenor.Rasters;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
+using Brejc.MapProjections;
+using Brejc.Rasters;
 using Karta;
 using Karta.MapControlling;
 using Karta.Services.Tiling;
@@ -20,9 +20,9 @@ namespace Maperitive.Commands
         public const string CommandAlias = "generate-mbtiles";
         private readonly ITaskFactory taskFactory;
         private readonly IMap map;
-        private readonly Valtenor.Common.Props.IUserSettings userSettings;
+        private readonly Brejc.Common.Props.IUserSettings userSettings;
         private readonly CommandShellContext commandShellContext;
-        private readonly Valtenor.Common.FileSystem.IApplicationInfo applicationInfo;
+        private readonly Brejc.Common.FileSystem.IApplicationInfo applicationInfo;
 
 		[UserCommandArgument(Name = "file", Description = "the name of the resulting MBTiles file", Optional=true)]
         public string TilesFileName
@@ -136,8 +136,8 @@ namespace Maperitive.Commands
         /// </summary>
         /// <param name="taskFactory">The task factory.</param>
         /// <param name="userSettings">The user settings.</param>
-        public GenerateMBTilesCommand(ITaskFactory taskFactory, IMainMapContext mainMapContext, Valtenor.Common.Props.IUserSettings userSettings, CommandShellContext commandShellContext,
-            Valtenor.Common.FileSystem.IApplicationInfo applicationInfo)
+        public GenerateMBTilesCommand(ITaskFactory taskFactory, IMainMapContext mainMapContext, Brejc.Common.Props.IUserSettings userSettings, CommandShellContext commandShellContext,
+            Brejc.Common.FileSystem.IApplicationInfo applicationInfo)
         {
             this.taskFactory = taskFactory;
             this.map = mainMapContext.MainMap;
@@ -263,8 +263,8 @@ namespace Maperitive.Commands
         {
             switch (value)
             {
-                case 8: return ColorDepth.Color8;
-                case 32: return ColorDepth.Color32;
+                case 8: return Brejc.Rasters.ColorDepth.Color8;
+                case 32: return Brejc.Rasters.ColorDepth.Color32;
                 default: throw new ArgumentOutOfRangeException("value");
             }
         }

@@ -1,5 +1,5 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Maperitive.Services;
 
 #pragma warning disable 1591

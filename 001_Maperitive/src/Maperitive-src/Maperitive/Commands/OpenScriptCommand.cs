@@ -1,6 +1,6 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 using Deska.Mvp;
 using Deska.Scripting;
 using Deska.Texo;

@@ -1,6 +1,6 @@
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
-using Valtenor.MapProjections;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
+using Brejc.MapProjections;
 using Karta;
 using Karta.MapControlling;
 using Karta.Scripting.Parameters;

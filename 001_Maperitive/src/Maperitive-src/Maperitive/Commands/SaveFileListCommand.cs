@@ -1,7 +1,7 @@
 using System.Text;
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 using Karta.Scripting.Parameters;
 using System.IO;
 

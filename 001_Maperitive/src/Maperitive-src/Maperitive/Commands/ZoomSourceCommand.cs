@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Tasks;
-using Valtenor.Geometry;
-using Valtenor.SpatialReferencing;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
+using Brejc.Geometry;
+using Brejc.SpatialReferencing;
 using Karta;
 using Karta.MapControlling;
 using Karta.MapProjections;

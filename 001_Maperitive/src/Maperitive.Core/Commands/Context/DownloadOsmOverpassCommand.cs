@@ -1,12 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Props;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Props;
+using Brejc.Common.Tasks;
 using Maperitive.Processing;
 using Maperitive.Processing.Tasks;
 using Maperitive.Services;
-using Valtenor.Geometry;
+using Brejc.Geometry;
 
 namespace Maperitive.Commands
 {

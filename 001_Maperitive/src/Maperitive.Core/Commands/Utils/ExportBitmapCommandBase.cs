@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
-using Valtenor.Cartography;
-using Valtenor.Cartography.Printing;
-using Valtenor.Common.Commands;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
-using Valtenor.MapProjections;
-using Valtenor.Rasters;
+using Brejc.Cartography;
+using Brejc.Cartography.Printing;
+using Brejc.Common.Commands;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
+using Brejc.MapProjections;
+using Brejc.Rasters;
 using Karta.MapControlling;
 using Karta.Scripting.Parameters;
 using Karta.Services;
@@ -415,9 +415,9 @@ namespace Maperitive.Commands
             switch(value)
             {
                 case 8:
-                    return Valtenor.Rasters.ColorDepth.ColorDepth8Bpp;
+                    return Brejc.Rasters.ColorDepth.ColorDepth8Bpp;
                 case 32:
-                    return Valtenor.Rasters.ColorDepth.ColorDepth32Bpp;
+                    return Brejc.Rasters.ColorDepth.ColorDepth32Bpp;
                 default:
                     throw new ArgumentOutOfRangeException("value");
             }

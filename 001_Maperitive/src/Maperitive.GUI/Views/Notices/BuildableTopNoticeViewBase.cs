@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using Valtenor.Common.FileSystem;
+using Brejc.Common.FileSystem;
 using Deska;
 using Deska.FluentWindows;
 using Deska.FluentWindows.BuildingBlocks;

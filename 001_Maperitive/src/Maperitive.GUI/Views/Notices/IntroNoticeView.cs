@@ -1,4 +1,4 @@
-using Valtenor.Common.FileSystem;
+using Brejc.Common.FileSystem;
 using Deska.Theming;
 using Maperitive.Gui.Services;
 

@@ -5,9 +5,9 @@ using Karta;
 using Karta.MapControlling;
 
 namespace Maperitive.Commands {
-	[UserCommand(Alias = Alias, Description = "zooms to the currently focused element")]
+	[UserCommand(Alias = CommandAlias, Description = "zooms to the currently focused element")]
 	public class ZoomSelectionCommand : UserCommandBase {
-		public const string Alias = "zoom-selection";
+		public const string CommandAlias = "zoom-selection";
 
 		private readonly MappingShellContext mappingShellContext;
 		private readonly IMap map;

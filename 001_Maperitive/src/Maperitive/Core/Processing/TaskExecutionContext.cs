@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Threading;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Tasks;
 using log4net;
 
 namespace Maperitive.Processing

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Tasks;
 using log4net;
 
 namespace Maperitive.Processing

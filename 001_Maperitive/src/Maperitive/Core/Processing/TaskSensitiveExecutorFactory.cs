@@ -1,5 +1,5 @@
-using Valtenor.Common.Misc;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Misc;
+using Brejc.Common.Tasks;
 using Maperitive.Gui.Presenters;
 
 namespace Maperitive.Processing

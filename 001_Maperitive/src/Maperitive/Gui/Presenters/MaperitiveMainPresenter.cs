@@ -6,10 +6,10 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
-using Valtenor.Common.Events;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Props;
-using Valtenor.MapProjections;
+using Brejc.Common.Events;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Props;
+using Brejc.MapProjections;
 using Deska;
 using Deska.EventHandling;
 using Deska.Infrastructure;
@@ -27,7 +27,7 @@ using Maperitive.Gui.Views;
 using Maperitive.Processing;
 using Maperitive.Services;
 using Maperitive.Services.MapDataSourceLoading;
-using Valtenor.Geometry;
+using Brejc.Geometry;
 
 #pragma warning disable 612
 

@@ -1,16 +1,18 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
+using Brejc.Common.FileSystem;
 using Brejc.Common.Misc;
 using Brejc.Common.Props;
 using Brejc.Common.Tasks;
 using Brejc.Common.Web;
 using Maperitive.Gui.Presenters;
 using Maperitive.Services;
+using Maperitive.Updating;
 
 namespace Maperitive.Processing.Tasks
 {
-    public class CheckForUpdatesTask : ITask, ISettingsConsumer
+    public class CheckForUpdatesTask : TaskBase, ISettingsConsumer
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(CheckForUpdatesTask));
 
@@ -23,20 +25,22 @@ namespace Maperitive.Processing.Tasks
 
         private readonly IWebClientFactory webClientFactory;
         private readonly ITimeService timeService;
-        private readonly IAppVersioning appVersioning;
+        private readonly IAppUpdatesInfoFetcher appUpdatesInfoFetcher;
+        private readonly IApplicationInfo applicationInfo;
         private readonly INoticeFactory noticeFactory;
 
-        public CheckForUpdatesTask(IWebClientFactory webClientFactory, ITimeService timeService, IAppVersioning appVersioning, INoticeFactory noticeFactory)
+        public CheckForUpdatesTask(IWebClientFactory webClientFactory, ITimeService timeService, IAppUpdatesInfoFetcher appUpdatesInfoFetcher, IApplicationInfo applicationInfo, INoticeFactory noticeFactory)
         {
             this.webClientFactory = webClientFactory;
             this.timeService = timeService;
-            this.appVersioning = appVersioning;
+            this.appUpdatesInfoFetcher = appUpdatesInfoFetcher;
+            this.applicationInfo = applicationInfo;
             this.noticeFactory = noticeFactory;
         }
 
         #region ITask Members
 
-        public TaskType TaskType
+        public override TaskType TaskType
         {
             get
             {
@@ -44,7 +48,7 @@ namespace Maperitive.Processing.Tasks
             }
         }
 
-        public string Title
+        public override string Title
         {
             get
             {
@@ -100,7 +104,12 @@ namespace Maperitive.Processing.Tasks
         /// Executes the task.
         /// </summary>
         /// <param name="context">Context.</param>
-        public void Execute(ITaskExecutionContext context)
+        public override bool RequiresUserInput()
+        {
+            return false;
+        }
+
+        public override void ExecuteTask(ITaskExecutionContext context)
         {
             if (ShouldSkipChecking())
             {
@@ -116,11 +125,9 @@ namespace Maperitive.Processing.Tasks
                     return;
                 }
 
-                AppVersionHistory history = FetchVersionHistory();
+                AppReleasesData history = this.appUpdatesInfoFetcher.FetchUpdateHistory();
 
-                appVersioning.StoreHistory(history);
-
-                PublishNoticeAboutAnyNewVersion();
+                PublishNoticeAboutAnyNewVersion(history);
             }
             catch (System.Net.WebException exc)
             {
@@ -173,32 +180,17 @@ namespace Maperitive.Processing.Tasks
             this.lastCheckTime = this.timeService.CurrentTime;
         }
 
-        private AppVersionHistory FetchVersionHistory()
-        {
-            using (IWebClient webClient = this.webClientFactory.CreateWebClient())
-            {
-                AppVersionHistory history = null;
-
-                webClient.DownloadData(this.maperitiveUpdateInfoUrl, TimeSpan.FromSeconds(30), delegate(Stream s)
-                    {
-                        var serializer = new XmlSerializer(typeof(AppVersionHistory));
-                        history = (AppVersionHistory)serializer.Deserialize(s);
-                    });
-
-                return history;
-            }
-        }
-
-        private void PublishNoticeAboutAnyNewVersion()
+        private void PublishNoticeAboutAnyNewVersion(AppReleasesData history)
         {            
-            if (!this.appVersioning.IsLatestVersion)
+            AppReleaseInfo latestRelease = history.FindLatestReleaseThat(x => x.IsStable);
+            if (latestRelease != null && latestRelease.ParsedVersion > this.applicationInfo.AppVersion)
             {
                 if (log.IsDebugEnabled)
                 {
-                    log.DebugFormat("A new version of Maperitive is out ({0})", this.appVersioning.LatestVersionInfo.Version);
+                    log.DebugFormat("A new version of Maperitive is out ({0})", latestRelease.Version);
                 }
-                Gui.Presenters.Notices.INewAppVersionNotice notice = this.noticeFactory.CreateNewAppVersionNotice();
-                notice.VersionInfo = this.appVersioning.LatestVersionInfo;
+                Gui.Presenters.AppUpdatePresenters.INewAppVersionNotice notice = this.noticeFactory.CreateNewAppVersionNotice();
+                notice.SetChangeLog(history, false);
                 notice.Show();
                 if (log.IsDebugEnabled)
                 {

@@ -14,6 +14,10 @@ namespace Maperitive
 		UseIdentityProjection = 1 << 3,
 		UseThreadingForWebMaps = 1 << 4,
 		DoNotRegisterScriptExecutor = 1 << 5,
+		LoadStore = 1 << 6,
+		PersistStore = 1 << 7,
+		ConsoleMode = 1 << 8,
+		ParallelRendering = 1 << 9,
 		Production = UseFileStore | UseGui | UseThreadingForWebMaps
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Tasks;
 
 namespace Maperitive.Processing
 {

@@ -2,17 +2,17 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Misc;
-using Valtenor.Common.Tasks;
-using Valtenor.Common.Web;
-using Valtenor.OsmLibrary;
-using Valtenor.OsmLibrary.OsmApi;
-using Valtenor.SpatialReferencing;
+using Brejc.Common.Commands;
+using Brejc.Common.Misc;
+using Brejc.Common.Tasks;
+using Brejc.Common.Web;
+using Brejc.OsmLibrary;
+using Brejc.OsmLibrary.OsmApi;
+using Brejc.SpatialReferencing;
 using log4net;
-using Valtenor.Geometry;
+using Brejc.Geometry;
 using Karta.Scripting.Parameters;
-using Valtenor.Rasters;
+using Brejc.Rasters;
 using System.Net;
 using Maperitive.Services;
 using Karta.MapControlling;
@@ -35,7 +35,7 @@ namespace Maperitive.Processing.Tasks
 
         public DownloadOsmDataTask(
             IMainMapContext mainMapContext,
-            Valtenor.Common.Web.IWebClientFactory webClientFactory,
+            Brejc.Common.Web.IWebClientFactory webClientFactory,
             Karta.DataSources.IMapDataSourceFactory mapDataSourceFactory,
             IRenderingRulesetsRegistry rulesetsRegistry,
             IMapDataLayerRegistryParameter mapDataLayerRegistryParameter,
@@ -51,7 +51,7 @@ namespace Maperitive.Processing.Tasks
             this.srsTransformationService = srsTransformationService;
         }
 
-        public override Valtenor.Common.Tasks.TaskType TaskType
+        public override Brejc.Common.Tasks.TaskType TaskType
         {
             get
             {

@@ -4,8 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Valtenor.Common;
-using Valtenor.Common.Collections;
+using Brejc.Common;
 using IronPython.Runtime;
 using Maperitive.Gui.Models;
 using maperipy;
@@ -21,7 +20,7 @@ namespace Maperitive.Gui.Presenters
 
             // Get all public types in namespace maperipy.
 
-            foreach (Type type in typeof(Map).Assembly.GetTypes())
+            foreach (Type type in typeof(maperipy.Map).Assembly.GetTypes())
             {
                 if (type.IsPublic == false)
                 {
@@ -453,7 +452,7 @@ namespace Maperitive.Gui.Presenters
             {
                 shortTypeName = "tuple";
             }
-            else if (type == typeof(IronPython.Runtime.List))
+            else if (type == typeof(IronPython.Runtime.PythonList))
             {
                 shortTypeName = "list";
             }

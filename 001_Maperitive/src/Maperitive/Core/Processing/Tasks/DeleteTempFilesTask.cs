@@ -1,6 +1,6 @@
 using System;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Tasks;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Tasks;
 
 namespace Maperitive.Processing.Tasks
 {

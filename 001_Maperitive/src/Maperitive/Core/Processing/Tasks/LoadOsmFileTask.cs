@@ -1,4 +1,4 @@
-using Valtenor.Common.Tasks;
+using Brejc.Common.Tasks;
 
 namespace Maperitive.Processing.Tasks
 {

@@ -7,6 +7,7 @@ namespace maperipy.contours {
     using Microsoft.Scripting.Runtime;
     using IronPython.Runtime;
     using Brejc.Geometry;
+    using BoundingBox = maperipy.BoundingBox;
     using Brejc.Geometry.Contours;
     using Brejc.DemLibrary.Isohypses;
     using Karta.DataSources.Contours;

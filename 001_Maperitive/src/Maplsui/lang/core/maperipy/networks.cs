@@ -4,10 +4,12 @@ namespace maperipy.networks {
     using System.CodeDom.Compiler;
     using Microsoft.Scripting.Runtime;
     using Brejc.Geometry;
+    using BoundingBox = maperipy.BoundingBox;
     using Brejc.Cartography.AutoLabelPlacement;
-    using QuickGraph;
+    using QuikGraph;
     using Wintellect.PowerCollections;
     using IronPython.Runtime;
+    using List = IronPython.Runtime.PythonList;
     using System.Linq;
 
     [GeneratedCode("python", "1.0")]

@@ -1,6 +1,5 @@
 using System.CodeDom.Compiler;
 using Karta;
-using Valtenor.Drawing;
 using maperipy.Internal;
 
 namespace maperipy {

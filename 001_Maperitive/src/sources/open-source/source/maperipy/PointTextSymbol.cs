@@ -1,8 +1,8 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using Valtenor.Geometry;
-using Valtenor.Cartography.AutoLabelPlacement;
+using Brejc.Geometry;
+using Brejc.Cartography.AutoLabelPlacement;
 
 namespace maperipy {
 

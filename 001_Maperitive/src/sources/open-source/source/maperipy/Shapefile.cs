@@ -3,9 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.CodeDom.Compiler;
 using System.Globalization;
-using Valtenor.Geometry;
-using Valtenor.Geometry.ExternalFormats.Shapefiles;
-using Valtenor.Geometry.ExternalFormats.Dbase;
+using Brejc.Geometry;
+using Brejc.Geometry.ExternalFormats.Shapefiles;
+using Brejc.Geometry.ExternalFormats.Dbase;
 
 namespace maperipy {
 
@@ -68,10 +68,10 @@ namespace maperipy {
 			for (int i = 0; i < file.ShapesCount; ++i) {
 				IShape shape = file.Shapes[i];
 
-				if (shape is Valtenor.Geometry.ExternalFormats.Shapefiles.Polygon) {
+				if (shape is Brejc.Geometry.ExternalFormats.Shapefiles.Polygon) {
 					ProcessPolygon(file, shape, i);
 				}
-				else if (shape is Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine) {
+				else if (shape is Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine) {
 					ProcessPolyLine(file, shape, i);
 				}
 				else {
@@ -134,7 +134,7 @@ namespace maperipy {
 		}
 
 		private static IShape CreatePolyLineShape(LineString geometry) {
-			Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine = new Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine();
+			Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine = new Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine();
 			PointD2List points = new PointD2List(0);
 			List<int> parts = new List<int>();
 			parts.Add(points.PointsCount);
@@ -147,7 +147,7 @@ namespace maperipy {
 		}
 
 		private static IShape CreatePolyLineShape(MultiLineString geometry) {
-			Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine = new Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine();
+			Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine = new Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine();
 			PointD2List points = new PointD2List(0);
 			List<int> parts = new List<int>();
 			foreach (LineString lineString in geometry.geoms) {
@@ -163,7 +163,7 @@ namespace maperipy {
 
 		private void ProcessPolygon(ShapefileFile file, IShape shape, int shapeIndex) {
 			Attributes attributes = GetAttributesForShape(file, shapeIndex);
-			Valtenor.Geometry.ExternalFormats.Shapefiles.Polygon polygon = (Valtenor.Geometry.ExternalFormats.Shapefiles.Polygon)shape;
+			Brejc.Geometry.ExternalFormats.Shapefiles.Polygon polygon = (Brejc.Geometry.ExternalFormats.Shapefiles.Polygon)shape;
 
 			int partStart1 = polygon.Parts.Length > 1 ? polygon.Parts[1] : polygon.Points.PointsCount;
 			List<LinearRing> rings = new List<LinearRing>();
@@ -188,7 +188,7 @@ namespace maperipy {
 		}
 
 		private void ProcessPolyLine(ShapefileFile file, IShape shape, int shapeIndex) {
-			Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine polyline = (Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine)shape;
+			Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine polyline = (Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine)shape;
 			if (polyline.Parts.Length == 1) {
 				ProcessLineString(file, polyline, shapeIndex);
 			}
@@ -197,13 +197,13 @@ namespace maperipy {
 			}
 		}
 
-		private void ProcessLineString(ShapefileFile file, Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine, int shapeIndex) {
+		private void ProcessLineString(ShapefileFile file, Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine, int shapeIndex) {
 			Attributes attributes = GetAttributesForShape(file, shapeIndex);
 			LineString ls = new LineString(ConstructPointsFromD2List(polyLine.Points, 0, polyLine.Points.PointsCount), attributes);
 			add_geometry(ls);
 		}
 
-		private void ProcessMultiLineString(ShapefileFile file, Valtenor.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine, int shapeIndex) {
+		private void ProcessMultiLineString(ShapefileFile file, Brejc.Geometry.ExternalFormats.Shapefiles.PolyLine polyLine, int shapeIndex) {
 			Attributes attributes = GetAttributesForShape(file, shapeIndex);
 			List<LineString> lineStrings = new List<LineString>();
 			for (int i = 0; i < polyLine.Parts.Length; ++i) {

@@ -1,5 +1,5 @@
 using System.CodeDom.Compiler;
-using Valtenor.SpatialReferencing;
+using Brejc.SpatialReferencing;
 
 namespace maperipy {
 

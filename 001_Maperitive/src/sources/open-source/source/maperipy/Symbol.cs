@@ -1,6 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
-using Valtenor.Cartography.AutoLabelPlacement;
+using Brejc.Cartography.AutoLabelPlacement;
 
 namespace maperipy {
 

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using Valtenor.Common.FileSystem;
-using Valtenor.Common.Misc;
-using Valtenor.Common.Tasks;
-using Valtenor.Common.Web;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Misc;
+using Brejc.Common.Tasks;
+using Brejc.Common.Web;
 using log4net;
 
 namespace Maperitive.Processing.Tasks

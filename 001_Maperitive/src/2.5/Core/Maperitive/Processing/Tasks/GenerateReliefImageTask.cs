@@ -2,19 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using Valtenor.Common.Misc;
-using Valtenor.Common.Tasks;
-using Valtenor.DemLibrary.Algorithms;
-using Valtenor.DemLibrary.Algorithms.Hillshading;
-using Valtenor.DemLibrary.Shading;
+using Brejc.Common.Misc;
+using Brejc.Common.Tasks;
+using Brejc.DemLibrary.Algorithms;
+using Brejc.DemLibrary.Algorithms.Hillshading;
+using Brejc.DemLibrary.Shading;
 using Karta.Scripting.Parameters;
-using Valtenor.Rasters;
-using Valtenor.Geometry;
+using Brejc.Rasters;
+using Brejc.Geometry;
 using Karta.MapControlling;
 using Karta.DataSources;
 using Karta;
-using Valtenor.Common.FileSystem;
-using Karta.Scripting.Expressions;
+using Brejc.Common.FileSystem;
 using TreasureChest;
 
 namespace Maperitive.Processing.Tasks

@@ -1,7 +1,7 @@
 using System;
-using Valtenor.Common.Commands;
-using Valtenor.Common.Props;
-using Valtenor.Common.Tasks;
+using Brejc.Common.Commands;
+using Brejc.Common.Props;
+using Brejc.Common.Tasks;
 using Deska.Scripting;
 using Maperitive.Services;
 using System.Diagnostics.CodeAnalysis;
@@ -87,7 +87,7 @@ namespace Maperitive.Processing.Tasks
                         if (trimmedInput.Length > 0)
                         {
                             context.Write("> {0}", trimmedInput);
-                            using (Valtenor.Common.Misc.FactoryLease<IUserCommand> commandLease = this.commandParser.Parse(trimmedInput))
+                            using (Brejc.Common.Misc.FactoryLease<IUserCommand> commandLease = this.commandParser.Parse(trimmedInput))
                             {
                                 // we might get an empty command if the user types a blank line
                                 if (commandLease.Obj != null)

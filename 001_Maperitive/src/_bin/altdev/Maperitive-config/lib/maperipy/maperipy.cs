@@ -7,23 +7,17 @@ using System.Linq;
 using Brejc.OsmLibrary;
 using Brejc.OsmLibrary.CoastlinesProcessing;
 using IronPython.Runtime;
+using List = IronPython.Runtime.PythonList;
 using Karta;
 using Karta.DataSources;
 using System.Linq.Expressions;
 using Brejc.Cartography.AutoLabelPlacement;
 using Brejc.Common.FileSystem;
 using Brejc.Common.Parsing;
-using Brejc.Cartography.Parsing;
-using Brejc.Common.Text;
 using Brejc.Cartography;
-using Karta.Util;
-using TreeBasedSchema;
 using System.Globalization;
-using JsonExSerializer;
 using Maperitive;
 using Karta.RenderingRules;
-using Brejc.Cartography.AutoLabelPlacement.Dlm;
-using Brejc.Cartography.ColorPicking;
 using System.Windows.Forms;
 using Deska.Mvp;
 using Deska.Infrastructure;
@@ -48,10 +42,8 @@ using Brejc.Common.Tasks;
 using System.IO;
 using IParameterInfo = Karta.IParameterInfo;
 using Maperitive.Infrastructure.FileSaving;
-using Deska.Gui.Forms.Infrastructure;
 using System.Diagnostics.CodeAnalysis;
 using Brejc.Common.Misc;
-using Deska.Gui.Theming;
 using Karta.Infrastructure;
 
 
@@ -565,7 +557,7 @@ namespace maperipy.osm {
     [CLSCompliant(false)]
     public List nodes {
       get {
-        IronPython.Runtime.List nodes = new List();
+        IronPython.Runtime.PythonList nodes = new List();
         foreach (var r in nativeWay.Nodes) {
           nodes.Add(r);
         }

@@ -1,8 +1,7 @@
 using System.CodeDom.Compiler;
-using Valtenor.Geometry;
+using Brejc.Geometry;
 using TreasureChest;
-using Valtenor.Common.Props;
-using Karta.Cartography;
+using Brejc.Common.Props;
 using Karta.DataSources;
 using Karta.DataSources.WebMaps;
 using Karta.DataSources.WebMaps.Providers;

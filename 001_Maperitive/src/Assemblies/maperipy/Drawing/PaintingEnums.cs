@@ -1,0 +1,37 @@
+// The maperipy painting enums and the zoom-dependent value interface; the enum values are those of the
+// Karta.Painting/Karta enums they are cast to and from.
+namespace maperipy
+{
+    public enum PaintOperation
+    {
+        OUTLINE = 0,
+        FILL = 1,
+        BOTH = 2
+    }
+
+    public enum Alignment
+    {
+        NEAR = 0,
+        CENTER = 1,
+        FAR = 2
+    }
+
+    public enum LineCap
+    {
+        NONE = 0,
+        ROUND = 1,
+        SQUARE = 2
+    }
+
+    public enum LineJoin
+    {
+        BEVEL = 0,
+        MITER = 1,
+        ROUND = 2
+    }
+
+    public interface Zoomable
+    {
+        double calc(PaintingContext context);
+    }
+}

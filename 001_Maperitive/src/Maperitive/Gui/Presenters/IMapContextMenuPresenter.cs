@@ -1,0 +1,7 @@
+// The presenter of the map's right-click menu.
+namespace Maperitive.Gui.Presenters
+{
+    public interface IMapContextMenuPresenter
+    {
+    }
+}

@@ -1,0 +1,60 @@
+// Opening pages of the documentation (the "Docs" folder of the program): in the system's browser or in a document tab.
+using System;
+using System.IO;
+using Brejc.Common.FileSystem;
+using Brejc.Common.Misc;
+using Deska.Mvp;
+using Maperitive.Gui.Models;
+using Maperitive.Gui.Presenters;
+using Maperitive.Services;
+
+namespace Maperitive.Gui.WinFormsStuff
+{
+    public static class DocumentationLocation
+    {
+        public static Uri GetPageUri(IApplicationInfo applicationInfo, string pageUrl)
+        {
+            return new Uri(Path.Combine(applicationInfo.GetAppDirectoryPath("Docs"), pageUrl.Replace('/', Path.DirectorySeparatorChar)));
+        }
+    }
+
+    public class ExternalDocumentationBrowsing : IDocumentationBrowsing
+    {
+        private readonly IApplicationInfo applicationInfo;
+        private readonly IProgramRunner programRunner;
+
+        public ExternalDocumentationBrowsing(IApplicationInfo applicationInfo, IProgramRunner programRunner)
+        {
+            this.applicationInfo = applicationInfo;
+            this.programRunner = programRunner;
+        }
+
+        public void OpenDocPage(string pageUrl, bool openInNewWindow)
+        {
+            this.programRunner.Launch(DocumentationLocation.GetPageUri(this.applicationInfo, pageUrl).AbsoluteUri);
+        }
+    }
+
+    public class EmbeddedDocumentationBrowsing : IDocumentationBrowsing
+    {
+        private readonly IApplicationInfo applicationInfo;
+        private readonly IViewsManager viewsManager;
+
+        public EmbeddedDocumentationBrowsing(IApplicationInfo applicationInfo, IViewsManager viewsManager)
+        {
+            this.applicationInfo = applicationInfo;
+            this.viewsManager = viewsManager;
+        }
+
+        public void OpenDocPage(string pageUrl, bool openInNewWindow)
+        {
+            if (!openInNewWindow)
+            {
+                return;
+            }
+
+            Uri location = DocumentationLocation.GetPageUri(this.applicationInfo, pageUrl);
+            this.viewsManager.ShowDocument<HtmlDocumentPresenter>(new HtmlDocument("Documentation", location));
+        }
+    }
+}

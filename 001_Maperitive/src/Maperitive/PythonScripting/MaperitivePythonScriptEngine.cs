@@ -1,0 +1,121 @@
+// The IronPython engine of the process: created once, with the maperipy API loaded and its static facades
+// initialised from the chest; Reload gives the next script a fresh scope and forgets modules earlier scripts imported.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Brejc.Common.Tasks;
+using IronPython.Hosting;
+using IronPython.Runtime;
+using Karta.Extensibility;
+using Microsoft.Scripting.Hosting;
+using TreasureChest;
+
+namespace Maperitive.PythonScripting
+{
+    public class MaperitivePythonScriptEngine : IPythonScriptEngine
+    {
+        private readonly IChestMaster chest;
+        private readonly IPythonScriptErrorLog log;
+        private readonly object engineLock = new object();
+        private ScriptEngine engine;
+        private ScriptScope scope;
+        private HashSet<object> builtInModules;
+
+        public MaperitivePythonScriptEngine(IChestMaster chest, IPythonScriptErrorLog log)
+        {
+            this.chest = chest;
+            this.log = log;
+        }
+
+        public IPythonScriptErrorLog Log
+        {
+            get { return this.log; }
+        }
+
+        public ScriptEngine Engine
+        {
+            get
+            {
+                this.EnsureEngine();
+                return this.engine;
+            }
+        }
+
+        public ScriptScope Scope
+        {
+            get
+            {
+                if (this.scope == null)
+                {
+                    this.Reload();
+                }
+
+                return this.scope;
+            }
+        }
+
+        public void Reload()
+        {
+            lock (this.engineLock)
+            {
+                this.EnsureEngine();
+                PythonDictionary modules = this.SysModules;
+                foreach (object key in modules.Keys.ToList())
+                {
+                    if (!this.builtInModules.Contains(key))
+                    {
+                        modules.Remove(key);
+                    }
+                }
+
+                this.scope = this.engine.CreateScope();
+            }
+        }
+
+        public void SetExecutionContext(ITaskExecutionContext context)
+        {
+            maperipy.App.PrepareForRunningScript(context);
+        }
+
+        private PythonDictionary SysModules
+        {
+            get { return Python.GetSysModule(this.engine).GetVariable<PythonDictionary>("modules"); }
+        }
+
+        private void EnsureEngine()
+        {
+            lock (this.engineLock)
+            {
+                if (this.engine != null)
+                {
+                    return;
+                }
+
+                ScriptEngine newEngine = Python.CreateEngine(new Dictionary<string, object> { { "FullFrames", true } });
+                newEngine.Runtime.LoadAssembly(typeof(maperipy.App).Assembly);
+
+                this.InitializeFacade(typeof(maperipy.App));
+                this.InitializeFacade(typeof(maperipy.Map));
+                this.InitializeFacade(typeof(maperipy.DataStore));
+                this.InitializeFacade(typeof(maperipy.Bitmap));
+                this.InitializeFacade(typeof(maperipy.SrsUtils));
+                this.InitializeFacade(typeof(maperipy.relief.HillShadingProcessor));
+                this.InitializeFacade(typeof(maperipy.relief.ReliefUtils));
+
+                this.engine = newEngine;
+                this.builtInModules = new HashSet<object>(this.SysModules.Keys);
+            }
+        }
+
+        // Calls the facade's static Initialize with each parameter fetched from the chest.
+        private void InitializeFacade(Type facadeType)
+        {
+            MethodInfo initialize = facadeType.GetMethod("Initialize", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            object[] args = initialize.GetParameters()
+                .Select(p => p.ParameterType.IsInstanceOfType(this.chest) ? this.chest : this.chest.Fetch(p.ParameterType).Instance)
+                .ToArray();
+            initialize.Invoke(null, args);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// The schema of Maperitive's own user settings (the ids the program reads; the libraries and Deska register theirs).
+using Brejc.Common.Props;
+
+namespace Maperitive.Infrastructure
+{
+    public class MaperitiveUserSettingsBuilder : IUserSettingsProvider
+    {
+        public void RegisterSettings(PropertiesSchemaBuilder schemaBuilder)
+        {
+            schemaBuilder
+                .Add<bool>("user.command-line-autocompletion", true).Description("Completes command names while typing them in the command prompt")
+                .Add<int>("scripts.completion-signal.min-duration-sec", 5).Description("Beeps when a script or command that ran at least this many seconds ends")
+                .Add<string>("user.overpass.url", "http://127.0.0.1:8080/api/interpreter").Description("The Overpass API address used by download-osm-overpass")
+                .Add<string>("user.overpass.query").Description("The Overpass query used by download-osm-overpass (empty: all data in the bounds)")
+                .Add<bool>("app.update.bleeding-edge", false).Description("Notifies about beta releases too")
+                .Add<bool>("app.update.obsolete", false).Hidden
+                .Add<bool>("app.welcome.shown", false).Hidden
+                .Finish();
+        }
+    }
+}

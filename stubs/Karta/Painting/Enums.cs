@@ -1,0 +1,43 @@
+// Stand-in for the missing Karta renderer: painting enums (values line up with maperipy's enums, which are cast to these).
+namespace Karta.Painting
+{
+    public enum PaintOperation
+    {
+        Outline = 0,
+        Fill = 1,
+        Both = 2,
+        OUTLINE = Outline,
+        FILL = Fill,
+        BOTH = Both,
+    }
+
+    public enum LineCap
+    {
+        Flat = 0,
+        Round = 1,
+        Square = 2,
+        NONE = Flat,
+        ROUND = Round,
+        SQUARE = Square,
+    }
+
+    public enum LineJoin
+    {
+        Bevel = 0,
+        Miter = 1,
+        Round = 2,
+        BEVEL = Bevel,
+        MITER = Miter,
+        ROUND = Round,
+    }
+
+    public enum DashStyle
+    {
+        None = 0,
+        Solid = 1,
+        Dash = 2,
+        Dot = 3,
+        DashDot = 4,
+        DashDotDot = 5,
+    }
+}
