@@ -67,9 +67,12 @@ namespace Karta
             }
         }
 
+        /// <summary>
+        /// The SRID of the map coordinates (WGS84 longitude/latitude); the projection shows them in its own SRID.
+        /// </summary>
         public int Srid
         {
-            get { return this.mapProjection.MapSrid; }
+            get { return 4326; }
         }
 
         public IRenderingRuleset DefaultRuleset { get; set; }
@@ -221,7 +224,7 @@ namespace Karta
 
         public void SetSrs(ISpatialReferenceSystem srs)
         {
-            if (srs.Srid != this.Srid)
+            if (srs.Srid != this.mapProjection.MapSrid)
             {
                 throw new NotSupportedException("The map can only be shown in the Web Mercator projection (SRID 3857)");
             }

@@ -20,17 +20,17 @@ namespace Maperitive.Tests
 			File.WriteAllText(Path.Combine(install, "rules", "x.mrules"), "old rules");
 
 			string oldDir = Environment.CurrentDirectory;
-			TextWriter oldOut = Console.Out;
+			TextWriter oldOut = System.Console.Out;
 			StringWriter output = new StringWriter();
 			try
 			{
 				Environment.CurrentDirectory = source;
-				Console.SetOut(output);
+				System.Console.SetOut(output);
 				Maperitive.Bootstrapper.Program.Main(new[] { "v1", install, Path.Combine(install, "Maperitive.exe") });
 			}
 			finally
 			{
-				Console.SetOut(oldOut);
+				System.Console.SetOut(oldOut);
 				Environment.CurrentDirectory = oldDir;
 			}
 

@@ -138,6 +138,18 @@ namespace Brejc.Common.Props
             this.SetValue(propertyId, value);
         }
 
+        private static object ParseText(IPropertyDescriptor descriptor, string text)
+        {
+            if (descriptor.HasTypeHandler)
+            {
+                return descriptor.TypeHandler.ParseValue(descriptor.Id, text, null);
+            }
+
+            ISelfDescribingType value = (ISelfDescribingType)Activator.CreateInstance(descriptor.NativeType);
+            value.Parse(text, null);
+            return value;
+        }
+
         public void SetValue(string propertyId, object value)
         {
             IPropertyDescriptor descriptor = this.schema.GetPropertyDescriptor(propertyId);
@@ -151,6 +163,10 @@ namespace Brejc.Common.Props
                 Type type = value != null ? value.GetType() : typeof(object);
                 descriptor = new PropertyDescriptor(propertyId, type, this.schema.TypeHandlersRegistry.FindTypeHandler(type), null);
                 this.schema.AddProperty(descriptor);
+            }
+            else if (value is string && descriptor.NativeType != typeof(string))
+            {
+                value = ParseText(descriptor, (string)value);
             }
 
             lock (this.properties)

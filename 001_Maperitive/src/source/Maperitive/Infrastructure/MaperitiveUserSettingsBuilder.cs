@@ -1,5 +1,6 @@
 // The schema of Maperitive's own user settings (the ids the program reads; the libraries and Deska register theirs).
 using Brejc.Common.Props;
+using Brejc.Common.Props.PropertyTypes;
 
 namespace Maperitive.Infrastructure
 {
@@ -15,6 +16,9 @@ namespace Maperitive.Infrastructure
                 .Add<bool>("app.update.bleeding-edge", false).Description("Notifies about beta releases too")
                 .Add<bool>("app.update.obsolete", false).Hidden
                 .Add<bool>("app.welcome.shown", false).Hidden
+                .Add<bool>("map.decoration.grid", true).Description("Shows the map grid")
+                .Add<bool>("map.decoration.scale", true).Description("Shows the map scale")
+                .AddOfType<StringListTypeHandler>("gui.history.recentscripts", new string[0]).Hidden
                 .Finish();
         }
     }
