@@ -9,7 +9,7 @@ namespace Deska
         {
             schemaBuilder
                 .Add<bool>("gui.fullscreen", false).Description("Shows the main window in full screen mode")
-                .Add<bool>("gui.layout.assistant.visible", true).Description("Shows the Assistant window")
+                .Add<bool>("gui.layout.assistant.visible", false).Description("Shows the Assistant window")
                 .Add<bool>("gui.layout.properties.visible", false).Description("Shows the Properties window")
                 .Add<bool>("gui.layout.news.visible", false).Hidden
                 .Finish();

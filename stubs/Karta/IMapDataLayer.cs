@@ -72,11 +72,12 @@ namespace Karta
     public abstract class MapDataLayerBase : IMapDataLayer
     {
         private static int lastLayerId;
+        private bool isVisible;
 
         protected MapDataLayerBase()
         {
             this.LayerId = System.Threading.Interlocked.Increment(ref lastLayerId);
-            this.IsVisible = true;
+            this.isVisible = true;
         }
 
         public event EventHandler<MapDataLayerEventArgs> MapDataLayerUpdated;
@@ -91,7 +92,19 @@ namespace Karta
 
         public abstract bool IsReloadable { get; }
 
-        public virtual bool IsVisible { get; set; }
+        public virtual bool IsVisible
+        {
+            get
+            {
+                return this.isVisible;
+            }
+
+            set
+            {
+                this.isVisible = value;
+                this.InvokeMapDataLayerUpdated();
+            }
+        }
 
         public abstract bool UsesWeb { get; }
 
@@ -104,6 +117,29 @@ namespace Karta
 
         public virtual void SetRules(IRenderingRuleset rules)
         {
+        }
+
+        /// <summary>
+        /// Repaints the layer when its ruleset is reloaded.
+        /// </summary>
+        protected void WatchRules(IRenderingRuleset oldRules, IRenderingRuleset newRules)
+        {
+            RenderingRuleset oldRuleset = oldRules as RenderingRuleset;
+            if (oldRuleset != null)
+            {
+                oldRuleset.Changed -= this.OnRulesChanged;
+            }
+
+            RenderingRuleset newRuleset = newRules as RenderingRuleset;
+            if (newRuleset != null)
+            {
+                newRuleset.Changed += this.OnRulesChanged;
+            }
+        }
+
+        private void OnRulesChanged(object sender, EventArgs e)
+        {
+            this.InvokeMapDataLayerUpdated();
         }
 
         public abstract void Reload(ITaskExecutionContext taskExecutionContext);

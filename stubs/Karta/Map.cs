@@ -18,6 +18,7 @@ namespace Karta
         private readonly List<MapWorkflowInstruction> workflowInstructions = new List<MapWorkflowInstruction>();
         private readonly MapDecorationLayer mapDecoration;
         private IMapProjectionSystem mapProjection;
+        private IRenderingRuleset defaultRuleset;
         private bool paintingSuspended;
 
         public Map(IMapViewport viewport)
@@ -75,7 +76,19 @@ namespace Karta
             get { return 4326; }
         }
 
-        public IRenderingRuleset DefaultRuleset { get; set; }
+        public IRenderingRuleset DefaultRuleset
+        {
+            get
+            {
+                return this.defaultRuleset;
+            }
+
+            set
+            {
+                this.defaultRuleset = value;
+                this.RaiseMapChanged();
+            }
+        }
 
         public MapDecorationLayer MapDecoration
         {
@@ -167,7 +180,7 @@ namespace Karta
         public IMap CreateCopy()
         {
             Map copy = new Map(this.mapProjection, (MapDecorationLayer)this.mapDecoration.CloneLayer());
-            copy.DefaultRuleset = this.DefaultRuleset;
+            copy.defaultRuleset = this.defaultRuleset;
             copy.workflowInstructions.AddRange(this.workflowInstructions);
             foreach (IMapDataLayer layer in this.EnumerateLayers(x => x != this.mapDecoration))
             {

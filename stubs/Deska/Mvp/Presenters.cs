@@ -97,7 +97,7 @@ namespace Deska.Mvp
         {
         }
 
-        // Whether a floating view is visible by default is the "<prefix>visible" user setting's default value.
+
         protected DockablePresenterBase(TView view, string layoutSettingsPrefix, string title, bool visibleByDefault)
             : base(view)
         {

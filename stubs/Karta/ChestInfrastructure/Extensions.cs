@@ -1,6 +1,9 @@
 // Stand-in for the missing Karta map engine: the chest extensions that register the library services (Brejc, Karta).
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Brejc.Cartography;
 using Brejc.Cartography.Printing;
 using Brejc.Common.Events;
@@ -68,10 +71,18 @@ namespace Karta.ChestInfrastructure
         }
     }
 
+    /// <summary>
+    /// Registers the user settings and their providers. When the settings are first built, every registered
+    /// settings consumer gets them as it is built (ConsumeSettings) and hands its values back as it is destroyed
+    /// (PersistSettings); the settings are persisted last.
+    /// </summary>
     public class UserSettingsExtension : ChestExtensionBase
     {
         private readonly Type persistedSettingsType;
-        private readonly System.Collections.Generic.List<Type> providerTypes = new System.Collections.Generic.List<Type>();
+        private readonly List<Type> providerTypes = new List<Type>();
+        private readonly HashSet<ServiceRegistration> hookedRegistrations = new HashSet<ServiceRegistration>();
+        private readonly ConditionalWeakTable<object, object> fedConsumers = new ConditionalWeakTable<object, object>();
+        private IUserSettings settings;
 
         public UserSettingsExtension(Type persistedSettingsType)
         {
@@ -93,10 +104,23 @@ namespace Karta.ChestInfrastructure
                 Register(chest, providerType, new SingletonLifestyle(chest), typeof(IUserSettingsProvider));
             }
 
-            Register(chest, this.persistedSettingsType, new SingletonLifestyle(chest), typeof(IUserSettings));
+            ServiceRegistration registration = Register(chest, this.persistedSettingsType, new SingletonLifestyle(chest), typeof(IUserSettings));
+            registration.OnCreateActions.Add(x =>
+            {
+                this.settings = (IUserSettings)x;
+                this.HookConsumers();
+            });
+            registration.OnDestroyActions.Add(x =>
+            {
+                MethodInfo persist = x.GetType().GetMethod("PersistSettings", Type.EmptyTypes);
+                if (persist != null)
+                {
+                    persist.Invoke(x, null);
+                }
+            });
         }
 
-        internal static void Register(IChestMaster chest, Type implType, LifestyleBase lifestyle, Type serviceType)
+        internal static ServiceRegistration Register(IChestMaster chest, Type implType, LifestyleBase lifestyle, Type serviceType)
         {
             ServiceRegistration registration = new ServiceRegistration();
             registration.ImplType = implType;
@@ -105,6 +129,46 @@ namespace Karta.ChestInfrastructure
             registration.ServiceTypes.Add(serviceType);
             registration.ServiceTypes.Add(implType);
             chest.AddRegistration(registration);
+            return registration;
+        }
+
+        private void HookConsumers()
+        {
+            foreach (Type consumerType in this.Chest.ReflectionExplorer.FindImplementationsOfTypes(typeof(IUserSettingsConsumer)))
+            {
+                foreach (Type serviceType in consumerType.GetInterfaces().Concat(new[] { consumerType }))
+                {
+                    foreach (ServiceRegistration registration in this.Chest.ServicesRegistry.EnumerateRegistrationsForService(serviceType))
+                    {
+                        if ((registration.ImplType == consumerType || registration.ImplType == null) && this.hookedRegistrations.Add(registration))
+                        {
+                            registration.OnCreateActions.Add(this.FeedConsumer);
+                            registration.OnDestroyActions.Add(this.PersistConsumer);
+                        }
+                    }
+                }
+            }
+        }
+
+        private void FeedConsumer(object component)
+        {
+            IUserSettingsConsumer consumer = component as IUserSettingsConsumer;
+            object fed;
+            if (consumer != null && !this.fedConsumers.TryGetValue(consumer, out fed))
+            {
+                this.fedConsumers.Add(consumer, null);
+                consumer.ConsumeSettings(new PropertiesSchemaBuilder(this.settings.Schema), this.settings);
+            }
+        }
+
+        private void PersistConsumer(object component)
+        {
+            IUserSettingsConsumer consumer = component as IUserSettingsConsumer;
+            object fed;
+            if (consumer != null && this.fedConsumers.TryGetValue(consumer, out fed))
+            {
+                consumer.PersistSettings(this.settings);
+            }
         }
     }
 
@@ -171,11 +235,6 @@ namespace Karta.ChestInfrastructure
         }
 
         public Action<IChestMaster> ViewportRegistrationAction { get; set; }
-
-        public bool UseThreading
-        {
-            get { return this.useThreading; }
-        }
 
         public override void Initialize(IChestMaster chest)
         {

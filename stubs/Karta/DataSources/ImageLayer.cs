@@ -1,6 +1,8 @@
 // Stand-in for the missing Karta map engine: a georeferenced image as a map data source and layer.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using Brejc.Cartography.AutoLabelPlacement;
@@ -57,11 +59,6 @@ namespace Karta.DataSources
 
         public double Opacity { get; set; }
 
-        public IBitmapRaster Raster
-        {
-            get { return this.raster; }
-        }
-
         public string FileName
         {
             get { return this.fileName ?? this.raster.FileName; }
@@ -115,7 +112,7 @@ namespace Karta.DataSources
 
         public override void RegisterPaintingSlots(IMapPaintingSlotsRegistry mapPaintingSlotsRegistry)
         {
-            mapPaintingSlotsRegistry.RegisterSlot("image", new BitmapPaintableElement(this.raster, this.LayerId), this.DrawInBackground ? -1000 : 200, 0, false, this.LayerId);
+            mapPaintingSlotsRegistry.RegisterSlot("image", new BitmapPaintableElement(this.raster, this.Opacity, this.LayerId), this.DrawInBackground ? -1000 : 200, 0, false, this.LayerId);
         }
 
         public override IMapDataLayer CloneLayer()
@@ -141,11 +138,13 @@ namespace Karta.DataSources
     public class BitmapPaintableElement : IPaintableMapElement
     {
         private readonly IBitmapRaster raster;
+        private readonly double opacity;
         private readonly int ownerLayerId;
 
-        public BitmapPaintableElement(IBitmapRaster raster, int ownerLayerId)
+        public BitmapPaintableElement(IBitmapRaster raster, double opacity, int ownerLayerId)
         {
             this.raster = raster;
+            this.opacity = opacity;
             this.ownerLayerId = ownerLayerId;
         }
 
@@ -160,7 +159,22 @@ namespace Karta.DataSources
             var projection = context.MapProjection.GetProjectionForSrid(bbox.Srid);
             PointF2 a = projection.Project(new PointD2(bbox.Bounds.MinX, bbox.Bounds.MaxY));
             PointF2 b = projection.Project(new PointD2(bbox.Bounds.MaxX, bbox.Bounds.MinY));
-            context.Painter.DrawBitmap(this.raster, Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Abs(b.X - a.X), Math.Abs(b.Y - a.Y));
+            IBitmapRaster drawn = this.opacity >= 1 ? this.raster : Faded(this.raster, (float)Math.Max(0, this.opacity));
+            context.Painter.DrawBitmap(drawn, Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Abs(b.X - a.X), Math.Abs(b.Y - a.Y));
+        }
+
+        private static IBitmapRaster Faded(IBitmapRaster raster, float opacity)
+        {
+            Bitmap faded = new Bitmap(raster.Bitmap.Width, raster.Bitmap.Height);
+            using (Graphics graphics = Graphics.FromImage(faded))
+            using (ImageAttributes attributes = new ImageAttributes())
+            {
+                attributes.SetColorMatrix(new ColorMatrix { Matrix33 = opacity });
+                graphics.DrawImage(raster.Bitmap, new Rectangle(0, 0, faded.Width, faded.Height), 0, 0, faded.Width, faded.Height, GraphicsUnit.Pixel, attributes);
+            }
+
+            BitmapGeorefData georef = new BitmapGeorefData { Srid = raster.Srid, Origin = raster.Origin, CellWidth = raster.CellWidth, CellHeight = raster.CellHeight };
+            return new BitmapRaster(faded, georef, raster.FileName);
         }
 
         public void CollectLabels(LabelPlacementProblem labels, IMapRenderingContext context)

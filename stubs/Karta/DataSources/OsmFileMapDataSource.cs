@@ -139,6 +139,7 @@ namespace Karta.DataSources
 
         public override void SetRules(IRenderingRuleset rules)
         {
+            this.WatchRules(this.rules, rules);
             this.rules = rules;
             this.InvokeMapDataLayerUpdated();
         }

@@ -105,6 +105,11 @@ namespace Karta.RenderingRules
             get { return this.rules; }
         }
 
+        /// <summary>
+        /// Raised when the rules are replaced (the rules file was edited and reloaded).
+        /// </summary>
+        public event EventHandler Changed;
+
         public void CopyFrom(IRenderingRuleset ruleset)
         {
             lock (this)
@@ -114,6 +119,11 @@ namespace Karta.RenderingRules
                 this.properties.CopyFrom(ruleset.Properties);
                 this.rules.Clear();
                 this.rules.AddRange(ruleset.Rules);
+            }
+
+            if (this.Changed != null)
+            {
+                this.Changed(this, EventArgs.Empty);
             }
         }
 

@@ -8,19 +8,9 @@ namespace Karta.RenderingRules
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
-        public IEnumerable<string> Names
-        {
-            get { return this.values.Keys; }
-        }
-
         public void Set(string name, object value)
         {
             this.values[name] = value;
-        }
-
-        public bool Has(string name)
-        {
-            return this.values.ContainsKey(name);
         }
 
         public object Get(string name)

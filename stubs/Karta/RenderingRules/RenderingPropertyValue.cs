@@ -18,16 +18,6 @@ namespace Karta.RenderingRules
 
         public string Text { get; private set; }
 
-        public bool IsZoomDependent
-        {
-            get { return this.zoomStops != null; }
-        }
-
-        public bool IsPercentage
-        {
-            get { return this.TextAt(0).EndsWith("%", StringComparison.Ordinal); }
-        }
-
         /// <summary>
         /// The text at a zoom level (for zoom-dependent values, the stop at or below the zoom).
         /// </summary>
@@ -91,12 +81,6 @@ namespace Karta.RenderingRules
         public Color GetColor(double zoom)
         {
             return ParseColor(this.TextAt(zoom));
-        }
-
-        public bool GetBool(double zoom)
-        {
-            string text = this.TextAt(zoom).ToLowerInvariant();
-            return text == "true" || text == "yes" || text == "1";
         }
 
         public override string ToString()

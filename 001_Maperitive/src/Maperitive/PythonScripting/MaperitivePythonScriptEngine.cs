@@ -1,5 +1,4 @@
-// The IronPython engine of the process: created once, with the maperipy API loaded and its static facades
-// initialised from the chest; Reload gives the next script a fresh scope and forgets modules earlier scripts imported.
+// The process's IronPython engine: made once with maperipy loaded and its facades initialised; Reload gives a fresh scope.
 using System;
 using System.Collections.Generic;
 using System.Linq;

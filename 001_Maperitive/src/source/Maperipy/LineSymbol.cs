@@ -171,7 +171,7 @@ namespace maperipy {
             } else if (element is Polygon) {
               PaintPolygon(context, proj, (object) element as Polygon);
             } else if (element is MultiPolygon) {
-              PaintMultiPolygon(context, proj, (object) element as Polygon);
+              PaintMultiPolygon(context, proj, (object) element as MultiPolygon);
             }
           }
         }

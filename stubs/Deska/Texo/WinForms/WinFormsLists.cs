@@ -26,18 +26,19 @@ namespace Deska.Texo.WinForms
 
         public IToolboxButton AddButton(string iconName, string textKey, string tooltipKey)
         {
-            ToolStripButton button = new ToolStripButton(this.GetText(textKey));
-            button.ToolTipText = this.GetText(tooltipKey);
+            ToolStripButton button = new ToolStripButton(this.GetText(textKey, iconName));
+            button.ToolTipText = this.GetText(tooltipKey, iconName);
             button.Image = WinFormsIcons.Load(iconName);
             button.DisplayStyle = button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
             ((ToolStrip)this.Control).Items.Add(button);
             return new WinFormsToolboxButton(button);
         }
 
-        private string GetText(string key)
+        // A text missing from the dictionary is named after the icon ("Help.16.png" gives "Help").
+        private string GetText(string key, string iconName)
         {
             string text = this.textDictionary != null ? this.textDictionary.GetText(key) : null;
-            return string.IsNullOrEmpty(text) ? key : text;
+            return string.IsNullOrEmpty(text) || text == key ? iconName.Split('.')[0] : text;
         }
     }
 
@@ -216,6 +217,7 @@ namespace Deska.Texo.WinForms
         public WinFormsGrid()
             : base(new ListView { View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false })
         {
+            this.ListView.Resize += (sender, e) => this.FitLastColumn();
         }
 
         private ListView ListView
@@ -236,6 +238,7 @@ namespace Deska.Texo.WinForms
             while (this.ListView.Columns.Count < cells.Length)
             {
                 this.ListView.Columns.Add(string.Empty, 150);
+                this.FitLastColumn();
             }
 
             ListViewItem listItem = new ListViewItem(cells);
@@ -275,6 +278,17 @@ namespace Deska.Texo.WinForms
                     handler(this, new EventArgs<int>(item.Index));
                 }
             };
+        }
+
+        // The last column takes the width the others leave.
+        private void FitLastColumn()
+        {
+            int count = this.ListView.Columns.Count;
+            if (count > 0)
+            {
+                int others = this.ListView.Columns.Cast<ColumnHeader>().Take(count - 1).Sum(c => c.Width);
+                this.ListView.Columns[count - 1].Width = Math.Max(this.ListView.ClientSize.Width - others - 20, 100);
+            }
         }
     }
 

@@ -1,5 +1,4 @@
-// Stand-in for the missing Karta map engine: contour lines stored in an SQLite file
-// (table contours: elevation REAL, srid INTEGER, points TEXT as "x y,x y,...").
+// Stand-in for the missing Karta map engine: contour lines stored in an SQLite file (table contours: elevation REAL, srid INTEGER, points TEXT as "x y,x y,...").
 using System;
 using System.Globalization;
 using Brejc.Common.FileSystem;

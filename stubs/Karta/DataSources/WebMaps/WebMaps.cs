@@ -98,11 +98,6 @@ namespace Karta.DataSources.WebMaps
             this.webMapProvider = webMapProvider;
         }
 
-        public IWebMapProvider WebMapProvider
-        {
-            get { return this.webMapProvider; }
-        }
-
         public IList<WebMapTile> FetchTilesForView(IMapProjectionSystem projection, double zoom)
         {
             int z = Math.Max(0, Math.Min(this.webMapProvider.MaxZoom, (int)Math.Round(zoom)));
@@ -213,17 +208,13 @@ namespace Karta.DataSources.WebMaps
             this.webMapProvider = webMapProvider;
             this.webMapTilesManagerFactory = webMapTilesManagerFactory;
             this.tilesManager = webMapTilesManagerFactory.CreateWebMapTilesManager(webMapProvider);
+            this.DrawInBackground = true;
             this.Opacity = 1;
         }
 
         public bool DrawInBackground { get; set; }
 
         public double Opacity { get; set; }
-
-        public IWebMapProvider WebMapProvider
-        {
-            get { return this.webMapProvider; }
-        }
 
         public override BoundingBox BoundingBox
         {
@@ -257,7 +248,7 @@ namespace Karta.DataSources.WebMaps
 
         public override void RegisterPaintingSlots(IMapPaintingSlotsRegistry mapPaintingSlotsRegistry)
         {
-            mapPaintingSlotsRegistry.RegisterSlot("web map", new WebMapPaintableElement(this.tilesManager, this.LayerId), this.DrawInBackground ? -1000 : 200, 0, false, this.LayerId);
+            mapPaintingSlotsRegistry.RegisterSlot("web map", new WebMapPaintableElement(this.tilesManager, this.Opacity, this.LayerId), this.DrawInBackground ? -1000 : 200, 0, false, this.LayerId);
         }
 
         public override IMapDataLayer CloneLayer()
@@ -278,11 +269,13 @@ namespace Karta.DataSources.WebMaps
         private class WebMapPaintableElement : IPaintableMapElement
         {
             private readonly WebMapTilesManager tilesManager;
+            private readonly double opacity;
             private readonly int ownerLayerId;
 
-            public WebMapPaintableElement(WebMapTilesManager tilesManager, int ownerLayerId)
+            public WebMapPaintableElement(WebMapTilesManager tilesManager, double opacity, int ownerLayerId)
             {
                 this.tilesManager = tilesManager;
+                this.opacity = opacity;
                 this.ownerLayerId = ownerLayerId;
             }
 
@@ -295,7 +288,7 @@ namespace Karta.DataSources.WebMaps
             {
                 foreach (WebMapTile tile in this.tilesManager.FetchTilesForView(context.MapProjection, context.CurrentZoom))
                 {
-                    new BitmapPaintableElement(tile, this.ownerLayerId).Paint(context);
+                    new BitmapPaintableElement(tile, this.opacity, this.ownerLayerId).Paint(context);
                 }
             }
 

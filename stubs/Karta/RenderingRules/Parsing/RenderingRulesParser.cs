@@ -22,11 +22,6 @@ namespace Karta.RenderingRules.Parsing
             this.propertiesRegistry = propertiesRegistry;
         }
 
-        public string RulesFolder
-        {
-            get { return this.rulesFolder; }
-        }
-
         public void Initialize(string rulesFolder)
         {
             this.rulesFolder = rulesFolder;

@@ -87,10 +87,6 @@ namespace Karta.Scripting.Parameters
 
     public interface IMapDataLayerRegistryParameter
     {
-        bool IsExplicitlySet { get; }
-
-        int FetchValue();
-
         void SetValue(int value);
 
         void ResetValue();

@@ -1,5 +1,4 @@
-// The maperipy painting enums and the zoom-dependent value interface; the enum values are those of the
-// Karta.Painting/Karta enums they are cast to and from.
+// maperipy painting enums (values equal to the Karta enums they are cast to and from) and the zoom-dependent value interface.
 namespace maperipy
 {
     public enum PaintOperation

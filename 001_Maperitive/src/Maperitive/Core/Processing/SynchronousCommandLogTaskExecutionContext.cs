@@ -1,4 +1,4 @@
-// The task execution context of commands typed at the prompt: runs them on the calling thread and writes to the command log.
+// The context of single commands (typed at the prompt or run from Python): runs them on the calling thread, logs to the command log.
 using System;
 using System.Threading;
 using Brejc.Common.Tasks;
@@ -23,9 +23,13 @@ namespace Maperitive.Processing
             set { this.callDepth = value; }
         }
 
+        /// <summary>
+        /// Commands typed at the prompt run on the user interface thread (the one with a synchronization context)
+        /// and may ask the user; commands run by a script or from the console may not.
+        /// </summary>
         public bool IsInteractive
         {
-            get { return true; }
+            get { return SynchronizationContext.Current != null; }
         }
 
         public bool ShouldAbort

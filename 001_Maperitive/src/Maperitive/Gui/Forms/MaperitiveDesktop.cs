@@ -1,5 +1,4 @@
-// The layout of the main window: menu, noticeboard, the map and document tabs in the middle, the "Toolbox" tabs
-// on the right, the "Log" tabs at the bottom, floating windows and the status strip.
+// The main window layout: menu, noticeboard, map and document tabs, "Toolbox" and "Log" tabs, floating windows, status strip.
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -4,6 +4,7 @@ using System.IO;
 using Brejc.Common.FileSystem;
 using Brejc.Common.Misc;
 using Deska.Mvp;
+using log4net;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Presenters;
 using Maperitive.Services;
@@ -20,6 +21,7 @@ namespace Maperitive.Gui.WinFormsStuff
 
     public class ExternalDocumentationBrowsing : IDocumentationBrowsing
     {
+        private static readonly ILog log = LogManager.GetLogger(typeof(ExternalDocumentationBrowsing));
         private readonly IApplicationInfo applicationInfo;
         private readonly IProgramRunner programRunner;
 
@@ -31,7 +33,16 @@ namespace Maperitive.Gui.WinFormsStuff
 
         public void OpenDocPage(string pageUrl, bool openInNewWindow)
         {
-            this.programRunner.Launch(DocumentationLocation.GetPageUri(this.applicationInfo, pageUrl).AbsoluteUri);
+            string location = DocumentationLocation.GetPageUri(this.applicationInfo, pageUrl).AbsoluteUri;
+            try
+            {
+                this.programRunner.Launch(location);
+            }
+            catch (ProgramRunnerException ex)
+            {
+                // no browser to open the page with: the program goes on without it
+                log.Warn("Could not open the documentation page " + location, ex);
+            }
         }
     }
 
