@@ -3,13 +3,10 @@ using Deska.Mvp;
 using Deska.Texo;
 using Maperitive.Gui.Presenters;
 using Maperitive.Gui.Services;
-using Maperitive.Plugins;
-using Maperitive.Properties;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using Brejc.Common;
 using Brejc.Common.Tasks;
-using Maperitive.Gui.Rendering;
 using Brejc.Common.FileSystem;
 using System.Globalization;
 

@@ -7,7 +7,6 @@ using Brejc.Common.FileSystem;
 using Deska.Mvp;
 using Deska.Texo;
 using Deska.Theming;
-using Maperitive.Gui.Commands;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Presenters;
 using Brejc.Common;
@@ -15,9 +14,7 @@ using Maperitive.Gui.Services;
 using Maperitive.Processing;
 using Brejc.Common.Tasks;
 using Maperitive.Processing.Tasks;
-using Maperitive.Gui.Rendering;
 using Deska.Infrastructure;
-using Maperitive.Gui.Wizards;
 
 namespace Maperitive.Gui.Views
 {

@@ -1,7 +1,6 @@
 using Deska.Mvp;
 using Deska.Texo;
 using Deska.Theming;
-using Maperitive.Gui.Commands;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Presenters;
 using Maperitive.Gui.Services;

@@ -3,17 +3,14 @@ using Brejc.Common.Tasks;
 using Deska.Mvp;
 using Deska.Texo;
 using Maperitive.Gui.Models;
-using Maperitive.Gui.Rendering;
 using Maperitive.Gui.Services;
 using Brejc.Common.FileSystem;
 using Maperitive.Processing;
 using Maperitive.Processing.Tasks;
 using Deska.Theming;
 using Deska.Infrastructure;
-using Maperitive.ScriptCompletion;
 using System.Diagnostics.CodeAnalysis;
 using Karta;
-using Maperitive.Tasks.Rendering;
 
 namespace Maperitive.Gui.Views
 {

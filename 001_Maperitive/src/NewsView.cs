@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using Deska.Mvp;
 using Deska.Texo;
 using Deska.Theming;
-using Maperitive.Gui.Commands;
 using Brejc.Common.FileSystem;
 
 namespace Maperitive.Gui.Views

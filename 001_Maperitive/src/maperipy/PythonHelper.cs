@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using IronPython.Runtime.Exceptions;
-using Maperitive.Packaging;
 
 namespace maperipy
 {

@@ -11,7 +11,6 @@ using Brejc.Geometry;
 using Brejc.Geometry.ExternalFormats.EsriGrids;
 using Maperitive;
 using Brejc.Geometry.ExternalFormats.XyzGrids;
-using Maperitive.Packaging;
 
 namespace maperipy
 {

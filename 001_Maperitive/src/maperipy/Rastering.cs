@@ -4,7 +4,6 @@ using Microsoft.Scripting;
 using Microsoft.Scripting.Runtime;
 using Brejc.Rasters;
 using Brejc.Geometry;
-using Maperitive.Packaging;
 
 namespace maperipy
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Maperitive.Processing.ScriptCommands;
 
 namespace Maperitive.Gui.Models
 {

@@ -8,7 +8,6 @@ using Brejc.Geometry;
 using Karta;
 using Karta.MapControlling;
 using Maperitive.Processing;
-using Maperitive.Processing.InProcess;
 using Maperitive.Processing.Tasks;
 using Maperitive.Services;
 

@@ -11,7 +11,6 @@ using Deska.Scripting;
 using Deska.EventHandling;
 using Brejc.Geometry;
 using Karta;
-using Maperitive.Requests;
 using Brejc.SpatialReferencing;
 using Deska.Infrastructure;
 using Karta.Elements.Analysis;

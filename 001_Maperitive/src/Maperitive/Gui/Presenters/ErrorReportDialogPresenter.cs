@@ -9,7 +9,6 @@ namespace Maperitive.Gui.Presenters
 	using Brejc.Common.Misc;
 	using Deska.Mvp;
 	using log4net;
-	using Maperitive.Gui.Events;
 	using Maperitive.Gui.Views;
 	using Maperitive.Services;
 

@@ -3,7 +3,6 @@ namespace Maperitive.Gui.Presenters
 	using System.Collections.Generic;
 	using Deska.EventHandling;
 	using Deska.Mvp;
-	using Maperitive.Gui.Events;
 	using Maperitive.Gui.Services;
 	using Maperitive.Gui.Views;
 	using Maperitive.Gui.Views.Notices;

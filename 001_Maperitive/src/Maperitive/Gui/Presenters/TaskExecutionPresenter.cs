@@ -7,7 +7,6 @@ namespace Maperitive.Gui.Presenters
 	using System.Threading;
 	using Brejc.Common.Tasks;
 	using Deska.Mvp;
-	using Maperitive.Gui.Events;
 	using Maperitive.Gui.Views;
 	using Maperitive.Processing;
 

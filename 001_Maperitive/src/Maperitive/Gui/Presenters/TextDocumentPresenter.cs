@@ -2,7 +2,6 @@ namespace Maperitive.Gui.Presenters
 {
 	using Brejc.Common.Documents;
 	using Deska.Mvp;
-	using Maperitive.Gui.Events;
 	using Maperitive.Gui.Models;
 	using Maperitive.Gui.Views;
 	
