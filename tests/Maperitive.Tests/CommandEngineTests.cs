@@ -43,6 +43,18 @@ namespace Maperitive.Tests
         }
 
         [Fact]
+        public void DefaultScriptOptionRunsTheDefaultScriptFirst()
+        {
+            using (var run = new ConsoleRun())
+            {
+                File.WriteAllText(run.PathOf("s.mscript"), "list-rulesets\n");
+                run.Args("-defscr", run.PathOf("s.mscript"));
+                Assert.Equal(0, run.ExitCode);
+                Assert.InRange(run.Output.IndexOf("> use-ruleset alias=default"), 0, run.Output.IndexOf("> list-rulesets"));
+            }
+        }
+
+        [Fact]
         public void UnknownCommandStopsTheScript()
         {
             using (var run = new ConsoleRun().Script("dump-pos", "nosuch-command", "dump-pos"))
