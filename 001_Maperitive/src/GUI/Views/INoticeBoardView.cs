@@ -1,3 +1,4 @@
+using Deska.Mvp;
 using Maperitive.Gui.Views.Notices;
 
 namespace Maperitive.Gui.Views
@@ -5,28 +6,28 @@ namespace Maperitive.Gui.Views
     /// <summary>
     /// An interface that defines the methods that a notice board must implement.
     /// </summary>
-    public interface INoticeBoardView
+    public interface INoticeboardView : IView
     {
         /// <summary>
         /// Adds the notice view.
         /// </summary>
         /// <param name="view">The notice view.</param>
-        void AddNoticeView(INoticeView view);
+        void AddNoticeView(ITopNoticeView view);
 
         /// <summary>
         /// Hides the notice board.
         /// </summary>
-        void HideNoticeBoard();
+        void HideNoticeboard();
 
         /// <summary>
         /// Shows the notice board.
         /// </summary>
-        void ShowNoticeBoard();
+        void ShowNoticeboard();
 
         /// <summary>
         /// Removes the notice view.
         /// </summary>
         /// <param name="view">The notice view.</param>
-        void RemoveNoticeView(INoticeView view);
+        void RemoveNoticeView(ITopNoticeView view);
     }
 }

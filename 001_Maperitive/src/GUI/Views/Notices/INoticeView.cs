@@ -1,11 +1,12 @@
 using System;
+using Deska;
 
 namespace Maperitive.Gui.Views.Notices
 {
     /// <summary>
     /// An interface that defines the methods that a notification wiew class must implement.
     /// </summary>
-    public interface INoticeView : IDisposable
+    public interface ITopNoticeView : IBuildableView, IDisposable
     {
         /// <summary>
         /// Occurs when the close button is clicked.
@@ -18,7 +19,7 @@ namespace Maperitive.Gui.Views.Notices
         /// <summary>
         /// Shows the notice.
         /// </summary>
-        void ShowNotice();
+        void ShowNotice(string noticeId);
 
         /// <summary>
         /// Sets the message going to be displayed.

@@ -156,17 +156,6 @@ namespace Maperitive.Gui.Views
         void ToggleOkButtonEnabled(bool enabled);
     }
 
-    public interface INoticeboardView : IView
-    {
-        void AddNoticeView(ITopNoticeView view);
-
-        void HideNoticeboard();
-
-        void ShowNoticeboard();
-
-        void RemoveNoticeView(ITopNoticeView view);
-    }
-
     public interface IErrorReportDialog : IView
     {
         string Run();
