@@ -1,10 +1,11 @@
-// Stand-in for the missing Brejc.OsmLibrary library: OSM PBF reading (hand-written protobuf decoding, zlib blobs).
+// Stand-in for the missing Brejc.OsmLibrary library: OSM PBF reading (protobuf decoding by protobuf-net, zlib blobs).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
-using System.Text;
 using Brejc.Geometry;
+using ProtoBuf;
 
 namespace Brejc.OsmLibrary
 {
@@ -12,37 +13,23 @@ namespace Brejc.OsmLibrary
     {
         public override void Read(Stream stream, IInMemoryOsmDataSource osmDatabase)
         {
-            byte[] lengthBytes = new byte[4];
-            while (ReadFully(stream, lengthBytes) == 4)
+            BlobHeader header;
+            while ((header = Serializer.DeserializeWithLengthPrefix<BlobHeader>(stream, PrefixStyle.Fixed32BigEndian)) != null)
             {
-                int headerLength = (lengthBytes[0] << 24) | (lengthBytes[1] << 16) | (lengthBytes[2] << 8) | lengthBytes[3];
-                string blobType = null;
-                int blobSize = 0;
-                ProtoReader header = new ProtoReader(ReadBytes(stream, headerLength));
-                while (header.Next())
+                Blob blob = Serializer.Deserialize<Blob>(stream, length: header.DataSize);
+                if (header.Type == "OSMHeader")
                 {
-                    if (header.Field == 1)
+                    HeaderBlock headerBlock = Unpack<HeaderBlock>(blob);
+                    HeaderBBox bbox = headerBlock.BBox;
+                    if (bbox != null)
                     {
-                        blobType = Encoding.UTF8.GetString(header.ReadBytes());
-                    }
-                    else if (header.Field == 3)
-                    {
-                        blobSize = (int)header.ReadVarint();
-                    }
-                    else
-                    {
-                        header.Skip();
+                        Bounds2 bounds = new Bounds2(bbox.Left * 1e-9, bbox.Bottom * 1e-9, bbox.Right * 1e-9, bbox.Top * 1e-9);
+                        osmDatabase.AddBoundingBox(new OsmBoundingBox(bounds, headerBlock.Source));
                     }
                 }
-
-                byte[] data = ReadBlob(ReadBytes(stream, blobSize));
-                if (blobType == "OSMHeader")
+                else if (header.Type == "OSMData")
                 {
-                    ReadHeaderBlock(data, osmDatabase);
-                }
-                else if (blobType == "OSMData")
-                {
-                    ReadPrimitiveBlock(data, osmDatabase);
+                    ReadPrimitiveBlock(Unpack<PrimitiveBlock>(blob), osmDatabase);
                     if (this.ShouldStop())
                     {
                         return;
@@ -51,465 +38,259 @@ namespace Brejc.OsmLibrary
             }
         }
 
-        private static byte[] ReadBlob(byte[] blob)
+        private static T Unpack<T>(Blob blob)
         {
-            ProtoReader reader = new ProtoReader(blob);
-            int rawSize = 0;
-            byte[] raw = null;
-            byte[] zlib = null;
-            while (reader.Next())
+            if (blob.Raw != null)
             {
-                switch (reader.Field)
-                {
-                    case 1:
-                        raw = reader.ReadBytes();
-                        break;
-                    case 2:
-                        rawSize = (int)reader.ReadVarint();
-                        break;
-                    case 3:
-                        zlib = reader.ReadBytes();
-                        break;
-                    default:
-                        reader.Skip();
-                        break;
-                }
+                return Serializer.Deserialize<T>(new MemoryStream(blob.Raw));
             }
 
-            if (raw != null)
-            {
-                return raw;
-            }
-
-            if (zlib == null)
+            if (blob.ZlibData == null)
             {
                 throw new NotSupportedException("Unsupported PBF blob compression.");
             }
 
             // Skip the 2-byte zlib header, the rest is a plain deflate stream.
-            using (DeflateStream deflate = new DeflateStream(new MemoryStream(zlib, 2, zlib.Length - 2), CompressionMode.Decompress))
+            using (DeflateStream deflate = new DeflateStream(new MemoryStream(blob.ZlibData, 2, blob.ZlibData.Length - 2), CompressionMode.Decompress))
             {
-                byte[] result = new byte[rawSize];
-                ReadFully(deflate, result);
-                return result;
+                return Serializer.Deserialize<T>(deflate);
             }
         }
 
-        private static void ReadHeaderBlock(byte[] data, IInMemoryOsmDataSource osmDatabase)
+        private static void ReadPrimitiveBlock(PrimitiveBlock block, IInMemoryOsmDataSource osmDatabase)
         {
-            ProtoReader reader = new ProtoReader(data);
-            Bounds2 bounds = null;
-            string source = null;
-            while (reader.Next())
+            List<string> strings = block.StringTable.Strings;
+            Func<long, long, double> coord = (value, offset) => 1e-9 * (offset + (block.Granularity * value));
+            foreach (PrimitiveGroup group in block.Groups)
             {
-                if (reader.Field == 1)
+                foreach (Node pbfNode in group.Nodes)
                 {
-                    ProtoReader bbox = reader.ReadMessage();
-                    double[] values = new double[5];
-                    while (bbox.Next())
+                    OsmNode node = new OsmNode(pbfNode.Id, coord(pbfNode.Lon, block.LonOffset), coord(pbfNode.Lat, block.LatOffset));
+                    SetTags(node, pbfNode.Keys, pbfNode.Values, strings);
+                    osmDatabase.AddNode(node);
+                }
+
+                if (group.Dense != null)
+                {
+                    DenseNodes dense = group.Dense;
+                    long id = 0, lat = 0, lon = 0;
+                    int kv = 0;
+                    for (int i = 0; i < dense.Ids.Count; i++)
                     {
-                        values[bbox.Field] = bbox.ReadSignedVarint() * 1e-9;
-                    }
-
-                    bounds = new Bounds2(values[1], values[4], values[2], values[3]);
-                }
-                else if (reader.Field == 17)
-                {
-                    source = Encoding.UTF8.GetString(reader.ReadBytes());
-                }
-                else
-                {
-                    reader.Skip();
-                }
-            }
-
-            if (bounds != null)
-            {
-                osmDatabase.AddBoundingBox(new OsmBoundingBox(bounds, source));
-            }
-        }
-
-        private static void ReadPrimitiveBlock(byte[] data, IInMemoryOsmDataSource osmDatabase)
-        {
-            List<string> strings = new List<string>();
-            List<byte[]> groups = new List<byte[]>();
-            long granularity = 100;
-            long latOffset = 0;
-            long lonOffset = 0;
-            ProtoReader reader = new ProtoReader(data);
-            while (reader.Next())
-            {
-                switch (reader.Field)
-                {
-                    case 1:
-                        ProtoReader table = reader.ReadMessage();
-                        while (table.Next())
+                        id += dense.Ids[i];
+                        lat += dense.Lats[i];
+                        lon += dense.Lons[i];
+                        OsmNode node = new OsmNode(id, coord(lon, block.LonOffset), coord(lat, block.LatOffset));
+                        while (kv < dense.KeysVals.Count && dense.KeysVals[kv] != 0)
                         {
-                            strings.Add(Encoding.UTF8.GetString(table.ReadBytes()));
+                            node.SetTag(strings[dense.KeysVals[kv]], strings[dense.KeysVals[kv + 1]]);
+                            kv += 2;
                         }
 
-                        break;
-                    case 2:
-                        groups.Add(reader.ReadBytes());
-                        break;
-                    case 17:
-                        granularity = (long)reader.ReadVarint();
-                        break;
-                    case 19:
-                        latOffset = (long)reader.ReadVarint();
-                        break;
-                    case 20:
-                        lonOffset = (long)reader.ReadVarint();
-                        break;
-                    default:
-                        reader.Skip();
-                        break;
-                }
-            }
-
-            Func<long, long, double> coord = (value, offset) => 1e-9 * (offset + (granularity * value));
-            foreach (byte[] group in groups)
-            {
-                ProtoReader groupReader = new ProtoReader(group);
-                while (groupReader.Next())
-                {
-                    switch (groupReader.Field)
-                    {
-                        case 1:
-                            ReadNode(groupReader.ReadMessage(), strings, coord, latOffset, lonOffset, osmDatabase);
-                            break;
-                        case 2:
-                            ReadDenseNodes(groupReader.ReadMessage(), strings, coord, latOffset, lonOffset, osmDatabase);
-                            break;
-                        case 3:
-                            ReadWay(groupReader.ReadMessage(), strings, osmDatabase);
-                            break;
-                        case 4:
-                            ReadRelation(groupReader.ReadMessage(), strings, osmDatabase);
-                            break;
-                        default:
-                            groupReader.Skip();
-                            break;
+                        kv++;
+                        osmDatabase.AddNode(node);
                     }
                 }
+
+                foreach (Way pbfWay in group.Ways)
+                {
+                    OsmWay way = new OsmWay(pbfWay.Id);
+                    long nodeId = 0;
+                    foreach (long delta in pbfWay.Refs)
+                    {
+                        nodeId += delta;
+                        way.Nodes.Add(nodeId);
+                    }
+
+                    SetTags(way, pbfWay.Keys, pbfWay.Values, strings);
+                    osmDatabase.AddWay(way);
+                }
+
+                foreach (Relation pbfRelation in group.Relations)
+                {
+                    OsmRelation relation = new OsmRelation(pbfRelation.Id);
+                    long memberId = 0;
+                    for (int i = 0; i < pbfRelation.MemberIds.Count; i++)
+                    {
+                        memberId += pbfRelation.MemberIds[i];
+                        relation.Members.Add(new OsmRelationMember((OsmReferenceType)pbfRelation.Types[i], memberId, strings[pbfRelation.Roles[i]]));
+                    }
+
+                    SetTags(relation, pbfRelation.Keys, pbfRelation.Values, strings);
+                    osmDatabase.AddRelation(relation);
+                }
             }
         }
 
-        private static void ReadNode(ProtoReader reader, List<string> strings, Func<long, long, double> coord, long latOffset, long lonOffset, IInMemoryOsmDataSource osmDatabase)
-        {
-            long id = 0, lat = 0, lon = 0;
-            List<long> keys = new List<long>();
-            List<long> values = new List<long>();
-            while (reader.Next())
-            {
-                switch (reader.Field)
-                {
-                    case 1:
-                        id = reader.ReadSignedVarint();
-                        break;
-                    case 2:
-                        reader.ReadPacked(keys, false);
-                        break;
-                    case 3:
-                        reader.ReadPacked(values, false);
-                        break;
-                    case 8:
-                        lat = reader.ReadSignedVarint();
-                        break;
-                    case 9:
-                        lon = reader.ReadSignedVarint();
-                        break;
-                    default:
-                        reader.Skip();
-                        break;
-                }
-            }
-
-            OsmNode node = new OsmNode(id, coord(lon, lonOffset), coord(lat, latOffset));
-            SetTags(node, keys, values, strings);
-            osmDatabase.AddNode(node);
-        }
-
-        private static void ReadDenseNodes(ProtoReader reader, List<string> strings, Func<long, long, double> coord, long latOffset, long lonOffset, IInMemoryOsmDataSource osmDatabase)
-        {
-            List<long> ids = new List<long>();
-            List<long> lats = new List<long>();
-            List<long> lons = new List<long>();
-            List<long> keysVals = new List<long>();
-            while (reader.Next())
-            {
-                switch (reader.Field)
-                {
-                    case 1:
-                        reader.ReadPacked(ids, true);
-                        break;
-                    case 8:
-                        reader.ReadPacked(lats, true);
-                        break;
-                    case 9:
-                        reader.ReadPacked(lons, true);
-                        break;
-                    case 10:
-                        reader.ReadPacked(keysVals, false);
-                        break;
-                    default:
-                        reader.Skip();
-                        break;
-                }
-            }
-
-            long id = 0, lat = 0, lon = 0;
-            int kv = 0;
-            for (int i = 0; i < ids.Count; i++)
-            {
-                id += ids[i];
-                lat += lats[i];
-                lon += lons[i];
-                OsmNode node = new OsmNode(id, coord(lon, lonOffset), coord(lat, latOffset));
-                while (kv < keysVals.Count && keysVals[kv] != 0)
-                {
-                    node.SetTag(strings[(int)keysVals[kv]], strings[(int)keysVals[kv + 1]]);
-                    kv += 2;
-                }
-
-                kv++;
-                osmDatabase.AddNode(node);
-            }
-        }
-
-        private static void ReadWay(ProtoReader reader, List<string> strings, IInMemoryOsmDataSource osmDatabase)
-        {
-            long id = 0;
-            List<long> keys = new List<long>();
-            List<long> values = new List<long>();
-            List<long> refs = new List<long>();
-            while (reader.Next())
-            {
-                switch (reader.Field)
-                {
-                    case 1:
-                        id = (long)reader.ReadVarint();
-                        break;
-                    case 2:
-                        reader.ReadPacked(keys, false);
-                        break;
-                    case 3:
-                        reader.ReadPacked(values, false);
-                        break;
-                    case 8:
-                        reader.ReadPacked(refs, true);
-                        break;
-                    default:
-                        reader.Skip();
-                        break;
-                }
-            }
-
-            OsmWay way = new OsmWay(id);
-            long nodeId = 0;
-            foreach (long delta in refs)
-            {
-                nodeId += delta;
-                way.Nodes.Add(nodeId);
-            }
-
-            SetTags(way, keys, values, strings);
-            osmDatabase.AddWay(way);
-        }
-
-        private static void ReadRelation(ProtoReader reader, List<string> strings, IInMemoryOsmDataSource osmDatabase)
-        {
-            long id = 0;
-            List<long> keys = new List<long>();
-            List<long> values = new List<long>();
-            List<long> roles = new List<long>();
-            List<long> memberIds = new List<long>();
-            List<long> types = new List<long>();
-            while (reader.Next())
-            {
-                switch (reader.Field)
-                {
-                    case 1:
-                        id = (long)reader.ReadVarint();
-                        break;
-                    case 2:
-                        reader.ReadPacked(keys, false);
-                        break;
-                    case 3:
-                        reader.ReadPacked(values, false);
-                        break;
-                    case 8:
-                        reader.ReadPacked(roles, false);
-                        break;
-                    case 9:
-                        reader.ReadPacked(memberIds, true);
-                        break;
-                    case 10:
-                        reader.ReadPacked(types, false);
-                        break;
-                    default:
-                        reader.Skip();
-                        break;
-                }
-            }
-
-            OsmRelation relation = new OsmRelation(id);
-            long memberId = 0;
-            for (int i = 0; i < memberIds.Count; i++)
-            {
-                memberId += memberIds[i];
-                relation.Members.Add(new OsmRelationMember((OsmReferenceType)types[i], memberId, strings[(int)roles[i]]));
-            }
-
-            SetTags(relation, keys, values, strings);
-            osmDatabase.AddRelation(relation);
-        }
-
-        private static void SetTags(OsmObjectBase osmObject, List<long> keys, List<long> values, List<string> strings)
+        private static void SetTags(OsmObjectBase osmObject, List<int> keys, List<int> values, List<string> strings)
         {
             for (int i = 0; i < keys.Count; i++)
             {
-                osmObject.SetTag(strings[(int)keys[i]], strings[(int)values[i]]);
+                osmObject.SetTag(strings[keys[i]], strings[values[i]]);
             }
         }
 
-        private static byte[] ReadBytes(Stream stream, int count)
+        // The PBF messages (fileformat.proto and osmformat.proto), only the fields read here.
+        [ProtoContract]
+        private class BlobHeader
         {
-            byte[] buffer = new byte[count];
-            if (ReadFully(stream, buffer) != count)
-            {
-                throw new EndOfStreamException("Truncated PBF file.");
-            }
+            [ProtoMember(1)]
+            public string Type { get; set; }
 
-            return buffer;
+            [ProtoMember(3)]
+            public int DataSize { get; set; }
         }
 
-        private static int ReadFully(Stream stream, byte[] buffer)
+        [ProtoContract]
+        private class Blob
         {
-            int total = 0;
-            int read;
-            while (total < buffer.Length && (read = stream.Read(buffer, total, buffer.Length - total)) > 0)
-            {
-                total += read;
-            }
+            [ProtoMember(1)]
+            public byte[] Raw { get; set; }
 
-            return total;
+            [ProtoMember(3)]
+            public byte[] ZlibData { get; set; }
         }
 
-        /// <summary>
-        /// Reads protobuf wire format fields from a byte range.
-        /// </summary>
-        private class ProtoReader
+        [ProtoContract]
+        private class HeaderBlock
         {
-            private readonly byte[] data;
-            private readonly int end;
-            private int position;
-            private int wireType;
+            [ProtoMember(1)]
+            public HeaderBBox BBox { get; set; }
 
-            public ProtoReader(byte[] data)
-                : this(data, 0, data.Length)
-            {
-            }
+            [ProtoMember(17)]
+            public string Source { get; set; }
+        }
 
-            private ProtoReader(byte[] data, int start, int end)
-            {
-                this.data = data;
-                this.position = start;
-                this.end = end;
-            }
+        [ProtoContract]
+        private class HeaderBBox
+        {
+            [ProtoMember(1, DataFormat = DataFormat.ZigZag)]
+            public long Left { get; set; }
 
-            public int Field { get; private set; }
+            [ProtoMember(2, DataFormat = DataFormat.ZigZag)]
+            public long Right { get; set; }
 
-            public bool Next()
-            {
-                if (this.position >= this.end)
-                {
-                    return false;
-                }
+            [ProtoMember(3, DataFormat = DataFormat.ZigZag)]
+            public long Top { get; set; }
 
-                ulong key = this.ReadVarint();
-                this.Field = (int)(key >> 3);
-                this.wireType = (int)(key & 7);
-                return true;
-            }
+            [ProtoMember(4, DataFormat = DataFormat.ZigZag)]
+            public long Bottom { get; set; }
+        }
 
-            public ulong ReadVarint()
-            {
-                ulong result = 0;
-                int shift = 0;
-                byte b;
-                do
-                {
-                    b = this.data[this.position++];
-                    result |= (ulong)(b & 0x7F) << shift;
-                    shift += 7;
-                }
-                while ((b & 0x80) != 0);
-                return result;
-            }
+        [ProtoContract]
+        private class PrimitiveBlock
+        {
+            [ProtoMember(1)]
+            public StringTable StringTable { get; set; }
 
-            public long ReadSignedVarint()
-            {
-                ulong value = this.ReadVarint();
-                return (long)(value >> 1) ^ -(long)(value & 1);
-            }
+            [ProtoMember(2)]
+            public List<PrimitiveGroup> Groups { get; } = new List<PrimitiveGroup>();
 
-            public byte[] ReadBytes()
-            {
-                int length = (int)this.ReadVarint();
-                byte[] result = new byte[length];
-                Buffer.BlockCopy(this.data, this.position, result, 0, length);
-                this.position += length;
-                return result;
-            }
+            [ProtoMember(17)]
+            [DefaultValue(100)]
+            public int Granularity { get; set; } = 100;
 
-            public ProtoReader ReadMessage()
-            {
-                int length = (int)this.ReadVarint();
-                ProtoReader message = new ProtoReader(this.data, this.position, this.position + length);
-                this.position += length;
-                return message;
-            }
+            [ProtoMember(19)]
+            public long LatOffset { get; set; }
 
-            /// <summary>
-            /// Reads a packed (or single) varint field into the list, zigzag-decoded when signed.
-            /// </summary>
-            public void ReadPacked(List<long> list, bool signed)
-            {
-                if (this.wireType != 2)
-                {
-                    list.Add(signed ? this.ReadSignedVarint() : (long)this.ReadVarint());
-                    return;
-                }
+            [ProtoMember(20)]
+            public long LonOffset { get; set; }
+        }
 
-                int packedEnd = (int)this.ReadVarint() + this.position;
-                while (this.position < packedEnd)
-                {
-                    list.Add(signed ? this.ReadSignedVarint() : (long)this.ReadVarint());
-                }
-            }
+        [ProtoContract]
+        private class StringTable
+        {
+            [ProtoMember(1)]
+            public List<string> Strings { get; } = new List<string>();
+        }
 
-            public void Skip()
-            {
-                switch (this.wireType)
-                {
-                    case 0:
-                        this.ReadVarint();
-                        break;
-                    case 1:
-                        this.position += 8;
-                        break;
-                    case 2:
-                        int length = (int)this.ReadVarint();
-                        this.position += length;
-                        break;
-                    case 5:
-                        this.position += 4;
-                        break;
-                    default:
-                        throw new InvalidDataException("Unsupported protobuf wire type " + this.wireType);
-                }
-            }
+        [ProtoContract]
+        private class PrimitiveGroup
+        {
+            [ProtoMember(1)]
+            public List<Node> Nodes { get; } = new List<Node>();
+
+            [ProtoMember(2)]
+            public DenseNodes Dense { get; set; }
+
+            [ProtoMember(3)]
+            public List<Way> Ways { get; } = new List<Way>();
+
+            [ProtoMember(4)]
+            public List<Relation> Relations { get; } = new List<Relation>();
+        }
+
+        [ProtoContract]
+        private class Node
+        {
+            [ProtoMember(1, DataFormat = DataFormat.ZigZag)]
+            public long Id { get; set; }
+
+            [ProtoMember(2)]
+            public List<int> Keys { get; } = new List<int>();
+
+            [ProtoMember(3)]
+            public List<int> Values { get; } = new List<int>();
+
+            [ProtoMember(8, DataFormat = DataFormat.ZigZag)]
+            public long Lat { get; set; }
+
+            [ProtoMember(9, DataFormat = DataFormat.ZigZag)]
+            public long Lon { get; set; }
+        }
+
+        [ProtoContract]
+        private class DenseNodes
+        {
+            [ProtoMember(1, DataFormat = DataFormat.ZigZag)]
+            public List<long> Ids { get; } = new List<long>();
+
+            [ProtoMember(8, DataFormat = DataFormat.ZigZag)]
+            public List<long> Lats { get; } = new List<long>();
+
+            [ProtoMember(9, DataFormat = DataFormat.ZigZag)]
+            public List<long> Lons { get; } = new List<long>();
+
+            [ProtoMember(10)]
+            public List<int> KeysVals { get; } = new List<int>();
+        }
+
+        [ProtoContract]
+        private class Way
+        {
+            [ProtoMember(1)]
+            public long Id { get; set; }
+
+            [ProtoMember(2)]
+            public List<int> Keys { get; } = new List<int>();
+
+            [ProtoMember(3)]
+            public List<int> Values { get; } = new List<int>();
+
+            [ProtoMember(8, DataFormat = DataFormat.ZigZag)]
+            public List<long> Refs { get; } = new List<long>();
+        }
+
+        [ProtoContract]
+        private class Relation
+        {
+            [ProtoMember(1)]
+            public long Id { get; set; }
+
+            [ProtoMember(2)]
+            public List<int> Keys { get; } = new List<int>();
+
+            [ProtoMember(3)]
+            public List<int> Values { get; } = new List<int>();
+
+            [ProtoMember(8)]
+            public List<int> Roles { get; } = new List<int>();
+
+            [ProtoMember(9, DataFormat = DataFormat.ZigZag)]
+            public List<long> MemberIds { get; } = new List<long>();
+
+            [ProtoMember(10)]
+            public List<int> Types { get; } = new List<int>();
         }
     }
 }
