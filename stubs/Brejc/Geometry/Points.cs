@@ -42,6 +42,20 @@ namespace Brejc.Geometry
         {
             return string.Format(CultureInfo.InvariantCulture, "{0},{1}", this.x, this.y);
         }
+
+        // "x,y", as a command argument gives it (set-print-bounds-paper center=15.6,46.5).
+        public static PointD2 Parse(string text)
+        {
+            string[] parts = text.Split(',');
+            if (parts.Length != 2)
+            {
+                throw new FormatException("expected x,y");
+            }
+
+            return new PointD2(
+                double.Parse(parts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture),
+                double.Parse(parts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture));
+        }
     }
 
     public struct PointF2 : IPointF2

@@ -11,7 +11,8 @@ namespace Brejc.Common.Commands
     {
         /// <summary>
         /// Parses <c>name=value</c> pairs (values may be in double quotes), a lone value for the default argument
-        /// or the whole text for the anonymous argument. Returns the typed values by argument name.
+        /// or the whole text for the anonymous argument. A left-out argument not marked Optional takes the value of its
+        /// scripting parameter. Returns the typed values by argument name.
         /// </summary>
         IDictionary<string, object> ParseArgs(ICommandInfo commandInfo, string argsText);
     }
@@ -57,7 +58,7 @@ namespace Brejc.Common.Commands
                 {
                     values[arg.ArgumentName] = this.ConvertValue(arg, text);
                 }
-                else if (this.scriptingParametersRegistry != null
+                else if (this.scriptingParametersRegistry != null && !arg.IsOptional
                     && this.scriptingParametersRegistry.TryFetchValue(arg.ParameterType, arg.ArgumentType, out value))
                 {
                     values[arg.ArgumentName] = ConvertFetchedValue(arg, value);

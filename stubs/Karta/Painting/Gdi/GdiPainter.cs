@@ -463,12 +463,18 @@ namespace Karta.Painting.Gdi
             }
         }
 
+        // An icon's file: as given (or from the current folder), else in the program's folder.
+        public static string IconFileName(string iconLocation)
+        {
+            return File.Exists(iconLocation) ? iconLocation : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, iconLocation);
+        }
+
         private Image LoadIcon(string iconLocation)
         {
             Image icon;
             if (!this.icons.TryGetValue(iconLocation, out icon))
             {
-                string fileName = File.Exists(iconLocation) ? iconLocation : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, iconLocation);
+                string fileName = IconFileName(iconLocation);
                 try
                 {
                     icon = File.Exists(fileName) ? Image.FromFile(fileName) : null;

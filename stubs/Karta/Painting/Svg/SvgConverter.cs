@@ -8,6 +8,7 @@ using System.Text;
 using System.Xml.Linq;
 using Brejc.Cartography;
 using Karta.Painting.DocPainting;
+using Karta.Painting.Gdi;
 using Karta.Painting.Svg.SvgDom;
 
 namespace Karta.Painting.Svg
@@ -143,13 +144,14 @@ namespace Karta.Painting.Svg
                 return string.Empty;
             }
 
+            string fileName = Path.GetFullPath(GdiPainter.IconFileName(location));
             if (!settings.MakeExternalImageReferencesLocal || settings.ExternalImagesDestinationDir == null)
             {
-                return new Uri(Path.GetFullPath(location)).AbsoluteUri;
+                return new Uri(fileName).AbsoluteUri;
             }
 
             string localName = Path.GetFileName(location);
-            this.externalImages[Path.GetFullPath(location)] = Path.Combine(settings.ExternalImagesDestinationDir, localName);
+            this.externalImages[fileName] = Path.Combine(settings.ExternalImagesDestinationDir, localName);
             return localName;
         }
 

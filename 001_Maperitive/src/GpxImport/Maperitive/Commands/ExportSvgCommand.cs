@@ -317,6 +317,7 @@ namespace Maperitive.Commands
                 && string.Equals(Path.GetExtension(this.svgFileName), ".svg", StringComparison.OrdinalIgnoreCase))
             {
                 this.svgFileName = Path.ChangeExtension(this.svgFileName, ".svgz");
+                this.fileSetScriptingParameter.FileSet.SetFile(this.svgFileName);
             }
             context.Write("Saving SVG to file '{0}'", this.svgFileName);
             svgWriter.Write(svgDoc, this.svgFileName, this.Compressed);

@@ -66,7 +66,8 @@ namespace Maperitive.ChestInfrastructure
                 .Add<ITaskExecutionContext, IDispatchingTaskExecutionContext, DispatchingTaskExecutionContext>()
                 .Add<ITaskExecutor, IAsynchronousCommandLogTaskExecutor, AsynchronousCommandLogTaskExecutor>()
                 .Add<ITaskScheduler>()
-                .Add<ITaskSchedulingContext>();
+                .Add<ITaskSchedulingContext>()
+                .Add<IZipper>();
 
             if ((this.flags & MaperitiveChestFlags.DoNotRegisterScriptExecutor) == 0)
             {
