@@ -257,7 +257,10 @@ namespace maperipy.tilegen
 
                 nativeTask.SourceMap = Map.NativeMap;
                 nativeTask.Settings = this.settings;
-                nativeTask.TileGenerationFilter = (zoom, tileX, tileY, actualTilesHorizontal, actualTilesVertical) => this.tile_generation_filter(zoom, tileX, tileY, actualTilesHorizontal, actualTilesVertical);
+                if (this.tile_generation_filter != null)
+                {
+                    nativeTask.TileGenerationFilter = (zoom, tileX, tileY, actualTilesHorizontal, actualTilesVertical) => this.tile_generation_filter(zoom, tileX, tileY, actualTilesHorizontal, actualTilesVertical);
+                }
 
                 if (this.tile_save_filter != null)
                 {
