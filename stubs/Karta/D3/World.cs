@@ -81,7 +81,7 @@ namespace Karta.D3
         {
             IRaster dem = world.Dem;
             int step = 1;
-            while ((dem.RasterWidth / step) * (dem.RasterHeight / step) > Math.Max(4, this.PointLimit))
+            while (((((dem.RasterWidth - 1) / step) + 1) * (((dem.RasterHeight - 1) / step) + 1)) > Math.Max(4, this.PointLimit))
             {
                 step++;
             }
@@ -92,6 +92,9 @@ namespace Karta.D3
 
             BoundingBox textureBbox = world.TerrainTextureBitmap.RasterBbox;
             PointD2 center = this.ToMercator(dem.RasterBbox.Bounds.Center, dem.Srid);
+
+            // Web Mercator units are ground metres times 1 / cos(latitude).
+            double metresPerUnit = 1 / Math.Cosh(center.Y / 6378137);
             for (int row = 0; row < rows; row++)
             {
                 for (int column = 0; column < columns; column++)
@@ -100,7 +103,7 @@ namespace Karta.D3
                     int y = Math.Min(row * step, dem.RasterHeight - 1);
                     PointD2 cell = dem.GetCellCoordinates(x, y);
                     PointD2 mercator = this.ToMercator(cell, dem.Srid);
-                    world.Vertices.Add(new[] { mercator.X - center.X, mercator.Y - center.Y, dem.GetCellValueDouble(x, y) * this.ElevationRatio });
+                    world.Vertices.Add(new[] { (mercator.X - center.X) * metresPerUnit, (mercator.Y - center.Y) * metresPerUnit, dem.GetCellValueDouble(x, y) * this.ElevationRatio });
                     PointD2 texturePoint = this.srsTransformationService.Transform(cell.X, cell.Y, dem.Srid, textureBbox.Srid);
                     world.TextureCoordinates.Add(new[]
                     {

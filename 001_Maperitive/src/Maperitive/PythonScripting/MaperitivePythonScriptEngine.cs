@@ -1,8 +1,10 @@
 // The process's IronPython engine: made once with maperipy loaded and its facades initialised; Reload gives a fresh scope.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using Brejc.Common.Tasks;
 using IronPython.Hosting;
 using IronPython.Runtime;
@@ -91,7 +93,12 @@ namespace Maperitive.PythonScripting
                     return;
                 }
 
-                ScriptEngine newEngine = Python.CreateEngine(new Dictionary<string, object> { { "FullFrames", true } });
+                // Python makes sys.stdout and sys.stderr with the output encoding the runtime has when the engine starts,
+                // so set UTF-8 (what MaperitivePythonOutputStream decodes) before that, whatever the console's encoding is
+                ScriptRuntime runtime = Python.CreateRuntime(new Dictionary<string, object> { { "FullFrames", true } });
+                runtime.IO.SetOutput(Stream.Null, Encoding.UTF8);
+                runtime.IO.SetErrorOutput(Stream.Null, Encoding.UTF8);
+                ScriptEngine newEngine = Python.GetEngine(runtime);
                 newEngine.Runtime.LoadAssembly(typeof(maperipy.App).Assembly);
 
                 this.InitializeFacade(typeof(maperipy.App));

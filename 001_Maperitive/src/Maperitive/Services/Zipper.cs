@@ -47,8 +47,9 @@ namespace Maperitive.Services
             using (ZipOutputStream zipStream = new ZipOutputStream(File.Create(zipFileName)))
             {
                 zipStream.SetLevel(compressionLevel ?? 6);
-                foreach (string fileName in files.Files)
+                foreach (string file in files.Files)
                 {
+                    string fileName = files.BaseDir != null ? Path.Combine(files.BaseDir, file) : file;
                     string entryName = files.BaseDir != null && fileName.StartsWith(files.BaseDir, System.StringComparison.OrdinalIgnoreCase)
                         ? fileName.Substring(files.BaseDir.Length).TrimStart('/', '\\') : Path.GetFileName(fileName);
                     zipStream.PutNextEntry(new ZipEntry(ZipEntry.CleanName(entryName)) { DateTime = File.GetLastWriteTime(fileName) });

@@ -142,11 +142,11 @@ namespace maperipy
                 Karta.Painting.ShapePlacement native;
                 if (placement.Count == 2)
                 {
-                    native = new Karta.Painting.ShapePlacement((float)placement[0], (float)placement[1]);
+                    native = new Karta.Painting.ShapePlacement(Convert.ToSingle(placement[0]), Convert.ToSingle(placement[1]));
                 }
                 else
                 {
-                    native = new Karta.Painting.ShapePlacement((float)placement[0], (float)placement[1], (float)placement[2]);
+                    native = new Karta.Painting.ShapePlacement(Convert.ToSingle(placement[0]), Convert.ToSingle(placement[1]), Convert.ToSingle(placement[2]));
                 }
                 nativePlacements.Add(native);
             }

@@ -89,6 +89,12 @@ namespace Brejc.Common.FileSystem
 
         public void CopyFile(string sourceFileName, string destinationFileName)
         {
+            // Mono empties a file copied onto itself; there is nothing to copy then
+            if (Path.GetFullPath(sourceFileName) == Path.GetFullPath(destinationFileName))
+            {
+                return;
+            }
+
             File.Copy(sourceFileName, destinationFileName, true);
         }
 

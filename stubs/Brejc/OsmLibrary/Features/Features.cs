@@ -120,7 +120,7 @@ namespace Brejc.OsmLibrary.Features
         IFeature Merge(IFeature other);
     }
 
-    public class FeatureElement : IFeaturePointElement, IFeaturePolylineElement, IFeaturePolygonElement
+    public class FeatureElement : IFeatureElement
     {
         public FeatureElement(FeatureElementInfo elementInfo, IPointD2List points)
         {
@@ -132,11 +132,6 @@ namespace Brejc.OsmLibrary.Features
 
         public IPointD2List Points { get; private set; }
 
-        public IPointD2 Point
-        {
-            get { return this.Points[0]; }
-        }
-
         public Bounds2 Bounds
         {
             get
@@ -145,6 +140,35 @@ namespace Brejc.OsmLibrary.Features
                 this.Points.ForEachPoint((x, y) => bounds.ExtendToCover(x, y));
                 return bounds;
             }
+        }
+    }
+
+    public class FeaturePointElement : FeatureElement, IFeaturePointElement
+    {
+        public FeaturePointElement(FeatureElementInfo elementInfo, IPointD2List points)
+            : base(elementInfo, points)
+        {
+        }
+
+        public IPointD2 Point
+        {
+            get { return this.Points[0]; }
+        }
+    }
+
+    public class FeaturePolylineElement : FeatureElement, IFeaturePolylineElement
+    {
+        public FeaturePolylineElement(FeatureElementInfo elementInfo, IPointD2List points)
+            : base(elementInfo, points)
+        {
+        }
+    }
+
+    public class FeaturePolygonElement : FeatureElement, IFeaturePolygonElement
+    {
+        public FeaturePolygonElement(FeatureElementInfo elementInfo, IPointD2List points)
+            : base(elementInfo, points)
+        {
         }
     }
 
@@ -265,7 +289,7 @@ namespace Brejc.OsmLibrary.Features
 
             PointD2List list = new PointD2List(joined.Count);
             joined.ForEach(p => list.AddPoint(p));
-            return new FeatureElement(a.ElementInfo, list);
+            return new FeaturePolylineElement(a.ElementInfo, list);
         }
     }
 
@@ -291,7 +315,7 @@ namespace Brejc.OsmLibrary.Features
             {
                 PointD2List points = new PointD2List(1);
                 points.AddPoint(node.X, node.Y);
-                AddIfInArea(feature.Points, new FeatureElement(new FeatureElementInfo(node), points), area);
+                AddIfInArea(feature.Points, new FeaturePointElement(new FeatureElementInfo(node), points), area);
             }
 
             foreach (OsmWay way in this.osmData.Ways.Where(w => spec.IsSatisfiedBy(w)))
@@ -301,14 +325,13 @@ namespace Brejc.OsmLibrary.Features
 
             foreach (OsmRelation relation in this.osmData.Relations.Where(r => r.IsTagged && spec.IsSatisfiedBy(r)))
             {
-                FeatureElementInfo info = new FeatureElementInfo(relation);
                 bool isArea = relation.HasTag("type", "multipolygon") || relation.HasTag("type", "boundary");
                 foreach (OsmRelationMember member in relation.Members)
                 {
                     if (member.MemberReference.ReferenceType == OsmReferenceType.Way && this.osmData.HasWay(member.MemberReference.ReferenceId))
                     {
                         OsmWay way = this.osmData.GetWay(member.MemberReference.ReferenceId);
-                        this.AddWay(feature, way, info, isArea && way.IsClosed, area);
+                        this.AddWay(feature, way, new FeatureElementInfo(relation), isArea && way.IsClosed, area);
                     }
                 }
             }
@@ -326,12 +349,12 @@ namespace Brejc.OsmLibrary.Features
             return way.HasTag("area", "yes") || !(way.HasTag("highway") || way.HasTag("barrier") || way.HasTag("natural", "coastline"));
         }
 
-        private static void AddIfInArea<T>(IList<T> list, FeatureElement element, Bounds2 area)
+        private static void AddIfInArea<T>(IList<T> list, T element, Bounds2 area)
             where T : IFeatureElement
         {
             if (area == null || area.Intersects(element.Bounds))
             {
-                list.Add((T)(IFeatureElement)element);
+                list.Add(element);
             }
         }
 
@@ -352,15 +375,14 @@ namespace Brejc.OsmLibrary.Features
                 return;
             }
 
-            FeatureElement element = new FeatureElement(info, points);
             if (isArea)
             {
-                AddIfInArea(feature.Polygons, element, area);
+                AddIfInArea<IFeaturePolygonElement>(feature.Polygons, new FeaturePolygonElement(info, points), area);
             }
             else
             {
                 info.Properties["length"] = Wgs84.Length(points);
-                AddIfInArea(feature.Polylines, element, area);
+                AddIfInArea<IFeaturePolylineElement>(feature.Polylines, new FeaturePolylineElement(info, points), area);
             }
         }
     }

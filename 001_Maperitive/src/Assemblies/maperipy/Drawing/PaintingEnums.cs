@@ -29,6 +29,12 @@ namespace maperipy
         ROUND = 2
     }
 
+    public enum PaperOrientation
+    {
+        PORTRAIT = 0,
+        LANDSCAPE = 1
+    }
+
     public interface Zoomable
     {
         double calc(PaintingContext context);

@@ -203,7 +203,7 @@ namespace maperipy.networks {
         
         private IList<long> AddAllPresentNodes(NetworkPath path, Func<long, NetworkNode> nodeFactory) {
             List<long> usedNodes = new List<long>();
-            var nodes = path.nodes;
+            var nodes = path.nodes.Select(x => Convert.ToInt64(x));
             foreach (long node in nodes) {
                 if (CreateNodeIfMissing(node, nodeFactory)) {
                     usedNodes.Add(node);
@@ -254,7 +254,7 @@ namespace maperipy.networks {
         }
         
         public NetworkEdge(NetworkPath path) {
-            _nodes = new List<long>(path.nodes.AsQueryable().Cast<long>());
+            _nodes = new List<long>(path.nodes.Select(x => Convert.ToInt64(x)));
             PythonHelper.Assert(_nodes.Count >= 2, "The edge has to have at least 2 nodes.");
             _layer = path.layer;
             _attr = path.attr;
