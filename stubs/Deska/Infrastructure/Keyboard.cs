@@ -172,7 +172,16 @@ namespace Deska.Infrastructure
 
         private static bool IsTextInputFocused()
         {
+            // without a window manager (Xvfb) there may be no active form: take the form holding the focus
             Control control = Form.ActiveForm;
+            foreach (Form form in Application.OpenForms)
+            {
+                if (control == null && form.ContainsFocus)
+                {
+                    control = form;
+                }
+            }
+
             while (control is ContainerControl && ((ContainerControl)control).ActiveControl != null)
             {
                 control = ((ContainerControl)control).ActiveControl;

@@ -108,7 +108,8 @@ namespace Deska.Mvp
 
         public void HandleEvent(PropertiesEventArgs message)
         {
-            foreach (KeyValuePair<string, Type> pair in this.presenterTypesByVisibilitySetting)
+            // showing a view may remember its setting, so go over a copy
+            foreach (KeyValuePair<string, Type> pair in this.presenterTypesByVisibilitySetting.ToList())
             {
                 if (message.HasOneOf(pair.Key))
                 {
@@ -316,7 +317,13 @@ namespace Deska.Mvp
             this.chest = chest;
         }
 
+        // The dialog is made and run on the GUI thread, also when a task's thread asks for it.
         public string Run<TPresenter>(Action<TPresenter> presenterAction) where TPresenter : IDialogPresenter
+        {
+            return this.chest.Fetch<ISyncContext>().Instance.Run(() => this.RunHere(presenterAction));
+        }
+
+        private string RunHere<TPresenter>(Action<TPresenter> presenterAction) where TPresenter : IDialogPresenter
         {
             using (Lease<TPresenter> lease = this.chest.Fetch<TPresenter>())
             {

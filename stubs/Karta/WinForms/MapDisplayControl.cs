@@ -135,6 +135,7 @@ namespace Karta.WinForms
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
+            this.Focus();
             if (e.Button == MouseButtons.Left)
             {
                 this.dragStart = e.Location;

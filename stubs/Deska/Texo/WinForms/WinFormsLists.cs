@@ -30,6 +30,12 @@ namespace Deska.Texo.WinForms
             button.ToolTipText = this.GetText(tooltipKey, iconName);
             button.Image = WinFormsIcons.Load(iconName);
             button.DisplayStyle = button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
+            if (button.Image == null)
+            {
+                // with the icon missing the button shows the icon's name, so that the narrow toolbox keeps it in sight
+                button.Text = iconName.Split('.')[0];
+            }
+
             ((ToolStrip)this.Control).Items.Add(button);
             return new WinFormsToolboxButton(button);
         }

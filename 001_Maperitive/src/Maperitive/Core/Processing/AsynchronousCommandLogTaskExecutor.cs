@@ -1,7 +1,9 @@
 // Runs a task away from the user interface thread and writes its reports to the command log.
 using System;
 using System.Threading;
+using Brejc.Common.Events;
 using Brejc.Common.Tasks;
+using Deska.EventHandling;
 using log4net;
 
 namespace Maperitive.Processing
@@ -17,19 +19,22 @@ namespace Maperitive.Processing
     /// On a thread with a user interface (one that has a synchronization context) the task runs on a worker thread,
     /// so the window stays responsive. Elsewhere (the console, or a task that starts another task) it runs on
     /// the calling thread, so the caller continues only after the task has finished.
+    /// While a worker thread runs a task, the GUI is told with ApplicationMenuOpened/Closed (task running mode).
     /// </summary>
     public class AsynchronousCommandLogTaskExecutor : IAsynchronousCommandLogTaskExecutor, ITaskExecutionContext
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(AsynchronousCommandLogTaskExecutor));
         private readonly ICommandLog commandLog;
         private readonly IDispatchingTaskExecutionContext dispatchingTaskExecutionContext;
+        private readonly IEventAggregator eventAggregator;
         private int callDepth;
         private volatile bool shouldAbort;
 
-        public AsynchronousCommandLogTaskExecutor(ICommandLog commandLog, IDispatchingTaskExecutionContext dispatchingTaskExecutionContext)
+        public AsynchronousCommandLogTaskExecutor(ICommandLog commandLog, IDispatchingTaskExecutionContext dispatchingTaskExecutionContext, IEventAggregator eventAggregator)
         {
             this.commandLog = commandLog;
             this.dispatchingTaskExecutionContext = dispatchingTaskExecutionContext;
+            this.eventAggregator = eventAggregator;
         }
 
         public int CallDepth
@@ -54,14 +59,16 @@ namespace Maperitive.Processing
 
         public void BeginTask(ITask task)
         {
-            if (SynchronizationContext.Current == null)
+            SynchronizationContext guiContext = SynchronizationContext.Current;
+            if (guiContext == null)
             {
                 this.RunTask(task, true);
                 return;
             }
 
             this.shouldAbort = false;
-            Thread thread = new Thread(() => this.RunOnWorkerThread(task));
+            this.eventAggregator.SendMessage(new GenericGuiEvent(GenericGuiEventType.ApplicationMenuOpened));
+            Thread thread = new Thread(() => this.RunOnWorkerThread(task, guiContext));
             thread.IsBackground = true;
             thread.Name = "Task: " + task.Title;
             thread.Start();
@@ -123,7 +130,7 @@ namespace Maperitive.Processing
             }
         }
 
-        private void RunOnWorkerThread(ITask task)
+        private void RunOnWorkerThread(ITask task, SynchronizationContext guiContext)
         {
             this.dispatchingTaskExecutionContext.RegisterContextForThisThread(this);
             try
@@ -138,6 +145,7 @@ namespace Maperitive.Processing
             finally
             {
                 this.dispatchingTaskExecutionContext.RemoveContextForThisThread();
+                guiContext.Post(s => this.eventAggregator.SendMessage(new GenericGuiEvent(GenericGuiEventType.ApplicationMenuClosed)), null);
             }
         }
 

@@ -64,11 +64,9 @@ namespace Maperitive.Gui.Forms
             this.mainForm.MainMenuStrip = menuStrip;
             this.mainForm.ResumeLayout(true);
 
-            this.mainForm.Load += (s, e) =>
-            {
-                bottomSplit.SplitterDistance = Math.Max(50, bottomSplit.Height * 3 / 4);
-                rightSplit.SplitterDistance = Math.Max(50, rightSplit.Width * 3 / 4);
-            };
+            // the desktop is built when the form is already shown, so the split sizes are known after the layout above
+            bottomSplit.SplitterDistance = Math.Max(50, bottomSplit.Height * 3 / 4);
+            rightSplit.SplitterDistance = Math.Max(50, rightSplit.Width * 3 / 4);
         }
 
         public Form MainForm
