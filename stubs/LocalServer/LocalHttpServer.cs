@@ -26,15 +26,30 @@ namespace LocalServer
         private readonly TcpListener listener;
         private readonly Thread thread;
 
-        /// <summary>Starts the server on a free port of 127.0.0.1.</summary>
-        public LocalHttpServer(string rootDirectory, string osmFile)
+        /// <summary>Starts the server on the port of 127.0.0.1 (a free one for 0).</summary>
+        public LocalHttpServer(string rootDirectory, string osmFile, int port = 0)
         {
             this.rootDirectory = Path.GetFullPath(rootDirectory);
             this.osmFile = osmFile;
-            this.listener = new TcpListener(IPAddress.Loopback, 0);
+            this.listener = new TcpListener(IPAddress.Loopback, port);
             this.listener.Start();
             this.thread = new Thread(this.Serve) { IsBackground = true };
             this.thread.Start();
+        }
+
+        /// <summary>LocalServer.exe &lt;folder&gt; &lt;file.osm&gt; [port]: serves until the process is stopped (Ctrl+C).</summary>
+        public static int Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("Usage: LocalServer.exe <folder> <file.osm> [port (8080)]");
+                return 1;
+            }
+
+            LocalHttpServer server = new LocalHttpServer(args[0], args[1], args.Length > 2 ? int.Parse(args[2], CultureInfo.InvariantCulture) : 8080);
+            Console.WriteLine("Serving {0} and Overpass answers from {1} at {2}", server.rootDirectory, args[1], server.BaseUrl);
+            server.thread.Join();
+            return 0;
         }
 
         public string BaseUrl
