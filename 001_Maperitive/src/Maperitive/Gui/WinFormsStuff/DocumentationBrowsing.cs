@@ -7,7 +7,9 @@ using Deska.Mvp;
 using log4net;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Presenters;
+using Maperitive.Gui.Views;
 using Maperitive.Services;
+using TreasureChest;
 
 namespace Maperitive.Gui.WinFormsStuff
 {
@@ -46,25 +48,34 @@ namespace Maperitive.Gui.WinFormsStuff
         }
     }
 
+    /// <summary>Opens the page in a document tab, or (not in a new window) in the Assistant's browser.</summary>
     public class EmbeddedDocumentationBrowsing : IDocumentationBrowsing
     {
         private readonly IApplicationInfo applicationInfo;
         private readonly IViewsManager viewsManager;
+        private readonly IChest chest;
 
-        public EmbeddedDocumentationBrowsing(IApplicationInfo applicationInfo, IViewsManager viewsManager)
+        public EmbeddedDocumentationBrowsing(IApplicationInfo applicationInfo, IViewsManager viewsManager, IChest chest)
         {
             this.applicationInfo = applicationInfo;
             this.viewsManager = viewsManager;
+            this.chest = chest;
         }
 
         public void OpenDocPage(string pageUrl, bool openInNewWindow)
         {
+            Uri location = DocumentationLocation.GetPageUri(this.applicationInfo, pageUrl);
             if (!openInNewWindow)
             {
+                // the Assistant's view is fetched when a page opens in it: the Assistant itself takes this service
+                using (Lease<IAssistantView> assistant = this.chest.Fetch<IAssistantView>())
+                {
+                    assistant.Instance.WebBrowser.NavigateTo(location);
+                }
+
                 return;
             }
 
-            Uri location = DocumentationLocation.GetPageUri(this.applicationInfo, pageUrl);
             this.viewsManager.ShowDocument<HtmlDocumentPresenter>(new HtmlDocument("Documentation", location));
         }
     }
