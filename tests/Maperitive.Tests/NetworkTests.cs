@@ -226,6 +226,21 @@ namespace Maperitive.Tests
         }
 
         [Fact]
+        public void FtpUploadTakesNamesAndWildcardsInTheCurrentFolder()
+        {
+            using (var run = new ConsoleRun())
+            using (var ftp = new FtpServer(run, 100))
+            {
+                Directory.CreateDirectory(run.PathOf("up"));
+                File.WriteAllText(run.PathOf("up/a.txt"), "a");
+                File.WriteAllText(run.PathOf("up/b.txt"), "b");
+                run.Script("use-script-dir", "change-dir up", ftp.Upload("pwd=p files=a.txt"), ftp.Upload("pwd=p files=*.txt remote-dir=all"));
+                Assert.Equal("a", File.ReadAllText(run.PathOf("ftp/a.txt")));
+                Assert.Equal("b", File.ReadAllText(run.PathOf("ftp/all/b.txt")));
+            }
+        }
+
+        [Fact]
         public void FtpUploadRetriesABusyServerAndStopsOnOtherErrors()
         {
             using (var run = new ConsoleRun())

@@ -6,6 +6,7 @@ using System.IO;
 using Brejc.Common.Commands;
 using Brejc.Common.FileSystem;
 using Brejc.Geometry;
+using TreasureChest;
 
 namespace Maperitive.Scripting.TypeParsers
 {
@@ -43,29 +44,36 @@ namespace Maperitive.Scripting.TypeParsers
         }
     }
 
-    /// <summary>A list of files separated by ';'; a name with wildcards adds the matching files.</summary>
+    /// <summary>A list of files separated by ';'; a name with wildcards adds the matching files. Relative names follow the script's current folder.</summary>
     public class FileSetTypeParser : ICommandArgumentTypeParser
     {
+        private readonly IChest chest;
+
+        public FileSetTypeParser(IChest chest)
+        {
+            this.chest = chest;
+        }
+
         public object Parse(Type type, string text)
         {
             FileSet fileSet = new FileSet();
-            foreach (string entry in text.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            using (Lease<CommandShellContext> shellContext = this.chest.Fetch<CommandShellContext>())
             {
-                string fileName = entry.Trim();
-                if (fileName.IndexOfAny(new[] { '*', '?' }) < 0)
+                foreach (string entry in text.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    fileSet.AddFile(fileName);
-                    continue;
-                }
+                    string fileName = shellContext.Instance.ConvertToFullPath(entry.Trim());
+                    if (fileName.IndexOfAny(new[] { '*', '?' }) < 0)
+                    {
+                        fileSet.AddFile(fileName);
+                        continue;
+                    }
 
-                string directory = Path.GetDirectoryName(fileName);
-                List<string> matches = new List<string>(Directory.GetFiles(
-                    string.IsNullOrEmpty(directory) ? "." : directory,
-                    Path.GetFileName(fileName)));
-                matches.Sort(StringComparer.OrdinalIgnoreCase);
-                foreach (string match in matches)
-                {
-                    fileSet.AddFile(string.IsNullOrEmpty(directory) ? Path.GetFileName(match) : match);
+                    List<string> matches = new List<string>(Directory.GetFiles(Path.GetDirectoryName(fileName), Path.GetFileName(fileName)));
+                    matches.Sort(StringComparer.OrdinalIgnoreCase);
+                    foreach (string match in matches)
+                    {
+                        fileSet.AddFile(match);
+                    }
                 }
             }
 

@@ -21,12 +21,12 @@ namespace Maperitive.ChestInfrastructure
                 .Add<IScriptingParametersRegistry>();
         }
 
-        private static void RegisterCommandArgumentTypeParsers(ICommandArgumentTypeParsersRegistry registry)
+        private void RegisterCommandArgumentTypeParsers(ICommandArgumentTypeParsersRegistry registry)
         {
             registry.RegisterTypeParser<Angular>(new AngularTypeParser());
             registry.RegisterTypeParser<Bounds2>(new Bounds2TypeParser());
             registry.RegisterTypeParser<IGeometryBounds>(new ClippingBoundsTypeParser());
-            registry.RegisterTypeParser<FileSet>(new FileSetTypeParser());
+            registry.RegisterTypeParser<FileSet>(new FileSetTypeParser(this.Chest));
             registry.RegisterTypeParser<GisColor>(new GisColorTypeParser());
             registry.RegisterTypeParser<Uri>(new UriTypeParser());
             registry.RegisterTypeParser<TimeSpan>(new TimeSpanTypeParser());
