@@ -351,6 +351,20 @@ namespace Maperitive.Tests
             }
         }
 
+        [Fact]
+        public void NetworkTakesPythonIntListsOfNodes()
+        {
+            using (var run = Py(
+                "from maperipy.networks import *",
+                "network = Network(4326)",
+                "network.construct([SimpleNetworkPath([11, 15], 0, AttributesDictionary())], lambda id: NetworkNode(id, id, 2 * id))",
+                "bbox = network.get_nodes_bbox([11, 15])",
+                "print('bbox', bbox.min_x, bbox.min_y, bbox.max_x, bbox.max_y, list(NetworkEdge([11, 15], 0, AttributesDictionary()).nodes))"))
+            {
+                Assert.Contains("bbox 11.0 22.0 15.0 30.0 [11, 15]", run.Output);
+            }
+        }
+
         private static ConsoleRun Py(params string[] lines)
         {
             return Py(MapRun.New(), lines);

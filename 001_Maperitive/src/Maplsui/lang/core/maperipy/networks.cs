@@ -97,9 +97,9 @@ namespace maperipy.networks {
             return graph.Edges.AsQueryable().Where(e => edge_filter(e));
         }
 
-        public BoundingBox get_nodes_bbox(IEnumerable<long> nodes) {
+        public BoundingBox get_nodes_bbox(System.Collections.IEnumerable nodes) {
             BoundingBox bbox = new BoundingBox(srid);
-            foreach (long node in nodes) {
+            foreach (long node in nodes.Cast<object>().Select(x => Convert.ToInt64(x))) {
                 NetworkNode actual_node = _nodes[node];
                 bbox.bounding_box.extend_with(actual_node);
             }
@@ -246,8 +246,8 @@ namespace maperipy.networks {
         private BoundingBox bbox;
         private Attributes _attr = new AttributesDictionary();
 
-        public NetworkEdge(IEnumerable<long> nodes, int layer, Attributes attr) {
-            _nodes = new List<long>(nodes);
+        public NetworkEdge(System.Collections.IEnumerable nodes, int layer, Attributes attr) {
+            _nodes = new List<long>(nodes.Cast<object>().Select(x => Convert.ToInt64(x)));
             PythonHelper.Assert(_nodes.Count >= 2, "The edge has to have at least 2 nodes.");
             _layer = layer;
             _attr = attr;
