@@ -106,6 +106,19 @@ namespace Maperitive.Tests
             }
         }
 
+        [Theory]
+        [InlineData("zoom", "zoom")]
+        [InlineData("move-pos x=10", "y")]
+        [InlineData("load-source", "file")]
+        public void ArgumentsNotMarkedOptionalAreRequired(string line, string argument)
+        {
+            using (var run = new ConsoleRun().Script(line))
+            {
+                Assert.Contains("Script parsing error (line 1): Argument '" + argument + "' is missing\nFailed", run.Output);
+                Assert.Equal(1, run.ExitCode);
+            }
+        }
+
         [Fact]
         public void MovePosAndDumpPos()
         {

@@ -138,7 +138,7 @@ namespace Maperitive.Tests
             using (var run = MapRun.New().Map("load-source sample.osm", "load-source walk.gpx", "clear-map", "list-sources", "remove-source"))
             {
                 Assert.Contains("The map is empty", run.Output);
-                Assert.Contains("There is no map source with an index 0", run.Output);
+                Assert.Contains("Argument 'index' is missing", run.Output);
             }
         }
 

@@ -71,7 +71,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Indicates whether to draw the image in the background or foreground layer.
         /// </summary>
-        [UserCommandArgument(Name = "background", Description = "indicates whether the image should be drawn in the background or foreground")]
+        [UserCommandArgument(Name = "background", Description = "indicates whether the image should be drawn in the background or foreground", Optional = true)]
         public bool DrawInBackground
         {
             get { return drawInBackground; }

@@ -39,7 +39,7 @@ namespace Maperitive.Commands
             set { alias = value; }
         }
 
-        [UserCommandArgument(Description = "ruleset index")]
+        [UserCommandArgument(Description = "ruleset index", Optional = true)]
         public int? Index
         {
             get { return index; }

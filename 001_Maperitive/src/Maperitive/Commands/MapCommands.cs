@@ -65,7 +65,7 @@ namespace Maperitive.Commands
 			set { fileName = value; }
 		}
 
-		[UserCommandArgument(Name = "index", Description = "source index")]
+		[UserCommandArgument(Name = "index", Description = "source index", Optional = true)]
 		public int? SourceIndex
 		{
 			get { return sourceIndex; }

@@ -41,15 +41,14 @@ namespace Brejc.Common.Commands
         public bool Optional
         {
             get { return this.optional; }
-            set
-            {
-                this.optional = value;
-                this.IsRequired = !value;
-            }
+            set { this.optional = value; }
         }
 
-        /// <summary>True only where the attribute says <c>Optional = false</c> explicitly.</summary>
-        public bool IsRequired { get; private set; }
+        /// <summary>An argument is required unless the attribute says <c>Optional = true</c>.</summary>
+        public bool IsRequired
+        {
+            get { return !this.optional; }
+        }
 
         /// <summary>The argument that takes a value given without a name.</summary>
         public bool Default { get; set; }
