@@ -59,6 +59,16 @@ namespace Maperitive.Tests
         }
 
         [Fact]
+        public void SetSettingRefusesANonBooleanForABooleanSetting()
+        {
+            using (var run = new ConsoleRun().Script("set-setting name=map.decoration.grid value=notabool"))
+            {
+                Assert.Contains("Invalid value 'notabool' for user setting 'map.decoration.grid' (boolean)\nFailed", run.Output);
+                Assert.Equal(1, run.ExitCode);
+            }
+        }
+
+        [Fact]
         public void ListFontsFiltersFontNames()
         {
             using (var run = new ConsoleRun().Script("list-fonts Sans"))

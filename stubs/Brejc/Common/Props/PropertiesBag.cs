@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Brejc.Common.Events;
+using Brejc.Common.Parsing;
 
 namespace Brejc.Common.Props
 {
@@ -138,15 +139,26 @@ namespace Brejc.Common.Props
             this.SetValue(propertyId, value);
         }
 
+        /// <summary>Parses the text as the property's type; a text the type's parser reports an error for throws a FormatException.</summary>
         private static object ParseText(IPropertyDescriptor descriptor, string text)
         {
+            ParsingContext context = new ParsingContext();
+            object value;
             if (descriptor.HasTypeHandler)
             {
-                return descriptor.TypeHandler.ParseValue(descriptor.Id, text, null);
+                value = descriptor.TypeHandler.ParseValue(descriptor.Id, text, context);
+            }
+            else
+            {
+                value = Activator.CreateInstance(descriptor.NativeType);
+                ((ISelfDescribingType)value).Parse(text, context);
             }
 
-            ISelfDescribingType value = (ISelfDescribingType)Activator.CreateInstance(descriptor.NativeType);
-            value.Parse(text, null);
+            if (context.HasAnyErrorsOrWarnings)
+            {
+                throw new FormatException(context.Errors[0].Message);
+            }
+
             return value;
         }
 
