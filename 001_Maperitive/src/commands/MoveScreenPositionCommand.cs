@@ -21,14 +21,14 @@ namespace Maperitive.Commands
             this.map = mainMapContext.MainMap;
         }
 
-        [UserCommandArgument(Name = "x", Description = "screen X position (-1: move whole screen left, 1: move whole screen right)", Optional = true)]
+        [UserCommandArgument(Name = "x", Description = "screen X position (-1: move whole screen left, 1: move whole screen right)")]
         public double? X
         {
             get { return x; }
             set { x = value; }
         }
 
-        [UserCommandArgument(Name = "y", Description = "screen Y position (-1: move whole screen up, 1: move whole screen down)", Optional = true)]
+        [UserCommandArgument(Name = "y", Description = "screen Y position (-1: move whole screen up, 1: move whole screen down)")]
         public double? Y
         {
             get { return y; }

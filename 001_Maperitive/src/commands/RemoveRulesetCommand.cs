@@ -39,7 +39,7 @@ namespace Maperitive.Commands
             set { alias = value; }
         }
 
-        [UserCommandArgument(Description = "ruleset index", Optional = true)]
+        [UserCommandArgument(Description = "ruleset index")]
         public int? Index
         {
             get { return index; }

@@ -39,10 +39,10 @@ namespace Maperitive.Commands
 			set { this.paperType = value; }
 		}
 
-		[UserCommandArgument(Name = "width", Description = "paper width (in mm)", Optional = true)]
+		[UserCommandArgument(Name = "width", Description = "paper width (in mm)")]
 		public float? Width { get; set; }
 
-		[UserCommandArgument(Name = "height", Description = "paper height (in mm)", Optional = true)]
+		[UserCommandArgument(Name = "height", Description = "paper height (in mm)")]
 		public float? Height { get; set; }
 
 		[UserCommandArgument(Name = "margins", Description = "paper margins (left,top,right,bottom) (in mm)", Optional = true)]

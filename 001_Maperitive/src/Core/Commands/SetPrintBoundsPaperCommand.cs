@@ -25,7 +25,7 @@ namespace Maperitive.Commands
 			this.userSettings = userSettings;
 		}
 
-		[UserCommandArgument(Name = "map-scale", Description = "specifies the map scale to use (optional)", Optional = true)]
+		[UserCommandArgument(Name = "map-scale", Description = "specifies the map scale to use (optional)")]
 		public double? MapScale { get; set; }
 
 		[UserCommandArgument(Name = "center", Description = "specifies the center of the map (x,y) (optional)", Optional = true)]

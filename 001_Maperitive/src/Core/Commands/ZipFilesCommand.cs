@@ -45,7 +45,7 @@ namespace Maperitive.Commands
 		[UserCommandArgument(Name = "base-dir", Description = "base directory to use when zipping", Optional = true)]
 		public string BaseDir { get; set; }
 
-		[UserCommandArgument(Name = "compression", Description = "compression level (from 0 to 9)", Optional = true)]
+		[UserCommandArgument(Name = "compression", Description = "compression level (from 0 to 9)")]
 		public int? CompressionLevel { get; set; }
 
 		[UserCommandArgument(Name = "files", Description = "files to zip")]

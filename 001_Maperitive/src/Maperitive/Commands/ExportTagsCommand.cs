@@ -47,7 +47,7 @@ namespace Maperitive.Commands
             set { fileName = value; }
         }
 
-        [UserCommandArgument(Name = "index", Description = "source index", Optional = true)]
+        [UserCommandArgument(Name = "index", Description = "source index")]
         public int? SourceIndex
         {
             get { return sourceIndex; }

@@ -65,7 +65,7 @@ namespace Maperitive.Commands
         [SuppressMessage("Microsoft.Usage", "CA2227:CollectionPropertiesShouldBeReadOnly")]
         public FileSet Files { get; set; }
 
-        [UserCommandArgument(Name = "parallel", Description = "How many parallel connections to use (the default is 1 connection)", Optional = true)]
+        [UserCommandArgument(Name = "parallel", Description = "How many parallel connections to use (the default is 1 connection)")]
         public int? ParallelConnections { get; set; }
 
         public override bool RequiresUserInput()

@@ -67,7 +67,7 @@ namespace Maperitive.Commands
         /// Gets or sets the data sampling rate.
         /// </summary>
         /// <value>The sample rate.</value>
-        [UserCommandArgument(Name = "sample-rate", Description = "The sample rate to use when fetching original DEM data. Use larger than default 1 if the map area is very big.", Optional = true)]
+        [UserCommandArgument(Name = "sample-rate", Description = "The sample rate to use when fetching original DEM data. Use larger than default 1 if the map area is very big.")]
         public double? SampleRate { get; set; }
 
         /// <inheritdoc />

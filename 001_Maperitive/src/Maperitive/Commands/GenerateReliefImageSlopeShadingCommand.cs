@@ -40,7 +40,7 @@ namespace Maperitive.Commands
 		/// Gets or sets the color of the shading.
 		/// </summary>
 		/// <value>The color of the shading.</value>
-		[UserCommandArgument(Name = "color", Description = "HTML color of the shading", Optional = true)]
+		[UserCommandArgument(Name = "color", Description = "HTML color of the shading")]
 		public GisColor? ShadingColor
 		{
 			get { return this.shadingColor; }
@@ -52,7 +52,7 @@ namespace Maperitive.Commands
 		/// Gets or sets the shading intensity.
 		/// </summary>
 		/// <value>The intensity of the shading.</value>
-		[UserCommandArgument(Name = "intensity", Description = "intensity of the shading", Optional = true)]
+		[UserCommandArgument(Name = "intensity", Description = "intensity of the shading")]
 		public double? ShadingIntensity
 		{
 			get { return this.shadingIntensity; }

@@ -40,7 +40,7 @@ namespace Maperitive.Commands
 		/// Gets or sets the color of the shading.
 		/// </summary>
 		/// <value>The color of the shading.</value>
-		[UserCommandArgument(Name = "color", Description = "HTML color of the shading", Optional = true)]
+		[UserCommandArgument(Name = "color", Description = "HTML color of the shading")]
 		public GisColor? ShadingColor
 		{
 			get { return this.shadingColor; }
@@ -52,7 +52,7 @@ namespace Maperitive.Commands
 		/// Gets or sets the shading intensity.
 		/// </summary>
 		/// <value>The intensity of the shading.</value>
-		[UserCommandArgument(Name = "intensity", Description = "intensity of the shading", Optional = true)]
+		[UserCommandArgument(Name = "intensity", Description = "intensity of the shading")]
 		public double? ShadingIntensity
 		{
 			get { return this.shadingIntensity; }
@@ -64,7 +64,7 @@ namespace Maperitive.Commands
 		/// Gets or sets the sun altitude.
 		/// </summary>
 		/// <value>The sun altitude.</value>
-		[UserCommandArgument(Name = "sun-altitude", Description = "altitude of the sun in degreess above horizon", Optional = true)]
+		[UserCommandArgument(Name = "sun-altitude", Description = "altitude of the sun in degreess above horizon")]
 		public Angular? SunAltitude
 		{
 			get { return this.sunAltitude; }
@@ -76,7 +76,7 @@ namespace Maperitive.Commands
 		/// Gets or sets the sun azimuth, degrees to the east of north.
 		/// </summary>
 		/// <value>The sun azimuth.</value>
-		[UserCommandArgument(Name = "sun-azimuth", Description = "azimuth of the sun in degrees to the east of north", Optional = true)]
+		[UserCommandArgument(Name = "sun-azimuth", Description = "azimuth of the sun in degrees to the east of north")]
 		public Angular? SunAzimuth
 		{
 			get { return this.sunAzimuth; }

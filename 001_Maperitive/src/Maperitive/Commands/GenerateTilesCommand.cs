@@ -91,7 +91,7 @@ namespace Maperitive.Commands
 		/// Gets or sets a value indicating whether to use tiles fingerprinting.
 		/// </summary>
 		/// <value><c>true</c> if tile fingerprinting will be used; otherwise, <c>false</c>.</value>
-		[UserCommandArgument(Name = "use-fprint", Description = "specifies whether to use tile fingerprinting to determine if a tile has changed.", Optional = true)]
+		[UserCommandArgument(Name = "use-fprint", Description = "specifies whether to use tile fingerprinting to determine if a tile has changed.")]
 		public bool? UseFingerprinting { get; set; }
 
 		/// <summary>
@@ -101,21 +101,21 @@ namespace Maperitive.Commands
 		/// <value>
 		/// <c>true</c> if tiles partially covered by the border are excluded; otherwise, <c>false</c>.
 		/// </value>
-		[UserCommandArgument(Name = "exclude-partial", Description = "specifies whether to use exclude tiles which are only partially covered by the border (these tiles are included by default).", Optional = true)]
+		[UserCommandArgument(Name = "exclude-partial", Description = "specifies whether to use exclude tiles which are only partially covered by the border (these tiles are included by default).")]
 		public bool? ExcludePartialTiles { get; set; }
 
 		/// <summary>
 		/// Gets or sets a subpixel precision rate.
 		/// </summary>
 		/// <value>The subpixel precision rate.</value>
-		[UserCommandArgument(Name = "subpixel", Description = "the rate of subpixel precision (integer value >= 1; the default value 1 means no subpixel precision)", Optional = true)]
+		[UserCommandArgument(Name = "subpixel", Description = "the rate of subpixel precision (integer value >= 1; the default value 1 means no subpixel precision)")]
 		public int? SubpixelPrecision { get; set; }
 		
 		/// <summary>
 		/// Gets or sets the resolution multiplier.
 		/// </summary>
 		/// <value>The rate of tile resolution.</value>
-		[UserCommandArgument(Name = "resolution", Description = "the rate of tile resolution (integer value >= 1; the default value 1 means standard resolution - 256x256 pixels)", Optional = true)]
+		[UserCommandArgument(Name = "resolution", Description = "the rate of tile resolution (integer value >= 1; the default value 1 means standard resolution - 256x256 pixels)")]
 		public int? Resolution { get; set; }
 		
 		/// <summary>

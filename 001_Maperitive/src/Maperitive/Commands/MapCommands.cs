@@ -65,7 +65,7 @@ namespace Maperitive.Commands
 			set { fileName = value; }
 		}
 
-		[UserCommandArgument(Name = "index", Description = "source index", Optional = true)]
+		[UserCommandArgument(Name = "index", Description = "source index")]
 		public int? SourceIndex
 		{
 			get { return sourceIndex; }

@@ -167,9 +167,10 @@ namespace Brejc.Common.Commands
             get { return this.attribute.Hidden; }
         }
 
+        // an argument of a nullable type is left out as null
         public bool IsRequired
         {
-            get { return this.attribute.IsRequired; }
+            get { return this.attribute.IsRequired && Nullable.GetUnderlyingType(this.property.PropertyType) == null; }
         }
 
         public Type ArgumentType

@@ -44,7 +44,7 @@ namespace Brejc.Common.Commands
             set { this.optional = value; }
         }
 
-        /// <summary>An argument is required unless the attribute says <c>Optional = true</c>.</summary>
+        /// <summary>An argument is required unless the attribute says <c>Optional = true</c> (or its type is nullable, see CommandArgumentInfo).</summary>
         public bool IsRequired
         {
             get { return !this.optional; }

@@ -64,7 +64,7 @@ namespace Maperitive.Commands
 
         public Bounds2 CoordsBounds { get; set; }
 
-        [UserCommandArgument(Name = "zoom", Description = "zoom level", Optional = true)]
+        [UserCommandArgument(Name = "zoom", Description = "zoom level")]
         public double? Zoom
         {
             get
@@ -111,7 +111,7 @@ namespace Maperitive.Commands
             Optional = true)]
         public bool CopyImages { get; set; }
 
-        [UserCommandArgument(Name = "map-scale", Description = "map scale to use when exporting", Optional = true)]
+        [UserCommandArgument(Name = "map-scale", Description = "map scale to use when exporting")]
         public double? MapScale
         {
             get

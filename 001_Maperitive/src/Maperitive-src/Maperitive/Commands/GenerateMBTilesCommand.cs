@@ -82,21 +82,21 @@ namespace Maperitive.Commands
             set;
         } = 32;
 
-        [UserCommandArgument(Name = "exclude-partial", Description = "specifies whether to use exclude tiles which are only partially covered by the border (these tiles are included by default).", Optional = true)]
+        [UserCommandArgument(Name = "exclude-partial", Description = "specifies whether to use exclude tiles which are only partially covered by the border (these tiles are included by default).")]
         public bool? ExcludePartialTiles
         {
             get;
             set;
         }
 
-        [UserCommandArgument(Name = "subpixel", Description = "the rate of subpixel precision (integer value >= 1; the default value 1 means no subpixel precision)", Optional = true)]
+        [UserCommandArgument(Name = "subpixel", Description = "the rate of subpixel precision (integer value >= 1; the default value 1 means no subpixel precision)")]
         public int? SubpixelPrecision
         {
             get;
             set;
         }
 
-        [UserCommandArgument(Name = "resolution", Description = "the rate of tile resolution (integer value >= 1; the default value 1 means standard resolution - 256x256 pixels)", Optional = true)]
+        [UserCommandArgument(Name = "resolution", Description = "the rate of tile resolution (integer value >= 1; the default value 1 means standard resolution - 256x256 pixels)")]
         public int? Resolution
         {
             get;

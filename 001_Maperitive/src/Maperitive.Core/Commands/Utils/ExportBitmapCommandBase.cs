@@ -74,7 +74,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Gets or sets the bitmap.
         /// </summary>
-        [UserCommandArgument(Name = "width", Description = "bitmap width", Optional = true)]
+        [UserCommandArgument(Name = "width", Description = "bitmap width")]
         public int? BitmapWidth
         {
             get
@@ -90,7 +90,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Gets or sets the height of the bitmap.
         /// </summary>
-        [UserCommandArgument(Name = "height", Description = "bitmap height", Optional = true)]
+        [UserCommandArgument(Name = "height", Description = "bitmap height")]
         public int? BitmapHeight
         {
             get
@@ -106,7 +106,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Gets or sets map scale.
         /// </summary>
-        [UserCommandArgument(Name = "map-scale", Description = "map scale to use when exporting", Optional = true)]
+        [UserCommandArgument(Name = "map-scale", Description = "map scale to use when exporting")]
         public double? MapScale
         {
             get
@@ -122,7 +122,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Gets or sets the graphics scale.
         /// </summary>
-        [UserCommandArgument(Name = "scale", Description = "graphics scale to use when exporting", Optional = true)]
+        [UserCommandArgument(Name = "scale", Description = "graphics scale to use when exporting")]
         public float? Scale
         {
             get
@@ -138,7 +138,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Gets or sets the subpixel precision rate (higher value means higher quality and slower rendering).
         /// </summary>
-        [UserCommandArgument(Name = "subpixel", Description = "the rate of subpixel precision (integer value >= 1; the default value 1 means no subpixel precision)", Optional = true)]
+        [UserCommandArgument(Name = "subpixel", Description = "the rate of subpixel precision (integer value >= 1; the default value 1 means no subpixel precision)")]
         public int? SubpixelPrecision
         {
             get
@@ -154,7 +154,7 @@ namespace Maperitive.Commands
         /// <summary>
         /// Gets or sets the DPI.
         /// </summary>
-        [UserCommandArgument(Name = "dpi", Description = "DPI to use when exporting", Optional = true)]
+        [UserCommandArgument(Name = "dpi", Description = "DPI to use when exporting")]
         public float? Dpi
         {
             get
@@ -171,7 +171,7 @@ namespace Maperitive.Commands
         /// Gets or sets the zoom.
         /// </summary>
         /// <value></value>
-        [UserCommandArgument(Name = "zoom", Description = "zoom level to use when exporting", Optional = true)]
+        [UserCommandArgument(Name = "zoom", Description = "zoom level to use when exporting")]
         public double? Zoom
         {
             get

@@ -38,10 +38,10 @@ namespace Maperitive.Commands
             }
         }
 
-        [UserCommandArgument(Name = "max-ele", Description = "maximum elevation (inclusive) up to which Maperitive will look for contours.", Optional = true)]
+        [UserCommandArgument(Name = "max-ele", Description = "maximum elevation (inclusive) up to which Maperitive will look for contours.")]
         public int? MaxElevation { get; set; }
 
-        [UserCommandArgument(Name = "min-ele", Description = "minimum elevation from which Maperitive will start looking for contours. Example: set to 1 if you don't want relief contours at elevation 0.", Optional = true)]
+        [UserCommandArgument(Name = "min-ele", Description = "minimum elevation from which Maperitive will start looking for contours. Example: set to 1 if you don't want relief contours at elevation 0.")]
         public int? MinElevation { get; set; }
 
         public override void Execute(Brejc.Common.Tasks.ITaskExecutionContext context)
