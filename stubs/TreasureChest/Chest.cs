@@ -31,6 +31,16 @@ namespace TreasureChest
             this.RegisterInstance(this, typeof(IChestMaster), typeof(IChest));
         }
 
+        /// <summary>
+        /// Raised for each component the chest creates, with its registered implementation type.
+        /// </summary>
+        public event Action<Type, object> ComponentCreated;
+
+        /// <summary>
+        /// Raised for each component the chest destroys (a returned transient, a singleton when the chest is disposed).
+        /// </summary>
+        public event Action<Type, object> ComponentDestroyed;
+
         public ServicesRegistry ServicesRegistry
         {
             get { return this.servicesRegistry; }
@@ -253,6 +263,7 @@ namespace TreasureChest
                 action(instance);
             }
 
+            this.ComponentCreated?.Invoke(registration.ImplType ?? instance.GetType(), instance);
             return instance;
         }
 
@@ -285,6 +296,8 @@ namespace TreasureChest
             {
                 disposable.Dispose();
             }
+
+            this.ComponentDestroyed?.Invoke(registration.ImplType ?? instance.GetType(), instance);
         }
 
         private void RegisterInstance(object instance, params Type[] serviceTypes)

@@ -150,5 +150,17 @@ namespace Maperitive.Tests
                 Assert.Contains("Ctrl+H (global): go-home", run.Output);
             }
         }
+
+        [Fact]
+        public void DumpEntrailsCountsTheChestsComponents()
+        {
+            using (var run = new ConsoleRun().Script("dump-entrails", "move-pos x=10 y=20", "dump-entrails"))
+            {
+                Assert.Contains("Active components:", run.Output);
+                Assert.Contains("Karta.Map : 1", run.Output);
+                Assert.Contains("Maperitive.Commands.MovePositionCommand : 1", run.Output);
+                Assert.Contains("Maperitive.Commands.DumpEntrailsCommand : 2", run.Output);
+            }
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace Maperitive.Infrastructure
         /// <typeparam name="TService">The type of the service.</typeparam>
         /// <param name="windsorContainer">The windsor container.</param>
         /// <returns>The current container.</returns>
-        public static IWindsorContainer Singleton<TInterface, TService>(this IWindsorContainer windsorContainer) where TService : class, TInterface 
+        public static IWindsorContainer Singleton<TInterface, TService>(this IWindsorContainer windsorContainer) where TService : class, TInterface where TInterface : class
         {
             windsorContainer.Register(Component.For<TInterface>().ImplementedBy<TService>());
             return windsorContainer;
@@ -104,7 +104,7 @@ namespace Maperitive.Infrastructure
         /// <typeparam name="TImplementation">The type of the implementation.</typeparam>
         /// <param name="container">The container.</param>
         /// <returns></returns>
-        public static IWindsorContainer Transient<TService, TImplementation>(this IWindsorContainer container) where TImplementation : TService
+        public static IWindsorContainer Transient<TService, TImplementation>(this IWindsorContainer container) where TImplementation : TService where TService : class
         {
             container.Register(Component.For<TService>().ImplementedBy<TImplementation>().LifeStyle.Transient);
             return container;
@@ -118,7 +118,7 @@ namespace Maperitive.Infrastructure
         /// <param name="container">The container.</param>
         /// <param name="name">The name.</param>
         /// <returns></returns>
-        public static IWindsorContainer Transient<TService, TImplementation>(this IWindsorContainer container, string name) where TImplementation : TService
+        public static IWindsorContainer Transient<TService, TImplementation>(this IWindsorContainer container, string name) where TImplementation : TService where TService : class
         {
             container.Register(Component.For<TService>().ImplementedBy<TImplementation>().Named(name).LifeStyle.Transient);
             return container;

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using Brejc.Common.Commands;
+using Brejc.Common.Tasks;
 using Castle.MicroKernel;
 using Castle.Windsor;
 using Maperitive.Infrastructure;
@@ -9,8 +11,8 @@ namespace Maperitive.Commands
 	/// <summary>
 	/// Dumps the container's component counts to the command log.
 	/// </summary>
-	[MaperitiveCommand(Alias = CommandAlias, Description = "dumps Mapertivie's entrails to the command log (for debugging purposes)")]
-	public class DumpEntrailsCommand : CommandBase
+	[UserCommand(Alias = CommandAlias, Description = "dumps Mapertivie's entrails to the command log (for debugging purposes)")]
+	public class DumpEntrailsCommand : UserCommandBase
 	{
 		public const string CommandAlias = "dump-entrails";
 		private readonly IWindsorContainer windsorContainer;
@@ -21,7 +23,7 @@ namespace Maperitive.Commands
 		}
 
 		[SuppressMessage("Microsoft.Performance", "CA1800:DoNotCastUnnecessarily")]
-		public override void Execute(CommandExecutionContext context)
+		public override void Execute(ITaskExecutionContext context)
 		{
 			foreach (IFacility facility in this.windsorContainer.Kernel.GetFacilities())
 			{
@@ -32,14 +34,14 @@ namespace Maperitive.Commands
 			}
 		}
 
-		private static void DumpComponentCount(CommandExecutionContext context, ComponentCountingFacility facility)
+		private static void DumpComponentCount(ITaskExecutionContext context, ComponentCountingFacility facility)
 		{
 			DumpComponentCountFor(context, facility, "Active components:", x => x.ListActiveComponents());
 			DumpComponentCountFor(context, facility, "Created components:", x => x.ListCreatedComponents());
 			DumpComponentCountFor(context, facility, "Destroyed components:", x => x.ListDestroyedComponents());
 		}
 
-		private static void DumpComponentCountFor(CommandExecutionContext context, ComponentCountingFacility facility, string text, 
+		private static void DumpComponentCountFor(ITaskExecutionContext context, ComponentCountingFacility facility, string text, 
 			System.Func<ComponentCountingFacility, IList<KeyValuePair<string,int>>> func)
 		{
 			context.Write(text);

@@ -7,6 +7,7 @@ using Deska.Texo.Menus;
 using Karta.Scripting.Parameters;
 using Maperitive.Commands;
 using Maperitive.Gui.Presenters;
+using Maperitive.Infrastructure;
 using Maperitive.Processing;
 using Maperitive.Services;
 using Maperitive.Services.MapDataSourceLoading;
@@ -37,6 +38,7 @@ namespace Maperitive.ChestInfrastructure
             base.Initialize(chest);
 
             // explicit registration
+            chest.AddInstance(ChestEventsKernel.CreateCountingContainer(chest));
 
             chest.AddFactory<IAppDiagnosticsFactory>()
                 .AddFactory<ICommandFactory>()
