@@ -11,12 +11,12 @@ namespace Maperitive.Gui.Services
         /// Hides the notice view.
         /// </summary>
         /// <param name="noticeView">The notice view.</param>
-        void HideNotice(INoticeView noticeView);
+        void HideNotice(ITopNoticeView noticeView);
 
         /// <summary>
         /// Shows the notice view.
         /// </summary>
         /// <param name="noticeView">The notice view.</param>
-        void ShowNotice(INoticeView noticeView);
+        void ShowNotice(ITopNoticeView noticeView);
     }
 }

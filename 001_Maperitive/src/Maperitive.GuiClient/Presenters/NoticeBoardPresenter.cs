@@ -7,31 +7,31 @@ namespace Maperitive.Gui.Presenters
 {
 	public class NoticeBoardPresenter : INoticeBoard
 	{
-		private List<INoticeView> shownNoticeViews = new List<INoticeView>();
-		private readonly INoticeBoardView view;
-		public NoticeBoardPresenter(INoticeBoardView view)
+		private List<ITopNoticeView> shownNoticeViews = new List<ITopNoticeView>();
+		private readonly INoticeboardView view;
+		public NoticeBoardPresenter(INoticeboardView view)
 		{
 			this.view = view;
 		}
 
-		public void HideNotice(INoticeView noticeView)
+		public void HideNotice(ITopNoticeView noticeView)
 		{
 			if (this.shownNoticeViews.Remove(noticeView))
 			{
 				this.view.RemoveNoticeView(noticeView);
 				if (this.shownNoticeViews.Count == 0)
 				{
-					this.view.HideNoticeBoard();
+					this.view.HideNoticeboard();
 				}
 			}
 		}
 
-		public void ShowNotice(INoticeView noticeView)
+		public void ShowNotice(ITopNoticeView noticeView)
 		{
 			this.view.AddNoticeView(noticeView);
 			if (this.shownNoticeViews.Count == 0)
 			{
-				this.view.ShowNoticeBoard();
+				this.view.ShowNoticeboard();
 			}
 			this.shownNoticeViews.Add(noticeView);
 		}

@@ -1,5 +1,6 @@
 using System;
 using Brejc.Common.FileSystem;
+using Deska.Theming;
 using Maperitive.Gui.Services;
 
 namespace Maperitive.Gui.Views.Notices

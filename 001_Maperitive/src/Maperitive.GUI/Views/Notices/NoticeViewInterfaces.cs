@@ -8,4 +8,8 @@ namespace Maperitive.Gui.Views.Notices
     public interface IIntroNoticeView : ITopNoticeView
     {
     }
+
+    public interface ICommonNoticeView : ITopNoticeView
+    {
+    }
 }

@@ -36,7 +36,7 @@ namespace Maperitive.Gui.Presenters.Notices
 			this.SubscribeToCloseButtonClickedEvent();
 			this.View.InstallButtonClicked += OnInstallButtonClicked;
 			this.View.SetMessage("The new version of Maperitive has been downloaded. Click on the Install button (the application will restart automatically, but please give it some time).");
-			this.View.ShowNotice();
+			this.View.ShowNotice("InstallNewVersion");
 		}
 
 		private void OnInstallButtonClicked(object sender, EventArgs e)

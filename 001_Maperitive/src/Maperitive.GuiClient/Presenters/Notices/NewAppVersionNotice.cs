@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Brejc.Common.Tasks;
 using log4net;
 using Maperitive.Gui.Views.Notices;
 using Maperitive.Processing;
@@ -49,7 +50,7 @@ namespace Maperitive.Gui.Presenters.Notices
 			this.SubscribeToCloseButtonClickedEvent();
 			this.View.DownloadButtonClicked += this.OnDownloadButtonClicked;
 			this.View.SetMessage("A new version of Maperitive is out ({0}).", this.versionInfo.Version);
-			this.View.ShowNotice();
+			this.View.ShowNotice("NewAppVersion");
 		}
 
 		private void OnDownloadButtonClicked(object sender, EventArgs e)
@@ -58,7 +59,7 @@ namespace Maperitive.Gui.Presenters.Notices
 			// Download update
 			this.downloadFileTask.Url = new Uri(this.versionInfo.UpdateLocation);
 			this.downloadFileTask.DownloadSuccessfulAction = this.OnDownloadSuccessful;
-			ITaskExecutor executor = this.taskExecutorFactory.CreateExecutorForTask(this.downloadFileTask);
+			ITaskExecutor executor = this.taskExecutorFactory.CreateExecutorForTask(this.downloadFileTask, true);
 			executor.BeginTask(this.downloadFileTask);
 		}
 

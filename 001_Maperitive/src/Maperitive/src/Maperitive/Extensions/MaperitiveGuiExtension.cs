@@ -21,6 +21,8 @@ using Maperitive.Gui.Presenters.Notices;
 using Maperitive.Gui.Services;
 using Maperitive.Gui.Views;
 using Maperitive.Gui.Views.Notices;
+using IInstallNewVersionNotice = Maperitive.Gui.Presenters.AppUpdatePresenters.IInstallNewVersionNotice;
+using INewAppVersionNotice = Maperitive.Gui.Presenters.AppUpdatePresenters.INewAppVersionNotice;
 using Maperitive.Gui.WinFormsStuff;
 using Maperitive.Scripting;
 using Maperitive.Services;

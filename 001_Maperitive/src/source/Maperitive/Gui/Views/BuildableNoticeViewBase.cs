@@ -7,13 +7,14 @@ using Brejc.Common.FileSystem;
 using Deska;
 using Deska.FluentWindows;
 using Deska.FluentWindows.BuildingBlocks;
+using Deska.Theming;
 using Maperitive.Gui.Models;
 using Maperitive.Gui.Services;
 using Maperitive.Gui.Views.Notices;
 
 namespace Maperitive.Gui.Views
 {
-	public abstract class BuildableNoticeViewBase : INoticeView, IBuildableView
+	public abstract class BuildableNoticeViewBase : ITopNoticeView, IBuildableView
 	{
 		public event EventHandler CloseButtonClicked;
 
@@ -55,7 +56,7 @@ namespace Maperitive.Gui.Views
 			this.noticeBoard.HideNotice(this);
 		}
 
-		public void ShowNotice()
+		public void ShowNotice(string noticeId)
 		{
 			this.noticeBoard.ShowNotice(this);
 		}

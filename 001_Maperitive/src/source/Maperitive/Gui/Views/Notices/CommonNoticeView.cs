@@ -1,4 +1,5 @@
 using Brejc.Common.FileSystem;
+using Deska.Theming;
 using Maperitive.Gui.Services;
 
 namespace Maperitive.Gui.Views.Notices
