@@ -90,6 +90,17 @@ namespace Maperitive.Tests
         }
 
         [Fact]
+        public void OsmFilesLoadThroughTheRegisteredLoaderAndRecognizer()
+        {
+            using (var run = MapRun.New().Map("load-source sample.osm", "dump-entrails"))
+            {
+                Assert.Contains("Maperitive.Services.MapDataSourceLoading.MapDataSourceFileRecognizer : 1", run.Output);
+                Assert.Contains("Maperitive.Services.MapDataSourceLoading.OsmXmlFileLoader : 1", run.Output);
+                Assert.DoesNotContain("Maperitive.Services.OsmFileLoader", run.Output);
+            }
+        }
+
+        [Fact]
         public void LoadingNeedsAnActiveRuleset()
         {
             using (var run = MapRun.New())

@@ -1,4 +1,5 @@
 using System;
+using Brejc.Common.Tasks;
 using Karta;
 using Karta.DataSources;
 using Maperitive.Services.Watchers;
@@ -39,9 +40,11 @@ namespace Maperitive.Services
         /// <returns>
         /// An initialized and loaded instance of <see cref="IMapDataSource" />
         /// </returns>
-        public IMapDataSource Load(string fileName)
+        public IMapDataSource Load(string fileName, ITaskExecutionContext context)
         {
-            return this.mapDataSourceFactory.CreateOsmFileMapDataSource(fileName, this.rulesetsRegistry.ActiveRuleset);
+            OsmFileMapDataSource mapDataSource = this.mapDataSourceFactory.CreateOsmFileMapDataSource();
+            mapDataSource.LoadXmlFile(fileName, context);
+            return mapDataSource;
         }
 
         public IUpdateWatcher GetUpdateWatcher(IMapDataSource mapDataSource)

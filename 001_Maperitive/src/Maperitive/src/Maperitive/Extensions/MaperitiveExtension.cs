@@ -90,7 +90,7 @@ namespace Maperitive.ChestInfrastructure
 
             chest.AddCustom.ForEachClass(t => commandType.IsAssignableFrom(t) || taskType.IsAssignableFrom(t)).Do(
                 (c, x) => RegisterCommandOrTask(x)).AddCustom.ForEachClass(
-                t => (mapDataSourceFileLoaderType.IsAssignableFrom(t) || mapDataSourceFileTypeRegistrationType.IsAssignableFrom(t))).Do(
+                t => (mapDataSourceFileLoaderType.IsAssignableFrom(t) || mapDataSourceFileTypeRegistrationType.IsAssignableFrom(t)) && t != typeof(OsmFileLoader)).Do(
                 (c, x) => RegisterMapDataSourceType(x));
         }
 
