@@ -99,7 +99,7 @@ namespace Maperitive
 			{
 				return;
 			}
-			this.log.Write(this, message, args);
+			this.log.Write(this.depth, Brejc.Common.Tasks.TaskReportVerbosityLevel.Normal, string.Format(System.Globalization.CultureInfo.InvariantCulture, message, args));
 		}
 	}
 }

@@ -51,7 +51,7 @@ namespace Maperitive.Services
 			{
 				foreach (string key in settings.EnumerateProperties())
 				{
-					output.WriteLine("{0} = {1}", key, settings[key]);
+					output.WriteLine("{0} = {1}", key, settings.GetValue(key));
 				}
 				this.fileSystem.SaveToFile(this.SettingsFileName, output.ToString(), new UTF8Encoding(false));
 			}

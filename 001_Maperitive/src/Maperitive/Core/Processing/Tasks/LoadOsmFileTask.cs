@@ -2,7 +2,7 @@ using Brejc.Common.Tasks;
 
 namespace Maperitive.Processing.Tasks
 {
-    public class LoadOsmFileTask : TaskBase
+    public abstract class LoadOsmFileTask : TaskBase
     {
         public override TaskType TaskType
         {

@@ -57,7 +57,7 @@ namespace Maperitive.ChestInfrastructure
                 .Add<IDetailedHumanReadableCommandDescriptor>()
                 .Add<IMapDataLayerRegistryParameter>()
                 .Add<IOneLinerHumanReadableCommandDescriptor>()
-                .Add<IMapDataSourceFileRecognizer>()
+                .Add<IMapDataSourceFileRecognizer, Maperitive.Services.MapDataSourceLoading.MapDataSourceFileRecognizer>()
                 .Add<IMapDataSourceFileTypesRegistry>()
                 .Add<IMaperitiveConfiguration, MaperitiveConfiguration>()
                 .Add<MappingShellContext>()
