@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Castle.Core;
 using Castle.MicroKernel;
-using Castle.MicroKernel.Exceptions;
 using Castle.MicroKernel.Facilities;
 using Castle.MicroKernel.Registration;
 using log4net;

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Castle.Core;
 using Castle.Core.Configuration;
 using Castle.MicroKernel;
-using Castle.MicroKernel.Exceptions;
 using log4net;
 using Brejc.Common.Props;
 using Maperitive.Services;
