@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using Castle.MicroKernel;
-using Castle.MicroKernel.Facilities.TypedFactory;
+using Castle.Facilities.TypedFactory;
 
 namespace Maperitive.Infrastructure
 {
@@ -16,7 +16,7 @@ namespace Maperitive.Infrastructure
 			this.defaultSelector = defaultSelector;
 		}
 
-		public TypedFactoryComponent SelectComponent(MethodInfo method, Type type, object[] arguments)
+		public Func<IKernelInternal, IReleasePolicy, object> SelectComponent(MethodInfo method, Type type, object[] arguments)
 		{
 			throw new NotImplementedException();
 		}
