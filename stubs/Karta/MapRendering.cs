@@ -14,9 +14,6 @@ namespace Karta
         Near = 0,
         Center = 1,
         Far = 2,
-        NEAR = Near,
-        CENTER = Center,
-        FAR = Far,
     }
 
     [Flags]

@@ -140,12 +140,6 @@ namespace TreasureChest
             return this;
         }
 
-        public IChestFilling AddInstance(object instance)
-        {
-            this.RegisterInstance(instance, instance.GetType());
-            return this;
-        }
-
         public IChestFilling AddFactory<TFactory>() where TFactory : class
         {
             ServiceRegistration registration = this.Register(typeof(TFactory), new SingletonLifestyle(this), typeof(TFactory));

@@ -34,8 +34,6 @@ namespace TreasureChest
 
         IChestFilling AddInstance<T>(T instance);
 
-        IChestFilling AddInstance(object instance);
-
         IChestFilling AddFactory<TFactory>() where TFactory : class;
 
         IChestFilling AddRegistration(ServiceRegistration registration);

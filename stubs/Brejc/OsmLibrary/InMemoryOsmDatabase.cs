@@ -17,10 +17,6 @@ namespace Brejc.OsmLibrary
 
         int NodesCount { get; }
 
-        int WaysCount { get; }
-
-        int RelationsCount { get; }
-
         IEnumerable<OsmBoundingBox> BoundingBoxes { get; }
 
         /// <summary>
@@ -80,16 +76,6 @@ namespace Brejc.OsmLibrary
         public int NodesCount
         {
             get { return this.nodes.Count; }
-        }
-
-        public int WaysCount
-        {
-            get { return this.ways.Count; }
-        }
-
-        public int RelationsCount
-        {
-            get { return this.relations.Count; }
         }
 
         public IEnumerable<OsmBoundingBox> BoundingBoxes

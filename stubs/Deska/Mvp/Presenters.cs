@@ -216,23 +216,15 @@ namespace Deska.Mvp
     public abstract class MainAppPresenterBase<TView> : ScreenPresenterBase<TView>, IMainAppPresenter, IListener<GenericGuiEvent>
         where TView : IMainAppView
     {
-        private readonly IEventAggregator eventAggregator;
-
         protected MainAppPresenterBase(TView view, IEventAggregator eventAggregator)
             : base(view)
         {
-            this.eventAggregator = eventAggregator;
             view.Shown += this.OnShown;
             eventAggregator.Subscribe(this);
             eventAggregator.Subscribe(view);
         }
 
         protected bool InTaskRunningMode { get; set; }
-
-        protected IEventAggregator EventAggregator
-        {
-            get { return this.eventAggregator; }
-        }
 
         public virtual void Run()
         {

@@ -6,9 +6,6 @@ namespace Karta.Painting
         Outline = 0,
         Fill = 1,
         Both = 2,
-        OUTLINE = Outline,
-        FILL = Fill,
-        BOTH = Both,
     }
 
     public enum LineCap
@@ -16,9 +13,6 @@ namespace Karta.Painting
         Flat = 0,
         Round = 1,
         Square = 2,
-        NONE = Flat,
-        ROUND = Round,
-        SQUARE = Square,
     }
 
     public enum LineJoin
@@ -26,9 +20,6 @@ namespace Karta.Painting
         Bevel = 0,
         Miter = 1,
         Round = 2,
-        BEVEL = Bevel,
-        MITER = Miter,
-        ROUND = Round,
     }
 
     public enum DashStyle

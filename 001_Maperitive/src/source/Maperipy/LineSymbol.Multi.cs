@@ -13,14 +13,6 @@ namespace maperipy
             }
         }
 
-        private void PaintMultiPolygon(PaintingContext context, MapProjection proj, Polygon polygon)
-        {
-            if (polygon != null)
-            {
-                this.PaintPolygon(context, proj, polygon);
-            }
-        }
-
         private void PaintMultiPolygon(PaintingContext context, MapProjection proj, MultiPolygon multiPolygon)
         {
             foreach (Polygon polygon in (IEnumerable)multiPolygon)

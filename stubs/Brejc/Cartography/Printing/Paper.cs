@@ -134,15 +134,6 @@ namespace Brejc.Cartography.Printing
             get { return this.PaperHeight - this.Margins.Top - this.Margins.Bottom; }
         }
 
-        public Paper Clone()
-        {
-            Paper clone = new Paper();
-            clone.Size = this.Size;
-            clone.Margins = this.Margins;
-            clone.Orientation = this.Orientation;
-            return clone;
-        }
-
         public string TypeHumanName
         {
             get { return "paper"; }

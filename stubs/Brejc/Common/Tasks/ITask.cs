@@ -1,7 +1,7 @@
 // Stand-in for the missing Brejc.Common library: tasks, their kinds and their executors.
 namespace Brejc.Common.Tasks
 {
-    /// <summary>How a task is run. Both name sets are here: Interactive and Inline are the older names.</summary>
+    /// <summary>How a task is run.</summary>
     public enum TaskType
     {
         Background,
@@ -9,8 +9,6 @@ namespace Brejc.Common.Tasks
         LongRunning,
         UserInterfaceInteractive,
         ScriptOperation,
-        Interactive = Asynchronous,
-        Inline = ScriptOperation,
     }
 
     public interface ITask

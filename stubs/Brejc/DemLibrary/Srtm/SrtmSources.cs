@@ -1,12 +1,11 @@
 // Stand-in for the missing Brejc.DemLibrary library: DEM sources made of SRTM .hgt tiles (1 or 3 arc-seconds,
-// big-endian int16, north row first), read from a local folder and downloaded into a cache when missing.
+// big-endian int16, north row first), read from a local folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
 using Brejc.Common.Misc;
 using Brejc.Common.Tasks;
 using Brejc.Geometry;
@@ -37,15 +36,9 @@ namespace Brejc.DemLibrary.Srtm
         }
 
         /// <summary>
-        /// Gets or sets the folder with the .hgt tiles (downloaded tiles are stored there too).
+        /// Gets or sets the folder with the .hgt tiles.
         /// </summary>
         public string DataDirectory { get; set; }
-
-        /// <summary>
-        /// Gets or sets the base URL tiles are downloaded from ("{url}/{tile}.hgt" or "{url}/{tile}.hgt.zip");
-        /// null means only local tiles are used.
-        /// </summary>
-        public string DownloadUrl { get; set; }
 
         public static string TileName(int lat, int lon)
         {
@@ -88,7 +81,7 @@ namespace Brejc.DemLibrary.Srtm
                     short[] tile;
                     if (!tiles.TryGetValue(name, out tile))
                     {
-                        tile = this.LoadTile(name, spd, taskExecutionContext);
+                        tile = this.LoadTile(name, spd);
                         tiles[name] = tile;
                         anyTile |= tile != null;
                     }
@@ -101,17 +94,12 @@ namespace Brejc.DemLibrary.Srtm
             return anyTile ? (IRaster)raster : new GridRaster(0, 0) { Srid = 4326 };
         }
 
-        private short[] LoadTile(string name, int spd, ITaskExecutionContext context)
+        private short[] LoadTile(string name, int spd)
         {
             string file = Path.Combine(this.DataDirectory, name + ".hgt");
             if (!File.Exists(file) && File.Exists(file + ".zip"))
             {
                 ExtractZip(file + ".zip", file);
-            }
-
-            if (!File.Exists(file) && this.DownloadUrl != null)
-            {
-                this.Download(name, file, context);
             }
 
             if (!File.Exists(file))
@@ -133,42 +121,6 @@ namespace Brejc.DemLibrary.Srtm
             }
 
             return values;
-        }
-
-        private void Download(string name, string file, ITaskExecutionContext context)
-        {
-            Directory.CreateDirectory(this.DataDirectory);
-            string baseUrl = this.DownloadUrl.TrimEnd('/');
-            using (WebClient client = new WebClient())
-            {
-                foreach (string ext in new[] { ".hgt", ".hgt.zip" })
-                {
-                    try
-                    {
-                        if (context != null)
-                        {
-                            context.Write("Downloading DEM tile {0}{1}...", name, ext);
-                        }
-
-                        client.DownloadFile(baseUrl + "/" + name + ext, file + ext.Substring(4) + ".part");
-                        if (ext == ".hgt")
-                        {
-                            File.Move(file + ".part", file);
-                        }
-                        else
-                        {
-                            ExtractZip(file + ".zip.part", file);
-                            File.Delete(file + ".zip.part");
-                        }
-
-                        return;
-                    }
-                    catch (WebException)
-                    {
-                        // The tile is not there (e.g. sea): try the next form, then give up.
-                    }
-                }
-            }
         }
 
         private static void ExtractZip(string zipFile, string hgtFile)

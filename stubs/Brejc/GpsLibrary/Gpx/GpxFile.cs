@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
-using Brejc.Geometry;
 
 namespace Brejc.GpsLibrary.Gpx
 {
@@ -78,23 +77,6 @@ namespace Brejc.GpsLibrary.Gpx
         public IList<GpxTrack> Tracks
         {
             get { return this.tracks; }
-        }
-
-        /// <summary>
-        /// Calculates the WGS84 bounds of all points (empty bounds if there are none).
-        /// </summary>
-        public Bounds2 CalculateBounds()
-        {
-            Bounds2 bounds = new Bounds2();
-            IEnumerable<GpxPoint> all = this.waypoints
-                .Concat(this.routes.SelectMany(r => r.Points))
-                .Concat(this.tracks.SelectMany(t => t.Segments).SelectMany(s => s.Points));
-            foreach (GpxPoint point in all)
-            {
-                bounds.ExtendToCover(point.Longitude, point.Latitude);
-            }
-
-            return bounds;
         }
 
         public static GpxFile Load(string fileName)

@@ -7,10 +7,6 @@ namespace Karta.DataSources.WebMaps
 {
     public interface IWebMapTilesDiskCache
     {
-        string CacheDirectory { get; }
-
-        string GetTileFileName(string providerName, int zoom, int tileX, int tileY);
-
         bool HasTile(string providerName, int zoom, int tileX, int tileY);
 
         byte[] LoadTile(string providerName, int zoom, int tileX, int tileY);
@@ -25,21 +21,11 @@ namespace Karta.DataSources.WebMaps
         private readonly string cacheDirectory;
 
         public WebMapTilesDiskCache()
-            : this(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache"), "Tiles"))
         {
+            this.cacheDirectory = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Cache"), "Tiles");
         }
 
-        public WebMapTilesDiskCache(string cacheDirectory)
-        {
-            this.cacheDirectory = cacheDirectory;
-        }
-
-        public string CacheDirectory
-        {
-            get { return this.cacheDirectory; }
-        }
-
-        public string GetTileFileName(string providerName, int zoom, int tileX, int tileY)
+        private string GetTileFileName(string providerName, int zoom, int tileX, int tileY)
         {
             return Path.Combine(
                 Path.Combine(Path.Combine(Path.Combine(this.cacheDirectory, providerName), zoom.ToString(CultureInfo.InvariantCulture)), tileX.ToString(CultureInfo.InvariantCulture)),

@@ -38,16 +38,6 @@ namespace Karta.Painting.Gdi
             get { return new BitmapRasterFileLoader(); }
         }
 
-        public Graphics Graphics
-        {
-            get { return this.graphics; }
-        }
-
-        public Bitmap Output
-        {
-            get { return this.output; }
-        }
-
         public bool HasBuffer(string bufferName)
         {
             return this.buffers.ContainsKey(bufferName);

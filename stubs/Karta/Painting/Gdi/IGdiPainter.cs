@@ -5,8 +5,6 @@ namespace Karta.Painting.Gdi
 {
     public interface IGdiPainter : IPainter
     {
-        Graphics Graphics { get; }
-
         bool HasBuffer(string bufferName);
 
         PaintingBuffer GetBuffer(string bufferName);
