@@ -7,6 +7,7 @@ using Deska.Texo.Menus;
 using Karta.Scripting.Parameters;
 using Maperitive.Commands;
 using Maperitive.Gui.Presenters;
+using Maperitive.Infrastructure;
 using Maperitive.Processing;
 using Maperitive.Services;
 using Maperitive.Services.MapDataSourceLoading;
@@ -37,6 +38,7 @@ namespace Maperitive.ChestInfrastructure
             base.Initialize(chest);
 
             // explicit registration
+            chest.AddInstance(ChestEventsKernel.CreateCountingContainer(chest));
 
             chest.AddFactory<IAppDiagnosticsFactory>()
                 .AddFactory<ICommandFactory>()
@@ -55,7 +57,7 @@ namespace Maperitive.ChestInfrastructure
                 .Add<IDetailedHumanReadableCommandDescriptor>()
                 .Add<IMapDataLayerRegistryParameter>()
                 .Add<IOneLinerHumanReadableCommandDescriptor>()
-                .Add<IMapDataSourceFileRecognizer>()
+                .Add<IMapDataSourceFileRecognizer, Maperitive.Services.MapDataSourceLoading.MapDataSourceFileRecognizer>()
                 .Add<IMapDataSourceFileTypesRegistry>()
                 .Add<IMaperitiveConfiguration, MaperitiveConfiguration>()
                 .Add<MappingShellContext>()
@@ -88,7 +90,7 @@ namespace Maperitive.ChestInfrastructure
 
             chest.AddCustom.ForEachClass(t => commandType.IsAssignableFrom(t) || taskType.IsAssignableFrom(t)).Do(
                 (c, x) => RegisterCommandOrTask(x)).AddCustom.ForEachClass(
-                t => (mapDataSourceFileLoaderType.IsAssignableFrom(t) || mapDataSourceFileTypeRegistrationType.IsAssignableFrom(t))).Do(
+                t => (mapDataSourceFileLoaderType.IsAssignableFrom(t) || mapDataSourceFileTypeRegistrationType.IsAssignableFrom(t)) && t != typeof(OsmFileLoader)).Do(
                 (c, x) => RegisterMapDataSourceType(x));
         }
 
