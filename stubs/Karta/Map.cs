@@ -3,12 +3,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brejc.Cartography;
+using Brejc.Geometry;
 using Brejc.MapProjections;
 using Brejc.SpatialReferencing;
 using Karta.DataSources;
+using Karta.Elements;
 using Karta.MapPainting;
 using Karta.MapProjections.WebMercator;
 using Karta.RenderingRules;
+using Karta.Scripting.Parameters;
 
 namespace Karta
 {
@@ -230,8 +233,21 @@ namespace Karta
             return this.FindLayer(x => x.UsesWeb && (x.IsVisible || !onlyVisible)) != null;
         }
 
+        // The element that stands for the geometry bounds (their scripting parameter) or for printing bounds; null for other objects.
         public ITouchableMapElement FindMapElementRepresentingObject(object obj)
         {
+            GeometryBoundsScriptingParameter geometryBounds = obj as GeometryBoundsScriptingParameter;
+            if (geometryBounds != null)
+            {
+                return new BoundsMapElement(geometryBounds.FetchGeometryBounds);
+            }
+
+            WebMercatorPrintingBounds printingBounds = obj as WebMercatorPrintingBounds;
+            if (printingBounds != null)
+            {
+                return new BoundsMapElement(() => new RectangularGeometryBounds(this.Srid, printingBounds.LonLatArea));
+            }
+
             return null;
         }
 

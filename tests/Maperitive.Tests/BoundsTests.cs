@@ -51,6 +51,24 @@ namespace Maperitive.Tests
         }
 
         [Fact]
+        public void ResetGeoBoundsGoesBackToTheView()
+        {
+            using (var run = new ConsoleRun().Script("move-pos x=15 y=46 zoom=12", "set-geo-bounds 15,46,15.5,46.5", "reset-geo-bounds", "dump-geo-bounds"))
+            {
+                Assert.Contains("> dump-geo-bounds\n   14.8283386230469,45.8806254831126,15.1716613769531,46.1191175203342\n", run.Output);
+            }
+        }
+
+        [Fact]
+        public void PlaceGeoBoundsTakesAScreenPosition()
+        {
+            using (var run = new ConsoleRun().Script("move-pos x=15 y=46 zoom=12", "place-geo-bounds pos=10,10", "dump-geo-bounds"))
+            {
+                Assert.Contains("> dump-geo-bounds\n   14.8317718505859,46.0929337142199,14.8661041259766,46.1167376882452\n", run.Output);
+            }
+        }
+
+        [Fact]
         public void GeoBoundsUseSourceLocksTheBoundsToTheSource()
         {
             using (var run = MapRun.New())
@@ -68,6 +86,15 @@ namespace Maperitive.Tests
             using (var run = new ConsoleRun().Script("move-pos x=0 y=0 zoom=2", "set-print-bounds-view"))
             {
                 Assert.Contains("Set the printing bounds to '-175.78125,-84.673513,175.78125,84.673513'", run.Output);
+            }
+        }
+
+        [Fact]
+        public void ClearPrintBoundsMakesExportsUseTheView()
+        {
+            using (var run = MapRun.New().Map("move-pos x=15 y=46 zoom=12", "set-print-bounds-geo bounds=15,46,15.01,46.01", "clear-print-bounds", "export-bitmap file=view.png"))
+            {
+                Assert.Contains("Exporting map at zoom level 12.00 as bitmap (1000x1000)", run.Output);
             }
         }
 

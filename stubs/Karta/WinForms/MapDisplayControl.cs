@@ -9,6 +9,7 @@ using Brejc.MapProjections;
 using Karta.MapControlling;
 using Karta.MapPainting;
 using Karta.Painting.Gdi;
+using Karta.Scripting.Parameters;
 
 namespace Karta.WinForms
 {
@@ -17,13 +18,19 @@ namespace Karta.WinForms
         private readonly IMainMapContext mainMapContext;
         private readonly IMapPainter mapPainter;
         private readonly ContextMenuStrip contextMenuElement = new ContextMenuStrip();
+        private readonly GeometryBoundsScriptingParameter geometryBounds;
+        private readonly PrintingBoundsScriptingParameter printingBounds;
         private Map subscribedMap;
         private Point? dragStart;
 
-        public MapDisplayControl(IMainMapContext mainMapContext, IMapPainter mapPainter)
+        public MapDisplayControl(IMainMapContext mainMapContext, IMapPainter mapPainter, GeometryBoundsScriptingParameter geometryBounds, PrintingBoundsScriptingParameter printingBounds)
         {
             this.mainMapContext = mainMapContext;
             this.mapPainter = mapPainter;
+            this.geometryBounds = geometryBounds;
+            this.printingBounds = printingBounds;
+            geometryBounds.ValueChanged += (s, e) => this.RefreshDisplay();
+            printingBounds.ValueChanged += (s, e) => this.RefreshDisplay();
             this.DoubleBuffered = true;
             this.Dock = DockStyle.Fill;
             this.ContextMenuStrip = this.contextMenuElement;
@@ -124,6 +131,9 @@ namespace Karta.WinForms
 
                 e.Graphics.DrawImage(bitmap, 0, 0);
             }
+
+            DrawPlacedBounds(e.Graphics, map, this.geometryBounds.IsExplicitlySet ? this.geometryBounds : null, Color.Blue);
+            DrawPlacedBounds(e.Graphics, map, this.printingBounds.IsExplicitlySet ? this.printingBounds.FetchValue() : null, Color.Red);
         }
 
         protected override void OnResize(EventArgs e)
@@ -165,6 +175,26 @@ namespace Karta.WinForms
             {
                 IMapProjectionSystem projection = this.mainMapContext.MainMap.MapProjection;
                 projection.CreateNavigator().SetZoom(projection.Observer.GetZoom() + (e.Delta > 0 ? 1 : -1));
+            }
+        }
+
+        // Draws the geometry or printing bounds set on the map as a plain outline.
+        private static void DrawPlacedBounds(Graphics graphics, IMap map, object boundsObject, Color color)
+        {
+            ITouchableMapElement element = boundsObject != null ? map.FindMapElementRepresentingObject(boundsObject) : null;
+            if (element == null)
+            {
+                return;
+            }
+
+            IGeometryBounds bounds = element.ElementGeoBounds;
+            IMapProjection projection = map.MapProjection.GetProjectionForSrid(bounds.Srid);
+            Bounds2 area = bounds.BoundingRectangle.Bounds;
+            PointF2 topLeft = projection.Project(new PointD2(area.MinX, area.MaxY));
+            PointF2 bottomRight = projection.Project(new PointD2(area.MaxX, area.MinY));
+            using (Pen pen = new Pen(color, 2))
+            {
+                graphics.DrawRectangle(pen, topLeft.X, topLeft.Y, bottomRight.X - topLeft.X, bottomRight.Y - topLeft.Y);
             }
         }
 

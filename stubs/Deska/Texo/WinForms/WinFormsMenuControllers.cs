@@ -34,7 +34,7 @@ namespace Deska.Texo.WinForms
         protected void AddGroup(ToolStripItemCollection items, MenuGroup group, int index)
         {
             List<ToolStripItem> created = new List<ToolStripItem>();
-            if (index > 0)
+            if (index > 0 && group.Elements.Count > 0)
             {
                 created.Add(new ToolStripSeparator());
             }

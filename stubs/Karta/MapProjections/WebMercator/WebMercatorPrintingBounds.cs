@@ -151,7 +151,8 @@ namespace Karta.MapProjections.WebMercator
             return true;
         }
 
-        private Bounds2 LonLatArea
+        // The area in WGS84 lon/lat.
+        public Bounds2 LonLatArea
         {
             get { return new Bounds2(SphericalMercator.ToLonLat(this.area.MinX, this.area.MinY), SphericalMercator.ToLonLat(this.area.MaxX, this.area.MaxY)); }
         }

@@ -11,6 +11,9 @@ namespace Karta.Scripting.Parameters
     {
         private T value;
 
+        /// <summary>Raised when the value is set or reset.</summary>
+        public event EventHandler ValueChanged;
+
         public bool IsExplicitlySet { get; private set; }
 
         public virtual T FetchValue()
@@ -22,12 +25,22 @@ namespace Karta.Scripting.Parameters
         {
             this.value = value;
             this.IsExplicitlySet = true;
+            this.RaiseValueChanged();
         }
 
         public void ResetValue()
         {
             this.value = default(T);
             this.IsExplicitlySet = false;
+            this.RaiseValueChanged();
+        }
+
+        private void RaiseValueChanged()
+        {
+            if (this.ValueChanged != null)
+            {
+                this.ValueChanged(this, EventArgs.Empty);
+            }
         }
     }
 

@@ -82,6 +82,16 @@ namespace Maperitive.Scripting.TypeParsers
         }
     }
 
+    /// <summary>Screen positions on the map display as "x,y" (in pixels).</summary>
+    public class MousePositionTypeParser : ICommandArgumentTypeParser
+    {
+        public object Parse(Type type, string text)
+        {
+            double[] values = NumberListParser.Parse(text, 2);
+            return new Karta.MapControlling.MousePosition((float)values[0], (float)values[1]);
+        }
+    }
+
     public class UriTypeParser : ICommandArgumentTypeParser
     {
         public object Parse(Type type, string text)

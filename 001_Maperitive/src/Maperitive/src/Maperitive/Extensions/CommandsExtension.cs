@@ -28,6 +28,7 @@ namespace Maperitive.ChestInfrastructure
             registry.RegisterTypeParser<IGeometryBounds>(new ClippingBoundsTypeParser());
             registry.RegisterTypeParser<FileSet>(new FileSetTypeParser());
             registry.RegisterTypeParser<GisColor>(new GisColorTypeParser());
+            registry.RegisterTypeParser<Karta.MapControlling.MousePosition>(new MousePositionTypeParser());
             registry.RegisterTypeParser<Uri>(new UriTypeParser());
             registry.RegisterTypeParser<TimeSpan>(new TimeSpanTypeParser());
         }
