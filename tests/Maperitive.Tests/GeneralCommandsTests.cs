@@ -183,18 +183,7 @@ namespace Maperitive.Tests
             {
                 File.WriteAllText(run.PathOf("xdg-open"), "#!/bin/sh\necho \"$1\" >> " + run.PathOf("opened.txt") + "\n");
                 Process.Start("chmod", "+x " + run.PathOf("xdg-open")).WaitForExit();
-                File.WriteAllText(run.PathOf("docs.mscript"), "go-docs\n");
-                var start = new ProcessStartInfo("mono", "Maperitive.exe -exitafter " + run.PathOf("docs.mscript"))
-                {
-                    UseShellExecute = false,
-                    WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                };
-                start.EnvironmentVariables["PATH"] = run.Dir + ":" + start.EnvironmentVariables["PATH"];
-                using (Process desktop = Process.Start(start))
-                {
-                    desktop.WaitForExit();
-                }
-
+                run.Desktop("go-docs");
                 string[] pages = File.ReadAllLines(run.PathOf("opened.txt"));
                 Assert.Contains(pages, p => p.EndsWith("/Docs/default.html", StringComparison.Ordinal));
                 Assert.All(pages, p => Assert.Contains("<title>Maperitive", File.ReadAllText(new Uri(p).LocalPath)));

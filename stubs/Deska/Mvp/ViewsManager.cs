@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Brejc.Common.Documents;
 using Brejc.Common.Events;
+using Brejc.Common.Props;
 using Deska.Infrastructure;
 using Deska.Texo;
 using Deska.Texo.WinForms;
@@ -155,6 +156,7 @@ namespace Deska.Mvp
                 if (placement.Key == DockablePanelPlacement.Floating)
                 {
                     ApplyDefaultWindowLayout(dockable, panel.ContentPanel);
+                    this.ClearVisibilitySettingOnClose(dockable, panel.ContentPanel);
                 }
             }
 
@@ -184,8 +186,7 @@ namespace Deska.Mvp
         // Gives a floating window the position and size its presenter asks for.
         private static void ApplyDefaultWindowLayout(IDockablePresenter dockable, ITexoPanel contentPanel)
         {
-            WinFormsTexoGuiElementBase element = contentPanel as WinFormsTexoGuiElementBase;
-            Form window = element != null ? element.Control.FindForm() : null;
+            Form window = WindowOf(contentPanel);
             if (window == null)
             {
                 return;
@@ -203,6 +204,30 @@ namespace Deska.Mvp
                 window.StartPosition = FormStartPosition.Manual;
                 window.Location = new Point(x.Value, y.Value);
             }
+        }
+
+        // Closing a floating window by its close button clears its "<prefix>visible" setting, as the Window menu does.
+        private void ClearVisibilitySettingOnClose(IDockablePresenter dockable, ITexoPanel contentPanel)
+        {
+            Form window = WindowOf(contentPanel);
+            if (window == null || dockable.LayoutSettingsPrefix == null)
+            {
+                return;
+            }
+
+            window.FormClosing += (s, e) =>
+            {
+                if (e.CloseReason == CloseReason.UserClosing)
+                {
+                    this.chest.Fetch<IUserSettings>().Instance.SetValue(dockable.LayoutSettingsPrefix + "visible", false);
+                }
+            };
+        }
+
+        private static Form WindowOf(ITexoPanel contentPanel)
+        {
+            WinFormsTexoGuiElementBase element = contentPanel as WinFormsTexoGuiElementBase;
+            return element != null ? element.Control.FindForm() : null;
         }
 
         private void RememberVisibilitySetting(Type presenterType, IDockablePresenter dockable)

@@ -66,7 +66,7 @@ namespace Karta.Painting
 
         public SizeF MeasureText(string text, PaintStyling style, float maxWidth)
         {
-            lock (this.graphics)
+            lock (GdiPainter.TextLock)
             {
                 using (Font font = GdiPainter.CreateFont(style))
                 {

@@ -182,14 +182,29 @@ namespace Deska.Texo.WinForms
                 dialog.SupportMultiDottedExtensions = settings.SupportMultiDottedExtensions;
                 dialog.Title = settings.Title;
                 dialog.FileName = settings.FileName;
-                dialog.Filter = string.Join(
-                    "|",
-                    settings.Filters.Select(f => f.Key + "|" + string.Join(";", f.Value.Select(x => x == "*" ? "*.*" : "*." + x.TrimStart('.', '*')))));
+                dialog.Filter = DialogFilter(settings);
                 DialogResult result = dialog.ShowDialog(owner);
                 settings.FileName = dialog.FileName;
                 settings.FileNames = dialog.FileNames;
                 return result.ToString();
             }
+        }
+
+        // The dialog's filter: Mono matches the patterns case-sensitively, so each extension is given in lower and upper case.
+        public static string DialogFilter(ChooseFilesDialogSettings settings)
+        {
+            return string.Join("|", settings.Filters.Select(f => f.Key + "|" + string.Join(";", f.Value.SelectMany(Patterns))));
+        }
+
+        private static IEnumerable<string> Patterns(string extension)
+        {
+            if (extension == "*")
+            {
+                return new[] { "*.*" };
+            }
+
+            string pattern = "*." + extension.TrimStart('.', '*');
+            return new[] { pattern.ToLowerInvariant(), pattern.ToUpperInvariant() }.Distinct();
         }
     }
 

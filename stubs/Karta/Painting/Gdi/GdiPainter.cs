@@ -23,6 +23,9 @@ namespace Karta.Painting.Gdi
         private Graphics graphics;
         private PaintStyling style = new PaintStyling();
 
+        // libgdiplus text drawing is not safe from two threads at once (the map display paints on the GUI thread, exports on the script's): they take turns.
+        public static readonly object TextLock = new object();
+
         // Paints onto the bitmap; view point (originX, originY) goes to the bitmap's top-left corner, view units are scaled by renderingScale.
         public GdiPainter(Bitmap output, float renderingScale, float originX, float originY)
         {
@@ -143,6 +146,7 @@ namespace Karta.Painting.Gdi
                 return;
             }
 
+            lock (TextLock)
             using (Font font = CreateFont(this.style))
             using (StringFormat format = CreateStringFormat(horizontalAlignment, verticalAlignment))
             using (GraphicsPath path = new GraphicsPath())

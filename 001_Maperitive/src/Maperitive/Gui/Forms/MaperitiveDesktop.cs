@@ -1,6 +1,7 @@
 // The main window layout: menu, noticeboard, map and document tabs, "Toolbox" and "Log" tabs, floating windows, status strip.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using Brejc.Common.Props;
 using Deska.Mvp;
@@ -109,6 +110,8 @@ namespace Maperitive.Gui.Forms
                 this.documentTabs.SelectedTab = this.mapTab;
                 if (this.mapControl != null)
                 {
+                    // on Mono Focus() leaves the form's active control (the prompt) as it is
+                    this.mainForm.ActiveControl = this.mapControl;
                     this.mapControl.Focus();
                 }
             });
@@ -147,11 +150,13 @@ namespace Maperitive.Gui.Forms
             }
         }
 
-        /// <summary>A tab page in one of the desktop's tab areas.</summary>
+        /// <summary>A tab page in one of the desktop's tab areas; a closable one shows a close mark after its title.</summary>
         private class TabbedDockablePanel : IDockablePanel
         {
+            private const string CloseMark = "   \u00D7";
             private readonly TabControl tabs;
             private readonly TabPage page;
+            private bool closable;
 
             public TabbedDockablePanel(TabControl tabs, string title)
             {
@@ -167,7 +172,13 @@ namespace Maperitive.Gui.Forms
             public ITexoPanel PrepareContentPanel(IView view, string title, bool closable)
             {
                 Panel panel = new Panel { Dock = DockStyle.Fill };
-                this.page.Text = title ?? this.page.Text;
+                if (closable && !this.closable)
+                {
+                    this.closable = true;
+                    this.tabs.MouseUp += this.OnTabsMouseUp;
+                }
+
+                this.SetContentPanelTitle(view, title ?? this.page.Text);
                 this.page.Controls.Add(panel);
                 if (!this.tabs.TabPages.Contains(this.page))
                 {
@@ -183,7 +194,7 @@ namespace Maperitive.Gui.Forms
 
             public void SetContentPanelTitle(IView view, string title)
             {
-                this.page.Text = title;
+                this.page.Text = this.closable && title != null && !title.EndsWith(CloseMark, StringComparison.Ordinal) ? title + CloseMark : title;
             }
 
             public void ShowPanel()
@@ -199,6 +210,22 @@ namespace Maperitive.Gui.Forms
             public void HidePanel()
             {
                 this.tabs.TabPages.Remove(this.page);
+            }
+
+            // A click on the close mark, or a middle click anywhere on the tab, closes it.
+            private void OnTabsMouseUp(object sender, MouseEventArgs e)
+            {
+                int index = this.tabs.TabPages.IndexOf(this.page);
+                if (index < 0)
+                {
+                    return;
+                }
+
+                Rectangle tab = this.tabs.GetTabRect(index);
+                if (tab.Contains(e.Location) && (e.Button == MouseButtons.Middle || (e.Button == MouseButtons.Left && e.X >= tab.Right - 20)))
+                {
+                    this.HidePanel();
+                }
             }
         }
 

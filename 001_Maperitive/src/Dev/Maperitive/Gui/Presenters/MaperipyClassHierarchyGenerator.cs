@@ -468,6 +468,10 @@ namespace Maperitive.Gui.Presenters
             {
                 shortTypeName = "list";
             }
+            else if (type.IsEnum)
+            {
+                shortTypeName = type.Name;
+            }
             else if (type.IsArray == true)
             {
                 shortTypeName = GetShortTypeName(type.GetElementType(), withoutNamespace) + "[]";
