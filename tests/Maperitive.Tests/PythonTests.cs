@@ -146,13 +146,17 @@ namespace Maperitive.Tests
                     "style.fill_color = Color('blue')",
                     "points = PointShapeSymbol('points', 4326, [Point(15.002, 46.002), Point(15.008, 46.008)])",
                     "points.style = style",
+                    "points.paint_operation = PaintOperation.FILL",
                     "layer.add_symbol(points)",
                     "line = LineSymbol('line', 4326, [LineString.from_coords([(15.001, 46.001), (15.009, 46.009)])])",
                     "line.style = style",
+                    "line.draw_center = True",
+                    "line.center_style.pen_color = Color('#00ff00')",
                     "layer.add_symbol(line)",
                     "text = PointTextSymbol('text', 4326, [Point(15.005, 46.005)])",
                     "text.label_func = lambda p, ctx: 'at %.3f' % p.x",
                     "text.style = style",
+                    "text.halign = Alignment.NEAR",
                     "layer.add_symbol(text)",
                     "from System import Single",
                     "from System.Collections.Generic import IEnumerable",
@@ -163,8 +167,11 @@ namespace Maperitive.Tests
                     "Map.add_decoration('box', decorate)"), "export-svg file=map.svg");
                 XElement svg = XDocument.Load(run.PathOf("map.svg")).Root;
                 Assert.Equal(2, svg.Descendants(Svg + "ellipse").Count(x => (string)x.Attribute("fill") == "#0000ff"));
+                Assert.DoesNotContain(svg.Descendants(Svg + "ellipse"), x => x.Attribute("stroke") != null);
                 Assert.Contains(svg.Descendants(Svg + "path"), x => (string)x.Attribute("stroke") == "#ff0000");
+                Assert.Contains(svg.Descendants(Svg + "path"), x => (string)x.Attribute("stroke") == "#00ff00");
                 Assert.Equal("at 15.005", (string)svg.Descendants(Svg + "text").Single());
+                Assert.Equal("start", (string)svg.Descendants(Svg + "text").Single().Attribute("text-anchor"));
                 Assert.Contains(svg.Descendants(Svg + "rect"), x => (string)x.Attribute("width") == "50");
                 Assert.Equal(new[] { "95", "295" }, svg.Descendants(Svg + "image").Select(x => (string)x.Attribute("x")));
             }
@@ -300,13 +307,15 @@ namespace Maperitive.Tests
             using (var run = Py(
                 "ring = LinearRing.from_coords([(0, 0), (10, 0), (10, 10), (0, 10), (0, 0)])",
                 "hole = LinearRing.from_coords([(2, 2), (4, 2), (4, 4), (2, 4), (2, 2)])",
+                "diamonds = [LinearRing.from_coords([(5, 0), (10, 5), (5, 10), (0, 5), (5, 0)]), LinearRing.from_coords([(5, 10), (0, 5), (5, 0), (10, 5), (5, 10)])]",
+                "print('ccw', [d.is_ccw for d in diamonds])",
                 "print('inside', ring.is_ccw, GeometryUtils.is_inside_linear_ring(Point(5, 5), ring, False), GeometryUtils.is_inside_linear_ring(Point(15, 5), ring, False))",
                 "print('polygon', GeometryUtils.construct_polygon([ring, hole]).geom_type)",
                 "roads = Shapefile.load(App.script_dir + '/roads.shp')",
                 "print('roads', len(roads.line_strings), roads.bounding_box)",
                 "print('mercator', SrsUtils.transform(Map.create_bbox(1, 1, 2, 2), 3857))"))
             {
-                Assert.Contains("inside True True False\npolygon Polygon\nroads 1 15.6,46.55,15.64,46.56\nmercator 111319.490793274,111325.142866385,", run.Output);
+                Assert.Contains("ccw [True, True]\ninside True True False\npolygon Polygon\nroads 1 15.6,46.55,15.64,46.56\nmercator 111319.490793274,111325.142866385,", run.Output);
             }
         }
 

@@ -80,8 +80,12 @@ namespace Maperitive.Tests
             using (var run = new ConsoleRun())
             {
                 File.WriteAllText(run.PathOf("my.mrules"), Rules);
-                run.Script("use-script-dir", "use-ruleset location=my.mrules as-alias=mine", "use-ruleset alias=default", "remove-ruleset alias=mine", "list-rulesets");
+                File.WriteAllText(run.PathOf("other.mrules"), Rules);
+                run.Script("use-script-dir", "use-ruleset location=my.mrules as-alias=mine", "use-ruleset location=other.mrules", "remove-ruleset alias=mine", "list-rulesets",
+                    "remove-ruleset location=" + run.PathOf("other.mrules"), "list-rulesets");
                 Assert.DoesNotContain("(mine)", run.Output);
+                Assert.Contains("   6: " + run.PathOf("other.mrules") + " - ACTIVE\n", run.Output);
+                Assert.Contains("   1: " + RulesDir + "Default.mrules (default) - ACTIVE\n", run.Output);
             }
         }
 

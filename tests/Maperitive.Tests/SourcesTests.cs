@@ -101,6 +101,26 @@ namespace Maperitive.Tests
         }
 
         [Fact]
+        public void ShapefilePolygonsLoadAsClosedWays()
+        {
+            using (var run = MapRun.New())
+            {
+                var points = new Brejc.Geometry.PointD2List(5);
+                foreach (var point in new[] { new Brejc.Geometry.PointD2(15, 46), new Brejc.Geometry.PointD2(15.01, 46), new Brejc.Geometry.PointD2(15.01, 46.01), new Brejc.Geometry.PointD2(15, 46) })
+                {
+                    points.AddPoint(point);
+                }
+
+                var shapefile = new Brejc.Geometry.ExternalFormats.Shapefiles.ShapefileFile { Shapes = { new Brejc.Geometry.ExternalFormats.Shapefiles.Polygon { Parts = new[] { 0 }, Points = points } } };
+                new Brejc.Geometry.ExternalFormats.Shapefiles.ShapefileWriter(new Brejc.Common.FileSystem.DiskFileSystem(), null).Write(shapefile, run.PathOf("area.shp"));
+                run.Map("load-source area.shp", "export-osm area.osm");
+                var refs = System.Xml.Linq.XDocument.Load(run.PathOf("area.osm")).Root.Element("way").Elements("nd").Select(x => (string)x.Attribute("ref")).ToList();
+                Assert.Equal(4, refs.Count);
+                Assert.Equal(refs[0], refs[3]);
+            }
+        }
+
+        [Fact]
         public void LoadingNeedsAnActiveRuleset()
         {
             using (var run = MapRun.New())
@@ -208,6 +228,11 @@ namespace Maperitive.Tests
                     File.ReadAllLines(run.PathOf("map.mscript")));
                 Assert.Contains("Nothing to save", run.Output);
                 Assert.False(File.Exists(run.PathOf("empty.mscript")));
+                Directory.CreateDirectory(run.PathOf("maps"));
+                Directory.CreateDirectory(run.PathOf("maps2"));
+                File.Copy(run.PathOf("sample.osm"), run.PathOf("maps2/sample.osm"));
+                run.Map("load-source maps2/sample.osm", "save-map-script file=maps/map.mscript");
+                Assert.Contains("load-source \"" + run.PathOf("maps2/sample.osm") + "\"", File.ReadAllLines(run.PathOf("maps/map.mscript")));
             }
         }
 
@@ -239,6 +264,9 @@ namespace Maperitive.Tests
                         "\"name\", \"Cafe\", 1", "\"name\", \"Main Street\", 1", "\"natural\", \"water\", 1", "\"type\", \"multipolygon\", 1",
                     },
                     File.ReadAllLines(run.PathOf("tags.csv")));
+                File.WriteAllText(run.PathOf("quoted.osm"), "<osm version='0.6'><node id='1' lat='46' lon='15'><tag k='name' v='The &quot;Cafe&quot;'/></node></osm>");
+                run.Map("load-source quoted.osm", "export-tags file=quoted.csv");
+                Assert.Contains("\"name\", \"The \"\"Cafe\"\"\", 1", File.ReadAllLines(run.PathOf("quoted.csv")));
             }
         }
 

@@ -47,12 +47,12 @@ namespace Maperitive.Infrastructure
 
 		public HighlightMapDataSource CreateHighlightMapDataSource(IRenderingRuleset ruleset)
 		{
-			return new HighlightMapDataSource(this.rulesetsRegistry.ActiveRuleset, this.renderingRulePropertiesRegistry);
+			return new HighlightMapDataSource(ruleset, this.renderingRulePropertiesRegistry);
 		}
 
 		public MapDecoration CreateMapDecoration(IRenderingRuleset ruleset)
 		{
-			return new MapDecoration(this.renderingRulePropertiesRegistry, this.rulesetsRegistry.ActiveRuleset);
+			return new MapDecoration(this.renderingRulePropertiesRegistry, ruleset);
 		}
 
 		public OsmFileMapDataSource CreateOsmFileMapDataSource(string fileName, IRenderingRuleset rules)

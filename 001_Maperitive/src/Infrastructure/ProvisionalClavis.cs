@@ -58,7 +58,7 @@ namespace Maperitive.Services
 			}
 			catch (Exception ex)
 			{
-				log.ErrorFormat("Load", ex);
+				log.Error("Load", ex);
 			}
 		}
 

@@ -90,9 +90,17 @@ namespace Maperitive
 
             var commandInfo = new CommandInfo(userCommand.GetType());
 
-            var commandArgs = commandArgumentsParser.ParseArgs(commandInfo, argsText);
-            commandInfo.AssignArgumentValuesToCommand(userCommand, commandArgs);
-            userCommand.SetCommandArgumentValues(commandArgs);
+            try
+            {
+                var commandArgs = commandArgumentsParser.ParseArgs(commandInfo, argsText);
+                commandInfo.AssignArgumentValuesToCommand(userCommand, commandArgs);
+                userCommand.SetCommandArgumentValues(commandArgs);
+            }
+            catch
+            {
+                this.Destroy(userCommand);
+                throw;
+            }
 
             return new FactoryLease<IUserCommand>(userCommand, this);
         }

@@ -121,6 +121,7 @@ namespace Maperitive
             var path = appInfo.GetAppDirectoryPath("maperitive.exe");
             int numOfOccasions = 0;
             foreach (var process in Process.GetProcesses())
+            using (process)
             {
                 string modulePath;
                 try

@@ -124,7 +124,7 @@ namespace Maperitive.Commands
 
         private static string ConvertToRelativeIfPossible(string fileName, string scriptDir)
         {
-            if (fileName.StartsWith(scriptDir, StringComparison.OrdinalIgnoreCase))
+            if (fileName.StartsWith(scriptDir.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 int startIndex = scriptDir.Length;
 

@@ -20,9 +20,12 @@ public class RasterSymbol : Symbol // session 'session'
         get
         {
             var bbox = new BoundingBox(srid);
-            foreach (var element in elements)
+            lock (this)
             {
-                bbox.extend_with(element.bounding_box);
+                foreach (var element in elements)
+                {
+                    bbox.extend_with(element.bounding_box);
+                }
             }
             return bbox;
         }
@@ -59,7 +62,10 @@ public class RasterSymbol : Symbol // session 'session'
         RasterSymbol symbol = new RasterSymbol(name, srid);
 
         CopyToClone(symbol);
-        symbol.elements = new List<Bitmap>(elements);
+        lock (this)
+        {
+            symbol.elements = new List<Bitmap>(elements);
+        }
         symbol._style = _style.clone();
         symbol.cloned = true;
         return symbol;

@@ -65,7 +65,7 @@ namespace maperipy {
         }
         
         public IList<Point> coords {
-            get { return _coords; }
+            get { bbox = null; return _coords; }
         }
         
         public bool is_ccw {
@@ -74,9 +74,12 @@ namespace maperipy {
                 double maxYminX = _coords[0].x;
                 double currentMaxY = _coords[0].y;
                 int coordCount = _coords.Count;
+                if (_coords[0].x == _coords[coordCount - 1].x && _coords[0].y == _coords[coordCount - 1].y) {
+                    coordCount--;
+                }
                 for (int i = 1; (i < coordCount); i += 1) {
-                    if (!(_coords[i].y > currentMaxY)) {
-                        if (!Brejc.Geometry.MathExt.AlmostEquals(_coords[i].y, currentMaxY) || !(_coords[i].x < maxYminX)) {
+                    if (!(_coords[i].y < currentMaxY)) {
+                        if (!Brejc.Geometry.MathExt.AlmostEquals(_coords[i].y, currentMaxY) || (_coords[i].x < maxYminX)) {
                             indexOfMaxYminX = i;
                             maxYminX = _coords[i].x;
                             currentMaxY = _coords[i].y;

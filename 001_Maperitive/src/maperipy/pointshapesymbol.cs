@@ -88,6 +88,7 @@ namespace maperipy {
             copy._before_paint = this._before_paint;
             copy.positioningFunc = this.positioningFunc;
             copy.shapeSize = this.shapeSize;
+            copy.paintOperation = this.paintOperation;
             return copy;
         }
         public override void paint(PaintingContext context) {

@@ -84,8 +84,7 @@ namespace Maperitive.Gui.Views
 		/// <param name="view"></param>
 		public void RemoveNoticeView(ITopNoticeView view)
 		{
-			PanelBuilder noticePanel = panelsForNotices[view];
-			syncContext.Post(() => noticeBoardPanel.Remove(noticePanel));
+			syncContext.Post(() => noticeBoardPanel.Remove(panelsForNotices[view]));
 		}
 
 

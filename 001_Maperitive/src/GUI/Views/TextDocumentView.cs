@@ -74,7 +74,6 @@ namespace Maperitive.Gui.Views
 		public void SetDocumentTitleAndText(string title, string text)
 		{
 			this.ContainerPanel.SetContentPanelTitle(this, title);
-			this.textBox.Text = text;
 
 			if (this.textBox != null)
 			{

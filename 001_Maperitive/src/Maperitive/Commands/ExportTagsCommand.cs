@@ -162,7 +162,7 @@ namespace Maperitive.Commands
                     writer.WriteLine("tag name, tag value, count");
                     foreach (KeyValuePair<Tag, int> item in tagsUsageList)
                     {
-                        writer.WriteLine("\"{0}\", \"{1}\", {2}", item.Key.Key, item.Key.Value, item.Value);
+                        writer.WriteLine("\"{0}\", \"{1}\", {2}", item.Key.Key.Replace("\"", "\"\""), item.Key.Value.Replace("\"", "\"\""), item.Value);
                     }
                 }
             }

@@ -164,7 +164,7 @@ namespace Maperitive.Commands
                                 uploadedFilesCount += 1;
                                 filesToGoCount -= 1;
                                 int percentage = uploadedFilesCount * 100 / totalFiles;
-                                if ((percentage % 10 == 0) && (percentage > lastPercentage))
+                                if (percentage / 10 > lastPercentage / 10)
                                 {
                                     lastPercentage = percentage;
                                     if (percentage < 100)

@@ -95,12 +95,12 @@ namespace Maperitive.Services
                 }
             }
 
+            report.OSVersion = Environment.OSVersion;
+            report.UtcTime = DateTime.UtcNow;
             if (this.mainMapContext != null && this.mainMapContext.IsMainMapAssigned)
             {
                 IMap map = this.mainMapContext.MainMap;
                 report.Map = map;
-                report.OSVersion = Environment.OSVersion;
-                report.UtcTime = DateTime.UtcNow;
                 string mapPosition = map.MapProjection.FetchProjectionParameters(map.MapProjection.Observer).Concat(p => String.Format(CultureInfo.InvariantCulture, "{0}={1}", p.ParameterAbbreviation, p.ExactValueAsString), ", ");
                 report.CurrentMapPosition = mapPosition;
             }

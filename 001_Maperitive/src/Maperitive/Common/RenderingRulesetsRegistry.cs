@@ -168,6 +168,11 @@ namespace Maperitive.Services
                 throw new ArgumentException("Cannot change the alias for the built-in ruleset");
             }
 
+            if (this.rulesetsByAlias.ContainsKey(newAlias) && this.rulesetsByAlias[newAlias].BuiltIn)
+            {
+                throw new ArgumentException("Cannot use built-in ruleset aliases");
+            }
+
             string currentAlias = this.FindAlias(registration);
             if (currentAlias != null)
             {
@@ -309,7 +314,12 @@ namespace Maperitive.Services
                 this.rulesetsByAlias.Remove(alias);
             }
 
+            int index = this.rulesets.IndexOf(registration);
             this.rulesets.Remove(registration);
+            if (index >= 0 && index <= this.activeRulesetIndex)
+            {
+                this.activeRulesetIndex = index < this.activeRulesetIndex ? this.activeRulesetIndex - 1 : 0;
+            }
 
             this.UpdateMenus();
         }

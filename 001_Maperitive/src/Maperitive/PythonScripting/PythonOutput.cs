@@ -50,10 +50,10 @@ namespace Maperitive.PythonScripting
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            char[] chars = new char[this.decoder.GetCharCount(buffer, offset, count)];
-            this.decoder.GetChars(buffer, offset, count, chars, 0);
             lock (this.pendingLine)
             {
+                char[] chars = new char[this.decoder.GetCharCount(buffer, offset, count)];
+                this.decoder.GetChars(buffer, offset, count, chars, 0);
                 foreach (char c in chars)
                 {
                     if (c == '\n')

@@ -68,14 +68,15 @@ namespace Maperitive.Services
 
             if (doExtractCurrentEntry)
             {
-                targetName = Path.Combine(destinationDir, entry.Name);
+                targetName = Path.GetFullPath(Path.Combine(destinationDir, entry.Name));
 
                 if (log.IsDebugEnabled)
                 {
                     log.DebugFormat("Unzipping '{0}' to '{1}'", entry.Name, targetName);
                 }
 
-                doExtractCurrentEntry = !string.IsNullOrEmpty(targetName);
+                doExtractCurrentEntry = !string.IsNullOrEmpty(targetName)
+                    && (targetName + Path.DirectorySeparatorChar).StartsWith(Path.GetFullPath(destinationDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, System.StringComparison.Ordinal);
             }
             string extractionFolderPath = null;
             if (doExtractCurrentEntry)

@@ -58,7 +58,7 @@ namespace maperipy {
     }
 
     public IList<Point> coords {
-      get { return _coords; }
+      get { bbox = null; return _coords; }
     }
 
     public string geom_type {

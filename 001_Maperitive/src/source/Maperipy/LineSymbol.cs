@@ -111,6 +111,9 @@ namespace maperipy {
       c._before_paint = _before_paint;
       c.simplificationDistanceTolerance = simplificationDistanceTolerance;
       c.transformFunc = transformFunc;
+      c.curved = curved;
+      c.draw_border = draw_border;
+      c.draw_center = draw_center;
       return (Symbol) c;
     }
   

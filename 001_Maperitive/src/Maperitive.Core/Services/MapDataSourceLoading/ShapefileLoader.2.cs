@@ -48,6 +48,14 @@ namespace Maperitive.Services.MapDataSourceLoading
                     OsmWay way = new OsmWay(nextId++);
                     for (int p = multiPartShape.Parts[part]; p < end; p++)
                     {
+                        if (p == end - 1 && p > multiPartShape.Parts[part] && multiPartShape is Polygon
+                            && multiPartShape.Points[p].X == multiPartShape.Points[multiPartShape.Parts[part]].X && multiPartShape.Points[p].Y == multiPartShape.Points[multiPartShape.Parts[part]].Y)
+                        {
+                            // a polygon ring repeats its first point as the last: close the way on the first node
+                            way.Nodes.Add(way.Nodes[0]);
+                            continue;
+                        }
+
                         OsmNode node = new OsmNode(nextId++, multiPartShape.Points[p].X, multiPartShape.Points[p].Y);
                         osmDatabase.AddNode(node);
                         way.Nodes.Add(node.ObjectId);

@@ -49,7 +49,11 @@ namespace Maperitive.Gui.Forms
             {
                 this.titleLabel.Text = title;
                 this.contentBox.Text = content.Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
-                this.buttonsPanel.Controls.Clear();
+                while (this.buttonsPanel.Controls.Count > 0)
+                {
+                    this.buttonsPanel.Controls[0].Dispose();
+                }
+
                 for (int i = buttons.Length - 1; i >= 0; i--)
                 {
                     int buttonIndex = i;

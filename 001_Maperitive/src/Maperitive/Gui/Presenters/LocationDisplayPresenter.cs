@@ -40,6 +40,7 @@ namespace Maperitive.Gui.Presenters
 
 			this.currentMapProjection = this.mainMapContext.MainMap.MapProjection;
 			this.currentMapProjection.MapProjectionParametersChanged += this.OnMapProjectionParametersChanged;
+			this.OnMapProjectionParametersChanged(null, EventArgs.Empty);
 		}
 
 		private void OnMapProjectionParametersChanged(object sender, EventArgs e)

@@ -180,7 +180,14 @@ namespace Maperitive.Gui.Presenters
 		private void WorkerDoWork(object sender, DoWorkEventArgs e)
 		{
 			this.dispatchingTaskExecutionContext.RegisterContextForThisThread(this);
-			this.task.ExecuteTask(this);
+			try
+			{
+				this.task.ExecuteTask(this);
+			}
+			finally
+			{
+				this.dispatchingTaskExecutionContext.RemoveContextForThisThread();
+			}
 		}
 
 		private void WorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -204,8 +211,6 @@ namespace Maperitive.Gui.Presenters
 
 			View.ToggleCancelButtonEnabled(false);
 			View.ToggleOkButtonEnabled(true);
-
-			this.dispatchingTaskExecutionContext.RemoveContextForThisThread();
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Maperitive.Infrastructure
 				}
 				catch (CircularDependencyException ex)
 				{
-					log.ErrorFormat("ComponentCreated", ex);
+					log.Error("ComponentCreated", ex);
 					throw;
 				}
 			}

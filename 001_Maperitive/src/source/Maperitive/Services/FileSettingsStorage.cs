@@ -76,12 +76,12 @@ namespace Maperitive.Services
 		{
 			if (string.IsNullOrEmpty(line))
 			{
-				return false;
+				return line != null;
 			}
 			int equalsPos = line.IndexOf('=');
 			if (equalsPos == -1)
 			{
-				return false;
+				return true;
 			}
 			string key = line.Substring(0, equalsPos).Trim();
 			string value = line.Substring(equalsPos + 1).Trim();

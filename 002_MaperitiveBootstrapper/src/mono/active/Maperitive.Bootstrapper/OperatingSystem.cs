@@ -65,6 +65,7 @@ namespace Maperitive.Bootstrapper
 		public IEnumerable<string> ListRunningProcesses()
 		{
 			foreach(Process p in Process.GetProcesses())
+			using (p)
 			{
 				string processExecutableFileName;
 				try

@@ -80,7 +80,7 @@ namespace Maperitive.Gui.Presenters
                 MaperipyTreeNode nsNode = currentNode.Children.FirstOrDefault(x => (x.NodeType == MaperipyTreeNodeType.Namespace) && (x.Name == nsPart));
                 if (null == nsNode)
                 {
-                    string importString = "import " + StringEx.Concat(namespaces.Take(i), x => x, ".");
+                    string importString = "import " + StringEx.Concat(namespaces.Take(i + 1), x => x, ".");
                     nsNode = new MaperipyTreeNode(nsPart, MaperipyTreeNodeType.Namespace, importString);
                     currentNode.Children.Add(nsNode);
                 }
@@ -522,12 +522,12 @@ namespace Maperitive.Gui.Presenters
             if (isFunction && (genericArgs.Last() == typeof(bool)))
             {
                 isPredicate = true;
-                sb.Append("{predicate");
+                sb.Append("{predicate(");
             }
             else
             {
                 isPredicate = false;
-                sb.Append("lambda (");
+                sb.Append("{lambda (");
             }
 
             IEnumerable<Type> paramTypes = genericArgs.Take(genericArgs.Length - (isFunction ? 1 : 0));

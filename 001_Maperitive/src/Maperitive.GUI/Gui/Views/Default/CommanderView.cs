@@ -369,7 +369,8 @@ namespace Maperitive.Gui.Views
                 {
                     break;
                 }
-                this.textBoxLog.Text = this.textBoxLog.Text.Remove(0, first_line_len);
+                this.textBoxLog.Select(0, first_line_len);
+                this.textBoxLog.SelectedText = string.Empty;
             }
         }
     }

@@ -42,11 +42,6 @@ namespace Maperitive.ChestInfrastructure
                     storeFullFileName = lease.Instance.GetAppDirectoryPath(this.storeFileName);
                 }
 
-                chest.AddCustom.Service<IKeyValueStore>()
-                    .ImplementedBy<FileKeyValueStore>()
-                    .Arg("storeFileName", storeFullFileName)
-                    .Done.Done();
-
                 Chest.AddCustom.Service<IKeyValueStore>()
                     .ImplementedBy<FileKeyValueStore>()
                     .FactoryMethod<IChestMaster>(c => CreateFileStore(c, storeFullFileName))

@@ -72,6 +72,8 @@ namespace maperipy {
 			newElement._before_paint = this._before_paint;
 			newElement.labelingFunc = this.labelingFunc;
 			newElement.positioningFunc = this.positioningFunc;
+			newElement.hAlign = this.hAlign;
+			newElement.vAlign = this.vAlign;
 			return newElement;
 		}
 
@@ -84,7 +86,7 @@ namespace maperipy {
 			context.set_style(this.style);
 
 			foreach (Point point in this.elements) {
-				string label = this.labelingFunc(point, context);
+				string label = this.labelingFunc != null ? this.labelingFunc(point, context) : null;
 				if (!string.IsNullOrEmpty(label)) {
 					ViewPoint viewPoint = projection.project(point);
 					if (this.positioningFunc != null) {

@@ -123,7 +123,7 @@ namespace Maperitive.Processing.Tasks
                     }
                 }
             }
-            catch (System.IO.FileNotFoundException)
+            catch (System.IO.FileNotFoundException) when (this.script is FileScript && !System.IO.File.Exists(((FileScript)this.script).ScriptFileName))
             {
                 throw new CommandExecutionException("Script file '{0}' does not exist.", ((FileScript)this.script).ScriptFileName);
             }

@@ -148,7 +148,7 @@ namespace maperipy.osm {
     
     public string error_code {
       get {
-        return exception.ErrorCode.ToString();
+        return exception != null ? exception.ErrorCode.ToString() : string.Empty;
       }
     }
     
@@ -739,15 +739,17 @@ namespace maperipy.Internal {
     }
 
     public override IMapDataLayer CloneLayer() {
-      return new CustomLayerInternal {
-        symbols = symbols.Select(
-          symbol => {
-            var cloned = symbol.clone_for_rendering();
-            cloned.OwnerLayer = symbol.OwnerLayer;
-            return cloned;
-          }
-        ).ToList()
-      };
+      lock (symbols) {
+        return new CustomLayerInternal {
+          symbols = symbols.Select(
+            symbol => {
+              var cloned = symbol.clone_for_rendering();
+              cloned.OwnerLayer = symbol.OwnerLayer;
+              return cloned;
+            }
+          ).ToList()
+        };
+      }
     }
     
     public void Clear() {
