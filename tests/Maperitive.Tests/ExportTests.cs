@@ -189,7 +189,7 @@ namespace Maperitive.Tests
 
                 File.WriteAllText(run.PathOf("icons.mrules"), "features\n\tpoints\n\t\tplace : place=village\nrules\n\ttarget : place\n\t\tdefine\n\t\t\ticon-image : "
                     + run.PathOf("dot.png") + "\n\t\tdraw : icon\n");
-                run.Script(MapScript.Lines("icons.mrules", "export-svg file=a/map.svg", "export-svg file=b/map.svg copy-images=false"));
+                run.Script(MapScript.Lines("icons.mrules", "export-svg file=a/map.svg", "export-svg file=b/map.svg copy-images=false", "remove-ruleset location=" + run.PathOf("icons.mrules")));
                 XNamespace svg = "http://www.w3.org/2000/svg", xlink = "http://www.w3.org/1999/xlink";
                 Assert.Equal("dot.png", XDocument.Load(run.PathOf("a/map.svg")).Descendants(svg + "image").Single().Attribute(xlink + "href").Value);
                 Assert.True(File.Exists(run.PathOf("a/dot.png")));

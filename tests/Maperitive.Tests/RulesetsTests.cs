@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Maperitive.Tests
@@ -84,7 +85,7 @@ namespace Maperitive.Tests
                 run.Script("use-script-dir", "use-ruleset location=my.mrules as-alias=mine", "use-ruleset location=other.mrules", "remove-ruleset alias=mine", "list-rulesets",
                     "remove-ruleset location=" + run.PathOf("other.mrules"), "list-rulesets");
                 Assert.DoesNotContain("(mine)", run.Output);
-                Assert.Contains("   6: " + run.PathOf("other.mrules") + " - ACTIVE\n", run.Output);
+                Assert.Matches(@" \d+: " + Regex.Escape(run.PathOf("other.mrules")) + " - ACTIVE\n", run.Output);
                 Assert.Contains("   1: " + RulesDir + "Default.mrules (default) - ACTIVE\n", run.Output);
             }
         }
