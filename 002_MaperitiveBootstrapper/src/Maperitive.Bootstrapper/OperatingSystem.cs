@@ -26,7 +26,7 @@ namespace Maperitive.Bootstrapper
 		{
 			try
 			{
-				File.Copy(Path.Combine(fileName), Path.Combine(fileName + ".backup"), true);
+				File.Copy(fileName, fileName + ".backup", true);
 			}
 			catch(Exception ex)
 			{
