@@ -156,10 +156,10 @@ namespace Maperitive.Console
 
         private static void DeployAssemblies(Chest chest)
         {
-            using (var fileSystemLease = chest.Fetch<IApplicationInfo>())
+            using (var applicationInfoLease = chest.Fetch<IApplicationInfo>())
             {
-                string appRoot = fileSystemLease.Instance.AppRootDirectory;
-                SqliteHelper.DeployAssembly(fileSystemLease.Instance.GetAppDirectoryPath("lib"), appRoot);
+                string appRoot = applicationInfoLease.Instance.AppRootDirectory;
+                SqliteHelper.DeployAssembly(applicationInfoLease.Instance.GetAppDirectoryPath("lib"), appRoot);
             }
         }
 
