@@ -373,7 +373,7 @@ namespace maperipy.contours
                     labelCoverageArea = new PointF2Array(2);
                     labelCoverageArea.SetPoint(0, label.ContourLine.GetPointAt((int)Math.Ceiling(label.LinePoint - halfLabelLengthInPoints)));
                     labelCoverageArea.SetPoint(1, label.ContourLine.GetPointAt((int)Math.Floor(label.LinePoint + halfLabelLengthInPoints)));
-                    context.draw_text(((IContourLine)label.ContourLine).Elevation.ToString(System.Globalization.CultureInfo.InvariantCulture), labelCoverageArea, 0.5f, label.Angle < 90.0f || label.Angle > 270.0f, 1, 0, Alignment.CENTER);
+                    context.draw_text(label.ContourLine.Elevation.ToString(System.Globalization.CultureInfo.InvariantCulture), labelCoverageArea, 0.5f, label.Angle < 90.0f || label.Angle > 270.0f, 1, 0, Alignment.CENTER);
                 }
             }
         }
