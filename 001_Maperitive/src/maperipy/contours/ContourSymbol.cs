@@ -244,9 +244,9 @@ namespace maperipy.contours
                 return;
             }
 
-            foreach (ContoursElevationLayer elevation in this.contours.elevations)
+            foreach (ContoursElevationLayer elevationLayer in this.contours.elevations)
             {
-                this.PaintContoursForElevation(styleGroup, elevation, lineStyle, context, proj);
+                this.PaintContoursForElevation(styleGroup, elevationLayer, lineStyle, context, proj);
             }
         }
 
