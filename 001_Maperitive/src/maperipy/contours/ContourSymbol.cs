@@ -423,8 +423,8 @@ namespace maperipy.contours
 
             ContoursLabels labels;
             labels = new ContoursLabels();
-            var contours = this.renderedContoursByGroups[styleGroup.elevation_factor];
-            this.contoursLabelingAlgorithm.LabelContours(contours, labels, this.labelingParams);
+            var renderedContours = this.renderedContoursByGroups[styleGroup.elevation_factor];
+            this.contoursLabelingAlgorithm.LabelContours(renderedContours, labels, this.labelingParams);
 
             this.labelsByGroups[styleGroup.elevation_factor] = labels;
         }
