@@ -44,7 +44,7 @@ namespace maperipy.relief
         public Raster fetch_dem(BoundingBox bounds)
         {
             this.nativeSource = App.CustomSrtmSourceFactory.CreateCustomSrtm1Source(null, this.dataDir);
-            return new Raster(((DemRasterSourceBase)this.nativeSource).FetchRaster(App.TaskExecutionContext, bounds.ToNativeBBox()));
+            return new Raster(this.nativeSource.FetchRaster(App.TaskExecutionContext, bounds.ToNativeBBox()));
         }
     }
 }
