@@ -291,7 +291,7 @@ namespace maperipy.networks {
         }
 
         /// <summary>
-        /// Source node of the edge (used by QuickGraph).
+        /// Source node of the edge (used by QuikGraph).
         /// </summary>
         public long Source {
             get {
@@ -300,7 +300,7 @@ namespace maperipy.networks {
         }
         
         /// <summary>
-        /// Target node of the edge (used by QuickGraph).
+        /// Target node of the edge (used by QuikGraph).
         /// </summary>
         public long Target {
             get {
