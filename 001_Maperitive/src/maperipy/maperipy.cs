@@ -882,7 +882,7 @@ namespace Maperitive {
             throw;
           }
         }
-        System.Threading.Thread.Sleep((int)(TimeSpan.FromMilliseconds(250)).TotalMilliseconds);
+        System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(250));
         retriedCount++;
       }
       
