@@ -244,9 +244,9 @@ namespace maperipy.contours
                 return;
             }
 
-            foreach (ContoursElevationLayer elevation in this.contours.elevations)
+            foreach (ContoursElevationLayer elevationLayer in this.contours.elevations)
             {
-                this.PaintContoursForElevation(styleGroup, elevation, lineStyle, context, proj);
+                this.PaintContoursForElevation(styleGroup, elevationLayer, lineStyle, context, proj);
             }
         }
 
@@ -373,7 +373,7 @@ namespace maperipy.contours
                     labelCoverageArea = new PointF2Array(2);
                     labelCoverageArea.SetPoint(0, label.ContourLine.GetPointAt((int)Math.Ceiling(label.LinePoint - halfLabelLengthInPoints)));
                     labelCoverageArea.SetPoint(1, label.ContourLine.GetPointAt((int)Math.Floor(label.LinePoint + halfLabelLengthInPoints)));
-                    context.draw_text(((IContourLine)label.ContourLine).Elevation.ToString(System.Globalization.CultureInfo.InvariantCulture), labelCoverageArea, 0.5f, label.Angle < 90.0f || label.Angle > 270.0f, 1, 0, Alignment.CENTER);
+                    context.draw_text(label.ContourLine.Elevation.ToString(System.Globalization.CultureInfo.InvariantCulture), labelCoverageArea, 0.5f, label.Angle < 90.0f || label.Angle > 270.0f, 1, 0, Alignment.CENTER);
                 }
             }
         }
@@ -423,8 +423,8 @@ namespace maperipy.contours
 
             ContoursLabels labels;
             labels = new ContoursLabels();
-            var contours = this.renderedContoursByGroups[styleGroup.elevation_factor];
-            this.contoursLabelingAlgorithm.LabelContours(contours, labels, this.labelingParams);
+            var renderedContours = this.renderedContoursByGroups[styleGroup.elevation_factor];
+            this.contoursLabelingAlgorithm.LabelContours(renderedContours, labels, this.labelingParams);
 
             this.labelsByGroups[styleGroup.elevation_factor] = labels;
         }
