@@ -29,7 +29,7 @@ namespace Maperitive.Commands
             {
                 MousePosition mousePosition = mousePositionScriptingParameter.FetchValue();
                 var geometryPoint = mousePosition.ToGeometryPoint();
-                PointD2 centerPoint = (PointD2)map.MapProjection.Unproject(geometryPoint);
+                PointD2 centerPoint = map.MapProjection.Unproject(geometryPoint);
                 map.MapProjection.CreateNavigator().CenterMapOnPoint(centerPoint);
             }
         }

@@ -26,7 +26,7 @@ namespace Maperitive.Commands
             var list = this.mousePositionScriptingParameter.IsExplicitlySet
                 ? this.map.MapProjection.FetchProjectionParametersForViewPoint(
                     this.map.MapProjection.Observer,
-                    ((MousePosition)(object)this.mousePositionScriptingParameter.FetchValue()).ToGeometryPoint())
+                    this.mousePositionScriptingParameter.FetchValue().ToGeometryPoint())
                 : this.map.MapProjection.FetchProjectionParameters(this.map.MapProjection.Observer);
 
             string text = StringEx.Concat(

@@ -33,8 +33,8 @@ namespace Maperitive.Commands
 
         public override void Execute(ITaskExecutionContext context)
         {
-            IPointD2 mousePosLatLon = (IPointD2)this.map.MapProjection.Unproject(this.Position.ToGeometryPoint());
-            IPointD2 mousePosLatLon2 = (IPointD2)this.map.MapProjection.Unproject(new PointF2(this.Position.X + 100, this.Position.Y + 100));
+            IPointD2 mousePosLatLon = this.map.MapProjection.Unproject(this.Position.ToGeometryPoint());
+            IPointD2 mousePosLatLon2 = this.map.MapProjection.Unproject(new PointF2(this.Position.X + 100, this.Position.Y + 100));
             RectangularGeometryBounds bounds = new RectangularGeometryBounds(this.map.Srid, new Bounds2(mousePosLatLon, mousePosLatLon2));
             this.boundsScriptingParameter.SetValue(bounds);
             ITouchableMapElement element = this.map.FindMapElementRepresentingObject(this.boundsScriptingParameter);
