@@ -15,7 +15,7 @@ namespace Maperitive.Commands
     [UserCommand(Alias = GenerateHypsometricTintingCommand.CommandAlias, Description = "generates hypsometric tinting image for the current map view", HelpLink = "GenerateHypsometric")]
     public class GenerateHypsometricTintingCommand : GenerateReliefImageCommandBase
     {
-        public new const string CommandAlias = "generate-hypsometric";
+        public const string CommandAlias = "generate-hypsometric";
         private double? coloringIntensity;
         private string colorRampsDef;
 
