@@ -194,7 +194,7 @@ namespace Maperitive.Commands
 			{
 				// only max zoom specified.
 				this.VerifyMaxZoom();
-				this.MinZoom = (int)Math.Max(0, (int)this.MaxZoom.Value - 3);
+				this.MinZoom = Math.Max(0, this.MaxZoom.Value - 3);
 			}
 
 			if (this.MinTileFileSize != null && this.MinTileFileSize < 0)
