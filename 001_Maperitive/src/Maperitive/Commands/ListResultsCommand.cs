@@ -40,7 +40,7 @@ namespace Maperitive.Commands
         {
             StringBuilder buf = new StringBuilder();
             buf.AppendFormat("{0} (id={1}) (", info.FeatureType, info.Id);
-            var sep = (string)null;
+            string sep = null;
             foreach (var tag in info.EnumerateTagsSorted())
             {
                 buf.AppendFormat("{2}'{0}'='{1}'", tag.Key, tag.Value, sep);
