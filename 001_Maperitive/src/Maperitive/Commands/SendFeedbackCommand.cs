@@ -29,8 +29,7 @@ namespace Maperitive.Commands
 
             MailMessage message = new MailMessage();
             message.To.Add(this.maperitiveConfiguration.MaperitiveSupportMail);
-            string subject = string.Format(CultureInfo.InvariantCulture, "Maperitive Feedback");
-            message.Subject = subject;
+            message.Subject = "Maperitive Feedback";
 
             try
             {
