@@ -19,7 +19,7 @@ namespace Maperitive.Commands
 
         public override void Execute(ITaskExecutionContext context)
         {
-            this.map.MapProjection.CreateNavigator().ZoomBy(0.9900990099009901);
+            this.map.MapProjection.CreateNavigator().ZoomBy(1 / 1.01);
         }
     }
 }
