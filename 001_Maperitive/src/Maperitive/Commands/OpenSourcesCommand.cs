@@ -115,7 +115,7 @@ namespace Maperitive.Commands
             StringBuilder scriptBuilder = new StringBuilder();
             foreach (string fileName in this.sourceFileNames)
             {
-                scriptBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0} \"{1}\"{2}", "load-source", fileName, System.Environment.NewLine);
+                scriptBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0} \"{1}\"{2}", LoadSourceCommand.CommandAlias, fileName, System.Environment.NewLine);
             }
             this.scriptExecutor.ExecuteScript(new StringScript(scriptBuilder.ToString()));
         }

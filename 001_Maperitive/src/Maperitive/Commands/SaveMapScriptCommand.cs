@@ -99,11 +99,11 @@ namespace Maperitive.Commands
                     if (registration.BuiltIn)
                     {
                         var rulesetAlias = this.rulesetsRegistry.FindAlias(registration);
-                        this.scriptWriter.AppendLine("{0} alias=\"{1}\"", "use-ruleset", rulesetAlias);
+                        this.scriptWriter.AppendLine("{0} alias=\"{1}\"", UseRulesetCommand.CommandAlias, rulesetAlias);
                     }
                     else
                     {
-                        this.scriptWriter.AppendLine("{0} location=\"{1}\"", "use-ruleset", registration.Location);
+                        this.scriptWriter.AppendLine("{0} location=\"{1}\"", UseRulesetCommand.CommandAlias, registration.Location);
                     }
                     currentRegistration = registration;
                 }
@@ -147,7 +147,7 @@ namespace Maperitive.Commands
             }
             else
             {
-                script.AppendLine("{0} \"{1}\"", "load-source", ConvertToRelativeIfPossible(layer.FileName, scriptDir));
+                script.AppendLine("{0} \"{1}\"", LoadSourceCommand.CommandAlias, ConvertToRelativeIfPossible(layer.FileName, scriptDir));
             }
         }
     }
