@@ -34,7 +34,7 @@ namespace Maperitive.Commands
             {
                 lowerCaseFilter = Filter.ToLowerInvariant();
             }
-            IPropertyDescriptor[] userSettingDescriptors = userSettings.Schema.ListProperties().AsQueryable().OrderBy(d => d.Id).ToArray();
+            IPropertyDescriptor[] userSettingDescriptors = userSettings.Schema.ListProperties().OrderBy(d => d.Id).ToArray();
             foreach (IPropertyDescriptor setting in userSettingDescriptors)
             {
                 // Skip hidden settings.
