@@ -25,9 +25,9 @@ namespace Maperitive.Commands
         private readonly ITaskSensitiveExecutorFactory taskExecutorFactory;
 
         /// <summary>
-        /// Gets the reliefPixelShader pixel shader.
+        /// Gets the relief pixel shader.
         /// </summary>
-        /// <returns>The reliefPixelShader.</returns>
+        /// <returns>The relief pixel shader.</returns>
         [SuppressMessage("Microsoft.Design", "CA1024:UsePropertiesWhereAppropriate")]
         protected abstract IReliefPixelShader GetReliefPixelShader();
 
