@@ -10,12 +10,6 @@ namespace Brejc.Rasters
     {
         Depth8bit = 8,
         Depth32bit = 32,
-        PNG256 = Depth8bit,
-        PNG32 = Depth32bit,
-        ColorDepth8Bpp = Depth8bit,
-        ColorDepth32Bpp = Depth32bit,
-        Color8 = Depth8bit,
-        Color32 = Depth32bit,
     }
 
     public interface IRaster : IDisposable

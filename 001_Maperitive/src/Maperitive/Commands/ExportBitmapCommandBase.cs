@@ -415,9 +415,9 @@ namespace Maperitive.Commands
             switch(value)
             {
                 case 8:
-                    return Brejc.Rasters.ColorDepth.ColorDepth8Bpp;
+                    return Brejc.Rasters.ColorDepth.Depth8bit;
                 case 32:
-                    return Brejc.Rasters.ColorDepth.ColorDepth32Bpp;
+                    return Brejc.Rasters.ColorDepth.Depth32bit;
                 default:
                     throw new ArgumentOutOfRangeException("value");
             }

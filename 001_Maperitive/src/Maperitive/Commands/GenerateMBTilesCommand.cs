@@ -263,8 +263,8 @@ namespace Maperitive.Commands
         {
             switch (value)
             {
-                case 8: return Brejc.Rasters.ColorDepth.Color8;
-                case 32: return Brejc.Rasters.ColorDepth.Color32;
+                case 8: return Brejc.Rasters.ColorDepth.Depth8bit;
+                case 32: return Brejc.Rasters.ColorDepth.Depth32bit;
                 default: throw new ArgumentOutOfRangeException("value");
             }
         }

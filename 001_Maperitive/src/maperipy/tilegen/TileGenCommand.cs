@@ -215,7 +215,7 @@ namespace maperipy.tilegen
         {
             get
             {
-                if ((this.settings.ColorDepth == ColorDepth.PNG32))
+                if ((this.settings.ColorDepth == ColorDepth.Depth32bit))
                 {
                     return 32;
                 }
@@ -228,11 +228,11 @@ namespace maperipy.tilegen
             {
                 if ((value == 32))
                 {
-                    this.settings.ColorDepth = ColorDepth.PNG32;
+                    this.settings.ColorDepth = ColorDepth.Depth32bit;
                 }
                 else if ((value == 8))
                 {
-                    this.settings.ColorDepth = ColorDepth.PNG256;
+                    this.settings.ColorDepth = ColorDepth.Depth8bit;
                 }
                 else
                 {
