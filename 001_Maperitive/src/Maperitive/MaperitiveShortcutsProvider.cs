@@ -12,7 +12,7 @@ namespace Maperitive
         /// <summary>
         /// The command prompt focus shortcut keys.
         /// </summary>
-        public const Keys CommandPromptFocusShortcutKeys = Keys.Control | Keys.Back | Keys.LButton | Keys.MButton;
+        public const Keys CommandPromptFocusShortcutKeys = Keys.Control | Keys.Enter;
 
         /// <summary>
         /// Registers the shortcuts.
