@@ -36,7 +36,7 @@ namespace Maperitive.Infrastructure
 					ThrowNoAliasesException(commandType);
 					return;
 				}
-				ICommandParser commandParser = (ICommandParser)this.kernel.Resolve<ICommandParser>();
+				ICommandParser commandParser = this.kernel.Resolve<ICommandParser>();
 				commandParser.RegisterCommandType(commandType, commandAttribute.Aliases);
 				this.kernel.ReleaseComponent(commandParser);
 			}

@@ -30,7 +30,7 @@ namespace Maperitive.Infrastructure
 			{
 				if (this.settings == null)
 				{
-					ISettingsStorage settingsStorage = (ISettingsStorage)this.kernel.Resolve<ISettingsStorage>();
+					ISettingsStorage settingsStorage = this.kernel.Resolve<ISettingsStorage>();
 					this.settings = settingsStorage.LoadSettings();
 					this.kernel.ReleaseComponent(settingsStorage);
 				}
