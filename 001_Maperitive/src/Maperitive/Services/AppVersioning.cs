@@ -96,10 +96,10 @@ namespace Maperitive.Services
             string folderPath = this.appInfo.GetAppDirectoryPath("Settings");
             this.fileSystem.EnsureDirectoryExists(folderPath);
 
-            using (Stream steam = this.fileSystem.OpenFileToWrite(this.AppHistoryFileName))
+            using (Stream stream = this.fileSystem.OpenFileToWrite(this.AppHistoryFileName))
             {
                 var serializer = new XmlSerializer(typeof(AppVersionHistory));
-                serializer.Serialize(steam, history);
+                serializer.Serialize(stream, history);
             }
         }
 

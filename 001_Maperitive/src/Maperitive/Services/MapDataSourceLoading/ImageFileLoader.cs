@@ -67,16 +67,16 @@ namespace Maperitive.Services.MapDataSourceLoading
         public bool CanHandleFile(string fileName)
         {
             string ext = Path.GetExtension(fileName);
-            bool isSupportedExtesnion = false;
+            bool isSupportedExtension = false;
             foreach (string supportedExt in this.fileExtensions)
             {
                 if (String.Compare(ext, "." + supportedExt, StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    isSupportedExtesnion = true;
+                    isSupportedExtension = true;
                     break;
                 }
             }
-            if (!isSupportedExtesnion)
+            if (!isSupportedExtension)
             {
                 return false;
             }
