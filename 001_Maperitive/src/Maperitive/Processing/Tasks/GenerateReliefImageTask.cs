@@ -113,16 +113,16 @@ namespace Maperitive.Processing.Tasks
             context.ReportActivity(TaskReportVerbosityLevel.Detailed, "Generating relief image...");
 
             IBitmapRaster reliefBitmap;
-            bool shouldCreateTransparentLayer;
+            bool drawInBackground;
             if (this.reliefPixelShader is IShadingMethod)
             {
                 reliefBitmap = this.hillshader.GenerateShadedReliefImage(raster, bbox, this.map.MapProjection.MapSrid, this.sampleRate, this.reliefPixelShader as IShadingMethod, this.ShadingParameters);
-                shouldCreateTransparentLayer = false;
+                drawInBackground = false;
             }
             else if (this.reliefPixelShader is IElevationColoringMethod)
             {
                 reliefBitmap = this.elevationColorer.GenerateElevationColoringImage(raster, bbox, this.map.MapProjection.MapSrid, this.sampleRate, this.reliefPixelShader as IElevationColoringMethod);
-                shouldCreateTransparentLayer = true;
+                drawInBackground = true;
             }
             else
             {
@@ -134,7 +134,7 @@ namespace Maperitive.Processing.Tasks
             var ids = this.mapDataSourceFactory.CreateImageMapDataSource(reliefBitmap);
             ids.Save(tempFileName, new List<string>());
             var layer = (ImageLayer)ids.CreateLayer();
-            layer.DrawInBackground = shouldCreateTransparentLayer;
+            layer.DrawInBackground = drawInBackground;
             return layer;
         }
     }
