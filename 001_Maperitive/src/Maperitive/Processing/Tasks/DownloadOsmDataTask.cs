@@ -169,8 +169,8 @@ namespace Maperitive.Processing.Tasks
                 var bbox = dataSource.BoundingBox;
                 if (bbox != null && bbox.IsSet)
                 {
-                    var is3857BBox = this.srsTransformationService.TransformBbox(bbox, this.map.Srid);
-                    this.map.MapProjection.CreateNavigator().ZoomToArea(is3857BBox.Bounds, 1.01f);
+                    var transformedBbox = this.srsTransformationService.TransformBbox(bbox, this.map.Srid);
+                    this.map.MapProjection.CreateNavigator().ZoomToArea(transformedBbox.Bounds, 1.01f);
                 }
             }
         }
