@@ -53,8 +53,7 @@ namespace Maperitive
             keys.Sort();
             string k1 = keys[0];
             string k2 = keys[keys.Count - 1];
-            string suggestion = FindCommonPrefix(k1, k2);
-            return suggestion;
+            return FindCommonPrefix(k1, k2);
         }
 
         /// <summary>
@@ -168,8 +167,7 @@ namespace Maperitive
             }
 
             commandArgsText = commandText.Substring(idx);
-            var alias = commandText.Substring(0, idx);
-            return alias;
+            return commandText.Substring(0, idx);
         }
 
         private IUserCommand FindCommandByAlias(string alias)
