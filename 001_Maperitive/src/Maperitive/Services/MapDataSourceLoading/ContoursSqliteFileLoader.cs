@@ -74,8 +74,7 @@ namespace Maperitive.Services.MapDataSourceLoading
         {
             ContoursInSqliteDataSource db = new ContoursInSqliteDataSource(fileName, this.fileSystem);
             IContoursSet contoursSet = db.FetchContours(1, new BoundingBox(this.map.Srid));
-            IMapDataSource mapDataSource = this.mapDataSourceFactory.CreateContoursDataSource(fileName, contoursSet);
-            return mapDataSource;
+            return this.mapDataSourceFactory.CreateContoursDataSource(fileName, contoursSet);
         }
 
         public IUpdateWatcher GetUpdateWatcher(IMapDataSource mapDataSource)

@@ -56,8 +56,7 @@ namespace Maperitive.Services.MapDataSourceLoading
         public IMapDataSource Load(string fileName, ITaskExecutionContext taskExecutionContext)
         {
             var gpxFile = GpxFile.Load(fileName);
-            IMapDataSource mapDataSource = this.mapDataSourceFactory.CreateGpxDataSource(gpxFile);
-            return mapDataSource;
+            return this.mapDataSourceFactory.CreateGpxDataSource(gpxFile);
         }
 
         public IUpdateWatcher GetUpdateWatcher(IMapDataSource mapDataSource)

@@ -87,8 +87,7 @@ namespace Maperitive.Services.MapDataSourceLoading
         public IMapDataSource Load(string fileName, ITaskExecutionContext taskExecutionContext)
         {
             IBitmapRaster originalImageRaster = (IBitmapRaster)this.bitmapLoader.ReadFromFile(fileName);
-            IMapDataSource mapDataSource = this.mapDataSourceFactory.CreateImageMapDataSource(originalImageRaster);
-            return mapDataSource;
+            return this.mapDataSourceFactory.CreateImageMapDataSource(originalImageRaster);
         }
 
         public IUpdateWatcher GetUpdateWatcher(IMapDataSource mapDataSource)
