@@ -67,16 +67,16 @@ namespace Maperitive.Services.MapDataSourceLoading
         public bool CanHandleFile(string fileName)
         {
             string ext = Path.GetExtension(fileName);
-            bool isSupportedExtesnion = false;
+            bool isSupportedExtension = false;
             foreach (string supportedExt in this.fileExtensions)
             {
                 if (String.Compare(ext, "." + supportedExt, StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    isSupportedExtesnion = true;
+                    isSupportedExtension = true;
                     break;
                 }
             }
-            if (!isSupportedExtesnion)
+            if (!isSupportedExtension)
             {
                 return false;
             }
@@ -87,8 +87,7 @@ namespace Maperitive.Services.MapDataSourceLoading
         public IMapDataSource Load(string fileName, ITaskExecutionContext taskExecutionContext)
         {
             IBitmapRaster originalImageRaster = (IBitmapRaster)this.bitmapLoader.ReadFromFile(fileName);
-            IMapDataSource mapDataSource = this.mapDataSourceFactory.CreateImageMapDataSource(originalImageRaster);
-            return mapDataSource;
+            return this.mapDataSourceFactory.CreateImageMapDataSource(originalImageRaster);
         }
 
         public IUpdateWatcher GetUpdateWatcher(IMapDataSource mapDataSource)
