@@ -36,7 +36,7 @@ namespace maperipy
 /// for accessing currently opened map.
 /// </remarks>
 [GeneratedCode("python", "1.0")]
-public static class Map // session 'session'
+public static class Map
 {
     #region Private fields
 

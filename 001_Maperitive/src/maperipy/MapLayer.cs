@@ -13,7 +13,7 @@ namespace maperipy
 /// Map source.
 /// </summary>
 [GeneratedCode("python", "1.0")]
-public class MapLayer : IDisposable // session 'session'
+public class MapLayer : IDisposable
 {
     #region Public properties
 

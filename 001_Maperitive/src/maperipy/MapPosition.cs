@@ -8,7 +8,7 @@ using Microsoft.Scripting.Runtime;
 namespace maperipy
 {
 [GeneratedCode("python", "1.0")]
-public struct MapPosition // session 'session'
+public struct MapPosition
 {
     public MapPosition(double x, double y, double zoom)
     {

@@ -12,7 +12,7 @@ using Maperitive;
 namespace maperipy
 {
 [GeneratedCode("python", "1.0")]
-public class MultiPolygon : GeometryCollection, Geometry, IEnumerable // session 'session'
+public class MultiPolygon : GeometryCollection, Geometry, IEnumerable
 {
     #region Public properties
 

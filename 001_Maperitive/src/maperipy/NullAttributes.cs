@@ -13,7 +13,7 @@ using Maperitive;
 namespace maperipy
 {
 [GeneratedCode("python", "1.0")]
-public class NullAttributes : Attributes // session 'session'
+public class NullAttributes : Attributes
 {
     #region Public properties
 

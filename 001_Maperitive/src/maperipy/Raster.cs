@@ -15,7 +15,7 @@ using Brejc.Geometry.ExternalFormats.XyzGrids;
 namespace maperipy
 {
 [GeneratedCode("python", "1.0")]
-public class Raster : IDisposable // session 'session'
+public class Raster : IDisposable
 {
     #region Public properties
     

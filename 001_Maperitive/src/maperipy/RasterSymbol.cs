@@ -11,7 +11,7 @@ using maperipy.Internal;
 namespace maperipy
 {
 [GeneratedCode("python", "1.0")]
-public class RasterSymbol : Symbol // session 'session'
+public class RasterSymbol : Symbol
 {
     #region Public properties
 

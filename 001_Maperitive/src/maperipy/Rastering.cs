@@ -9,7 +9,7 @@ namespace maperipy
 {
 [GeneratedCode("python", "1.0")]
 [MaperipyDocsIgnore]
-public static class Rastering // session 'session'
+public static class Rastering
 {
 }
 }
