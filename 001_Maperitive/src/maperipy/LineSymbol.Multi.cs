@@ -7,7 +7,7 @@ namespace maperipy
     {
         private void PaintMultiLineString(PaintingContext context, MapProjection proj, MultiLineString multiLineString)
         {
-            foreach (LineString lineString in (IEnumerable)multiLineString)
+            foreach (LineString lineString in multiLineString)
             {
                 this.PaintLineString(context, proj, lineString.coords);
             }
@@ -15,7 +15,7 @@ namespace maperipy
 
         private void PaintMultiPolygon(PaintingContext context, MapProjection proj, MultiPolygon multiPolygon)
         {
-            foreach (Polygon polygon in (IEnumerable)multiPolygon)
+            foreach (Polygon polygon in multiPolygon)
             {
                 this.PaintPolygon(context, proj, polygon);
             }

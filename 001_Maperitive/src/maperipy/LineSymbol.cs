@@ -29,8 +29,8 @@ namespace maperipy {
     }
   
     public LineSymbol(string name, int srid, IEnumerable<Geometry> elements) : this(name, srid) {
-      foreach (Geometry i in elements) {
-        AssertCorrectSrid(i.srid);
+      foreach (Geometry element in elements) {
+        AssertCorrectSrid(element.srid);
       }
       this.elements.AddRange(elements);
     }
@@ -51,8 +51,7 @@ namespace maperipy {
     public override BoundingBox bounding_box {
       get {
         var bbox = new BoundingBox(srid);
-        foreach (var _element in ((IEnumerable) ((List<Geometry>) elements))) {
-          Geometry element = (Geometry)_element;
+        foreach (Geometry element in elements) {
           bbox.extend_with(element.bounding_box);
         }
         return bbox;
@@ -114,12 +113,12 @@ namespace maperipy {
       c.curved = curved;
       c.draw_border = draw_border;
       c.draw_center = draw_center;
-      return (Symbol) c;
+      return c;
     }
   
     public override void paint(PaintingContext context) {
       {
-        if (before_paint != null && !(before_paint((LineSymbol) this, context))) {
+        if (before_paint != null && !(before_paint(this, context))) {
           return;
         }
         if (context.slot_preparation_phase && !(draw_border)) {
@@ -164,17 +163,16 @@ namespace maperipy {
   
     private void PaintLines(PaintingContext context, MapProjection proj) {
       {
-        foreach (var _element in ((IEnumerable) ((List<Geometry>) elements))) {
-          Geometry element = (Geometry)_element;
+        foreach (Geometry element in elements) {
           if (transformFunc != null || proj.is_visible(element)) {
             if (element is LinearGeometry) {
-              PaintLinearGeometry(context, proj, (object) element as LinearGeometry);
+              PaintLinearGeometry(context, proj, element as LinearGeometry);
             } else if (element is MultiLineString) {
-              PaintMultiLineString(context, proj, (object) element as MultiLineString);
+              PaintMultiLineString(context, proj, element as MultiLineString);
             } else if (element is Polygon) {
-              PaintPolygon(context, proj, (object) element as Polygon);
+              PaintPolygon(context, proj, element as Polygon);
             } else if (element is MultiPolygon) {
-              PaintMultiPolygon(context, proj, (object) element as MultiPolygon);
+              PaintMultiPolygon(context, proj, element as MultiPolygon);
             }
           }
         }
@@ -187,8 +185,7 @@ namespace maperipy {
   
     private void PaintPolygon(PaintingContext context, MapProjection proj, Polygon polygon) {
       PaintLineString(context, proj, polygon.exterior.coords);
-      foreach (var _interior in ((IEnumerable) ((IEnumerable<LinearRing>) polygon.interiors))) {
-        LinearRing interior = (LinearRing)_interior;
+      foreach (LinearRing interior in polygon.interiors) {
         PaintLineString(context, proj, interior.coords);
       }
     }
@@ -199,7 +196,7 @@ namespace maperipy {
         viewPoints = proj.project(points);
         viewPoints = context.geom_utils.simplify_polyline(viewPoints, simplificationDistanceTolerance);
         if (transformFunc != null) {
-          viewPoints = transformFunc((PaintingContext) context, viewPoints);
+          viewPoints = transformFunc(context, viewPoints);
           if (viewPoints == null) {
             return;
           }

@@ -9,7 +9,7 @@ namespace maperipy
         private static void PaintMultiPolygon(PaintingContext context, MapProjection proj, MultiPolygon multiPolygon)
         {
             PaintOperation paintOperation = context.slot_preparation_phase ? PaintOperation.OUTLINE : PaintOperation.BOTH;
-            foreach (Polygon polygon in (IEnumerable)multiPolygon)
+            foreach (Polygon polygon in multiPolygon)
             {
                 List<Brejc.Geometry.IPointF2List> interiors = new List<Brejc.Geometry.IPointF2List>();
                 foreach (LinearRing interior in polygon.interiors)
