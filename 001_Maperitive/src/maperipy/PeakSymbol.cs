@@ -50,8 +50,7 @@ namespace maperipy {
     public override BoundingBox bounding_box {
       get {
         var bbox = new BoundingBox(srid);
-        foreach (var _peak in ((IEnumerable) ((List<Peak>) peaks))) {
-          Peak peak = (Peak)_peak;
+        foreach (Peak peak in peaks) {
           bbox.extend_with(peak.location);
         }
         return bbox;
@@ -93,7 +92,7 @@ namespace maperipy {
       cloned.nameLabelOffset = nameLabelOffset;
       cloned.elevationLabelOffset = elevationLabelOffset;
       cloned.peakIconSize = peakIconSize;
-      return (Symbol) cloned;
+      return cloned;
     }
   
     public void add_peak(Point location, string name, double elevation) {
@@ -102,14 +101,13 @@ namespace maperipy {
   
     public override void paint(PaintingContext context) {
       {
-        if (before_paint != null && !(before_paint((PeakSymbol) this, context))) {
+        if (before_paint != null && !(before_paint(this, context))) {
           return;
         }
         MapProjection proj = context.get_projection(srid);
         var peakPositions = new List<ViewPoint>();
         {
-          foreach (var _peak in ((IEnumerable) ((List<Peak>) peaks))) {
-            Peak peak = (Peak)_peak;
+          foreach (Peak peak in peaks) {
             peakPositions.Add(proj.project(peak.location));
           }
         }
@@ -160,14 +158,13 @@ namespace maperipy {
   
   
     public override void collect_labels(LabelPlacementProblem labels, PaintingContext context) {
-      if (before_paint != null && !(before_paint((PeakSymbol) this, context))) {
+      if (before_paint != null && !(before_paint(this, context))) {
         return;
       }
       float nameWidth = nameStyle.font_size * maxNameLabelWidth;
       labelPlacementStrategy.SetStyling(name_style.Inner, elevation_style.Inner, nameWidth, nameLabelOffset, elevationLabelOffset, peakIconSize, peakIconSize);
       MapProjection proj = context.get_projection(srid);
-      foreach (var _peak in ((IEnumerable) ((List<Peak>) peaks))) {
-        Peak peak = (Peak)_peak;
+      foreach (Peak peak in peaks) {
         ViewPoint peakLocation = proj.project(peak.location);
         if (context.is_visible(peakLocation, 300.0f)) {
           string peakName;
@@ -182,7 +179,7 @@ namespace maperipy {
           } else if (peak.elevation.HasValue) {
             peakElevation = ((int) Math.Round((double) peak.elevation, 0)).ToString(CultureInfo.InvariantCulture);
           }
-          var label = new PeakLabel(this, peakName, peakElevation, (IPointF2) peakLocation.ToPointF2(), labelPlacementStrategy);
+          var label = new PeakLabel(this, peakName, peakElevation, peakLocation.ToPointF2(), labelPlacementStrategy);
           labels.AddLabel(label);
         }
       }
@@ -190,15 +187,13 @@ namespace maperipy {
   
     public override void paint_labels(LabelPlacementSolution labels, PaintingContext context) {
       context.set_style(iconStyle);
-      foreach (var _labelPlacement in ((IEnumerable) ((IEnumerable<ILabelPlacement>) labels.EnumerateLabelsForMapElement(this)))) {
-        ILabelPlacement labelPlacement = (ILabelPlacement)_labelPlacement;
+      foreach (ILabelPlacement labelPlacement in labels.EnumerateLabelsForMapElement(this)) {
         var peakLabel = (PeakLabel) labelPlacement.Label;
         context.draw_circle(PaintOperation.BOTH, peakLabel.PeakLocation.X, peakLabel.PeakLocation.Y, (peakIconSize / 2.0f));
       }
       float nameWidth = nameStyle.font_size * maxNameLabelWidth;
       context.set_style(nameStyle);
-      foreach (var _labelPlacement in ((IEnumerable) ((IEnumerable<ILabelPlacement>) labels.EnumerateLabelsForMapElement(this)))) {
-        var peakLabelPlacement = (PeakLabelPlacement) _labelPlacement;
+      foreach (PeakLabelPlacement peakLabelPlacement in labels.EnumerateLabelsForMapElement(this)) {
         var peakLabel = (PeakLabel) peakLabelPlacement.Label;
         if (peakLabel.HasName && !(peakLabelPlacement.IsNameHidden)) {
           IPointF2 nameInBBoxTL;
@@ -207,8 +202,7 @@ namespace maperipy {
         }
       }
       context.set_style(elevationStyle);
-      foreach (var _labelPlacement in ((IEnumerable) ((IEnumerable<ILabelPlacement>) labels.EnumerateLabelsForMapElement(this)))) {
-        var peakLabelPlacement = (PeakLabelPlacement) _labelPlacement;
+      foreach (PeakLabelPlacement peakLabelPlacement in labels.EnumerateLabelsForMapElement(this)) {
         var peakLabel = (PeakLabel) peakLabelPlacement.Label;
         if (peakLabel.HasElevation && !(peakLabelPlacement.IsElevationHidden)) {
           IPointF2 elevationInBBoxTL;
