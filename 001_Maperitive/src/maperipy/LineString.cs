@@ -21,11 +21,11 @@ namespace maperipy {
     }
   
     public static LineString from_coords(IEnumerable<PythonTuple> coords) {
-      LineString _result = new LineString();
-      foreach (PythonTuple i in coords) {
-        _result._coords.Add(new Point(i));
+      LineString result = new LineString();
+      foreach (PythonTuple coord in coords) {
+        result._coords.Add(new Point(coord));
       }
-      return _result;
+      return result;
     }
   
     public LineString(IEnumerable<Point> coords) {
@@ -46,8 +46,7 @@ namespace maperipy {
         if (bbox == null) {
           var bboxCalculator = new Brejc.Geometry.Bounds2();
           {
-            foreach (var _coord in ((IEnumerable) ((List<Point>) _coords))) {
-              Point coord = (Point)_coord;
+            foreach (Point coord in _coords) {
               bboxCalculator.ExtendToCover(coord.x, coord.y);
             }
           }

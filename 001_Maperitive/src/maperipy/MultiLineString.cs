@@ -38,8 +38,7 @@ namespace maperipy {
       get {
         if (bbox == null) {
           bbox = new BoundingBox(0);
-          foreach (var _geom in geoms) {
-            Geometry geom = (Geometry)_geom;
+          foreach (Geometry geom in geoms) {
             bbox.extend_with(geom.bounding_box);
           }
         }
@@ -63,13 +62,13 @@ namespace maperipy {
     }
 
     public IEnumerator GetEnumerator() {
-      return ((IEnumerator) _geoms.GetEnumerator());
+      return _geoms.GetEnumerator();
     }
   
     public MultiLineString add_line_string(LineString line_string) {
       _geoms.Add(line_string);
       bbox = null;
-      return (MultiLineString) this;
+      return this;
     }
   }
 }
