@@ -42,12 +42,12 @@ namespace maperipy {
       c._before_paint = _before_paint;
       c.gridXDensity = gridXDensity;
       c.gridYDensity = gridYDensity;
-      return (Symbol) c;
+      return c;
     }
   
     public override void paint(PaintingContext context) {
       {
-        if (before_paint != null && !(before_paint((GridSymbol) this, context))) {
+        if (before_paint != null && !(before_paint(this, context))) {
           return;
         }
         MapProjection proj = context.get_projection(srid);

@@ -24,37 +24,37 @@ namespace maperipy {
   
     public MapWorkflowBuilder buffer_to_buffer(string source_buffer_name, string destination_buffer_name) {
       map.WorkflowInstructions.Add(new RenderBufferToBufferWorkflowInstruction(source_buffer_name, destination_buffer_name));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public MapWorkflowBuilder buffer_to_output(string buffer_name) {
       map.WorkflowInstructions.Add(new RenderBufferToOutputWorkflowInstruction(buffer_name));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public MapWorkflowBuilder cycles_to_buffer(string buffer_name, int min_cycle, int max_cycle) {
       map.WorkflowInstructions.Add(new RenderCyclesToBufferWorkflowInstruction(buffer_name, min_cycle, max_cycle));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public MapWorkflowBuilder cycles_to_output(int min_cycle, int max_cycle) {
       map.WorkflowInstructions.Add(new RenderCyclesToOutputWorkflowInstruction(min_cycle, max_cycle));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public MapWorkflowBuilder cycles_to_output(int cycle) {
       map.WorkflowInstructions.Add(new RenderCyclesToOutputWorkflowInstruction(cycle, cycle + 1));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public MapWorkflowBuilder labels_to_output(int min_cycle, int max_cycle) {
       map.WorkflowInstructions.Add(new RenderLabelsToOutputWorkflowInstruction(min_cycle, max_cycle));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public MapWorkflowBuilder labels_to_buffer(string buffer_name, int min_cycle, int max_cycle) {
       map.WorkflowInstructions.Add(new RenderLabelsToBufferWorkflowInstruction(buffer_name, min_cycle, max_cycle));
-      return (MapWorkflowBuilder) this;
+      return this;
     }
   
     public void Dispose() {
