@@ -125,7 +125,7 @@ namespace maperipy {
     public static void start_program(string program_exe_path, params string[] args) {
       using (var programRunner = chest.Fetch<IProgramRunner>()) {
         string workingDirectory = Path.GetDirectoryName(program_exe_path);
-        string arguments = StringEx.Concat((IEnumerable<string>)args, x => x, " ");
+        string arguments = StringEx.Concat(args, x => x, " ");
         programRunner.Instance.StartProgram(program_exe_path, arguments, workingDirectory);
       }
     }

@@ -73,7 +73,7 @@ namespace maperipy {
     /// <param name="file_name">file name to laod from</param>
     /// <returns>new bitmap instance</returns>
     public static Bitmap load(string file_name) {
-      return new Bitmap((IBitmapRaster)((IRasterFileReader)_bitmapRasterFileLoader).ReadFromFile(file_name));
+      return new Bitmap(_bitmapRasterFileLoader.ReadFromFile(file_name));
     }
 
     /// <summary>

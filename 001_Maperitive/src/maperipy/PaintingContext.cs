@@ -283,7 +283,7 @@ namespace maperipy
             Brejc.Geometry.PointF2Array pointArray = new Brejc.Geometry.PointF2Array(points.Count);
             for (int i = 0; i < points.Count; i++)
             {
-                pointArray.SetPoint(i, (float)points[i].x, (float)points[i].y);
+                pointArray.SetPoint(i, points[i].x, points[i].y);
             }
             return pointArray;
         }

@@ -174,7 +174,7 @@ private List<Place> places = new List<Place>();
             context.set_style(this.nameStyle);
             foreach (Brejc.Cartography.AutoLabelPlacement.ILabelPlacement placement in labels.EnumerateLabelsForMapElement(this)) {
                 Karta.MapLabeling.AutoLabelPlacement.PlaceLabelPlacement labelPlacement = ((Karta.MapLabeling.AutoLabelPlacement.PlaceLabelPlacement)(placement));
-                Karta.MapLabeling.AutoLabelPlacement.PlaceLabel label = ((Karta.MapLabeling.AutoLabelPlacement.PlaceLabel)(labelPlacement.Label));
+                Karta.MapLabeling.AutoLabelPlacement.PlaceLabel label = labelPlacement.Label;
                 if (label.HasName && !labelPlacement.IsNameHidden) {
                     // This is for debugging only: draw name MBRs that were chosen.
                     if (labels.IsLabelInCollision(placement.PlacementId)) {
