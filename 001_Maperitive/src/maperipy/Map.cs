@@ -359,8 +359,7 @@ public static class Map
         layer.Opacity = 1.0;
         mappingShellContext.AddMapLayer(layer);
 
-        maperipy.webmaps.WebMapLayer source = new maperipy.webmaps.WebMapLayer(layer);
-        return source;
+        return new maperipy.webmaps.WebMapLayer(layer);
     }
 
     /// <summary>
@@ -381,8 +380,7 @@ public static class Map
         layer.Opacity = 1.0;
         mappingShellContext.AddMapLayer(layer);
 
-        maperipy.webmaps.WebMapLayer source = new maperipy.webmaps.WebMapLayer(layer);
-        return source;
+        return new maperipy.webmaps.WebMapLayer(layer);
     }
 
     /// <summary>
