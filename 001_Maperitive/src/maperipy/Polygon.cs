@@ -45,7 +45,6 @@ namespace maperipy
         public Polygon(LinearRing exterior)
         {
             this.exterior = exterior;
-            _interiors.AddRange(interiors);
         }
 
 
