@@ -36,7 +36,7 @@ namespace maperipy
 /// for accessing currently opened map.
 /// </remarks>
 [GeneratedCode("python", "1.0")]
-public static class Map // session 'session'
+public static class Map
 {
     #region Private fields
 
@@ -359,8 +359,7 @@ public static class Map // session 'session'
         layer.Opacity = 1.0;
         mappingShellContext.AddMapLayer(layer);
 
-        maperipy.webmaps.WebMapLayer source = new maperipy.webmaps.WebMapLayer(layer);
-        return source;
+        return new maperipy.webmaps.WebMapLayer(layer);
     }
 
     /// <summary>
@@ -381,8 +380,7 @@ public static class Map // session 'session'
         layer.Opacity = 1.0;
         mappingShellContext.AddMapLayer(layer);
 
-        maperipy.webmaps.WebMapLayer source = new maperipy.webmaps.WebMapLayer(layer);
-        return source;
+        return new maperipy.webmaps.WebMapLayer(layer);
     }
 
     /// <summary>
