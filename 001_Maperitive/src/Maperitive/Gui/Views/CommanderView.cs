@@ -27,7 +27,7 @@ namespace Maperitive.Gui.Views
         ICommandLog,
         IListener<GenericGuiEvent>
     {
-        private readonly ITexoFactoryOfFactories texoFactory;
+        private readonly ITexoFactoryOfFactories texoFactoryOfFactories;
         private readonly IThemeProvider themeProvider;
         private readonly ISyncContext syncContext;
         private const int MaxLogLines = 500;
@@ -41,9 +41,9 @@ namespace Maperitive.Gui.Views
         private TextBox promptTextBox;
         private RichTextBox textBoxLog;
 
-        public CommanderView(ITexoFactoryOfFactories texoFactory, IThemeProvider themeProvider, ISyncContext syncContext)
+        public CommanderView(ITexoFactoryOfFactories texoFactoryOfFactories, IThemeProvider themeProvider, ISyncContext syncContext)
         {
-            this.texoFactory = texoFactory;
+            this.texoFactoryOfFactories = texoFactoryOfFactories;
             this.themeProvider = themeProvider;
             this.syncContext = syncContext;
             this.normalColor = Color.FromKnownColor(KnownColor.WindowText);
@@ -89,7 +89,7 @@ namespace Maperitive.Gui.Views
             Theme theme = this.themeProvider.Theme;
 
             WinFormsPanel contentPanel = (WinFormsPanel)container.PrepareContentPanel(this, "Commander", false);
-            ITexoLayout layout = this.texoFactory.GetTexoLayout(contentPanel);
+            ITexoLayout layout = this.texoFactoryOfFactories.GetTexoLayout(contentPanel);
 
             this.textBoxLog = new RichTextBoxBuilder(new RichTextBox())
                 .Multiline()

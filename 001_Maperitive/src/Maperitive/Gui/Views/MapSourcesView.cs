@@ -18,7 +18,7 @@ namespace Maperitive.Gui.Views
         "CA1063:ImplementIDisposableCorrectly")]
     public class MapSourcesView : DockableViewBase, IMapSourcesView
     {
-        private readonly ITexoFactoryOfFactories texoFactory;
+        private readonly ITexoFactoryOfFactories texoFactoryOfFactories;
         private readonly ITextDictionary textDictionary;
         private readonly IThemeProvider themeProvider;
         private IToolboxButton buttonRemove;
@@ -27,9 +27,9 @@ namespace Maperitive.Gui.Views
         private IHidablePanel mainPanel;
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public MapSourcesView(ITexoFactoryOfFactories texoFactory, ITextDictionary textDictionary, IThemeProvider themeProvider)
+        public MapSourcesView(ITexoFactoryOfFactories texoFactoryOfFactories, ITextDictionary textDictionary, IThemeProvider themeProvider)
         {
-            this.texoFactory = texoFactory;
+            this.texoFactoryOfFactories = texoFactoryOfFactories;
             this.textDictionary = textDictionary;
             this.themeProvider = themeProvider;
         }
@@ -67,17 +67,17 @@ namespace Maperitive.Gui.Views
         public override void Build(IDockablePanel container)
         {
             base.Build(container);
-            ITexoFactory factory = this.texoFactory.GetFactory();
+            ITexoFactory factory = this.texoFactoryOfFactories.GetFactory();
             Theme theme = this.themeProvider.Theme;
 
             WinFormsPanel contentPanel = (WinFormsPanel)container.PrepareContentPanel(this, "Map Sources", false);
-            ITexoLayout layout = this.texoFactory.GetTexoLayout(contentPanel);
+            ITexoLayout layout = this.texoFactoryOfFactories.GetTexoLayout(contentPanel);
 
             this.mainPanel = factory.CreateHidablePanel();
             layout.Fill(this.mainPanel);
             this.mainPanel.HideLabel.Text = "Map is empty";
             this.mainPanel.HideLabel.BackgroundColor = SystemColors.ControlLightLight.ToArgb();
-            ITexoLayout hidePanelLayout = this.texoFactory.GetTexoLayout(this.mainPanel.ContentPanel);
+            ITexoLayout hidePanelLayout = this.texoFactoryOfFactories.GetTexoLayout(this.mainPanel.ContentPanel);
             IToolbox toolbox = factory.CreateToolbox();
 
             this.mapSourcesListBox = factory.CreateListBox();
