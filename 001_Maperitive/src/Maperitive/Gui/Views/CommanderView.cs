@@ -118,18 +118,18 @@ namespace Maperitive.Gui.Views
             this.commandPromptLabelBuilder = panelBuilder
                 .AddLabel("Command prompt: ")
                 .Padding(5, theme.ComboBoxLabelTopPadding, 0, 0)
-                .Font(theme.MainFontFamilyName, theme.MainFontSmallerSize)
+                .Font(theme.MainFontFamilyName, theme.MainFontSizeSmaller)
                 .Dock(DockStyle.Left);
             if (log.IsDebugEnabled)
             {
-                log.DebugFormat("Setting command prompt label font to {0}/{1}", theme.MainFontFamilyName, theme.MainFontSmallerSize);
+                log.DebugFormat("Setting command prompt label font to {0}/{1}", theme.MainFontFamilyName, theme.MainFontSizeSmaller);
             }
 
             this.abortButtonBuilder = panelBuilder
                 .AddButton("Abort", "Abort task", AbortTaskClick)
                 .Padding(5, 0, 5, 0)
                 .Margin(5, 0, 5, 0)
-                .Font(theme.MainFontFamilyName, theme.MainFontSmallerSize)
+                .Font(theme.MainFontFamilyName, theme.MainFontSizeSmaller)
                 .AutoSize(true)
                 .Dock(DockStyle.Right)
                 .Disable();

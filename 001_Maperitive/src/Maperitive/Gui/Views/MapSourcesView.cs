@@ -81,7 +81,7 @@ namespace Maperitive.Gui.Views
             IToolbox toolbox = factory.CreateToolbox();
 
             this.mapSourcesListBox = factory.CreateListBox();
-            this.mapSourcesListBox.SetFont(theme.MainFontFamilyName, theme.MainFontSmallerSize, false);
+            this.mapSourcesListBox.SetFont(theme.MainFontFamilyName, theme.MainFontSizeSmaller, false);
             this.mapSourcesListBox.ShowHeader = false;
             this.mapSourcesListBox.ShowCheckBoxes(x => ((IMapDataLayer)x).IsVisible);
             this.mapSourcesListBox.SetCheckBoxesImages("Hidden.24.png", "Visible.24.png");
@@ -90,7 +90,7 @@ namespace Maperitive.Gui.Views
             this.mapSourcesListBox.Commit();
             if (log.IsDebugEnabled)
             {
-                log.DebugFormat("Setting listbox font to {0}/{1}", theme.MainFontFamilyName, theme.MainFontSmallerSize);
+                log.DebugFormat("Setting listbox font to {0}/{1}", theme.MainFontFamilyName, theme.MainFontSizeSmaller);
             }
 
             hidePanelLayout.VerticalPanels(toolbox, this.mapSourcesListBox);
