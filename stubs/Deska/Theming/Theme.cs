@@ -36,12 +36,6 @@ namespace Deska.Theming
 
         public int MainFontSizeSmaller { get; set; }
 
-        // The other name some views use for MainFontSizeSmaller.
-        public int MainFontSmallerSize
-        {
-            get { return this.MainFontSizeSmaller; }
-        }
-
         public string ButtonFontFamilyName { get; set; }
 
         public int ButtonFontSize { get; set; }
