@@ -38,7 +38,7 @@ namespace Maperitive.Gui.Views
 			this.syncContext = syncContext;
 
 			WinFormsPanel panel = (WinFormsPanel) desktop.NoticeboardPanel;
-			Panel addOnsPanel = (Panel) panel.Control;
+			Panel addOnsPanel = panel.Control;
 			noticeBoardPanel = new PanelBuilder(addOnsPanel);
 		}
 
