@@ -327,7 +327,7 @@ namespace Maperitive.Gui.Presenters
         private void ShowCommandLineErrorAndHelp()
         {
             string helpText = this.commandLineHelp.GetCommandLineHelp("Maperitive", this.commandLineSettings.Error);
-            TextDocument document = new TextDocument("Command Line Help", helpText.ToString());
+            TextDocument document = new TextDocument("Command Line Help", helpText);
             this.viewsManager.ShowDocument<TextDocumentPresenter>(
                 document,
                 p =>
