@@ -43,7 +43,7 @@ namespace Maperitive.Gui.Presenters
         {
             MenuGroupBuilder menuBuilder = new MenuGroupBuilder("toggle-setting");
 
-            string propertisCommand = String.Format(CultureInfo.InvariantCulture, "{0} name={1} value=true", "set-setting", "gui.layout.properties.visible");
+            string propertiesCommand = String.Format(CultureInfo.InvariantCulture, "{0} name={1} value=true", "set-setting", "gui.layout.properties.visible");
             
             menuBuilder.Menu(null).Group().Tag("standard")
                 .Item("Dump This &Position", "dump-pos").ToGroup()
@@ -52,7 +52,7 @@ namespace Maperitive.Gui.Presenters
                 .Item("Place &Geometry Bounds Here", "place-geo-bounds").Silent().ToGroup()
                 .ToMenuList().Group()
                 .Item("&Zoom On Object", "zoom-selected-object").Tag(TagZoomObject).ToGroup()
-                .Item("P&roperties", propertisCommand).Icon("Properties.16.png").Tag(TagProperties).ToGroup()
+                .Item("P&roperties", propertiesCommand).Icon("Properties.16.png").Tag(TagProperties).ToGroup()
                 .ToMenuList().ToParentGroup();
 
             contextMenuController.RegisterMenuStructure(menuBuilder.ContextMenuItemsList);
