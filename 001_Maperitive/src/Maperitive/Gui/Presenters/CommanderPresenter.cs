@@ -201,7 +201,7 @@ namespace Maperitive.Gui.Presenters
 				
 				ITask scriptTask;
 
-				// Check if we deal with a Maperitive script, or an IronPython locali script.
+				// Check if we deal with a Maperitive script, or an IronPython script.
 				if (string.Compare(Path.GetExtension(fullScriptFileName), ".py", StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					IRunPythonScriptTask pythonTask = taskFactory.CreateRunPythonScriptTask();
