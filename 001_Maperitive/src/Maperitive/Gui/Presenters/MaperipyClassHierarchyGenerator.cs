@@ -116,7 +116,7 @@ namespace Maperitive.Gui.Presenters
 
             foreach (MemberInfo memberInfo in type.GetMembers())
             {
-                MaperipyTreeNode memberNode = null; ;
+                MaperipyTreeNode memberNode = null;
 
                 // If ignored, pass.
 
