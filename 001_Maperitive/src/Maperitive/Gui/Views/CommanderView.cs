@@ -27,7 +27,7 @@ namespace Maperitive.Gui.Views
         ICommandLog,
         IListener<GenericGuiEvent>
     {
-        private readonly ITexoFactoryOfFactories texoFactory;
+        private readonly ITexoFactoryOfFactories texoFactoryOfFactories;
         private readonly IThemeProvider themeProvider;
         private readonly ISyncContext syncContext;
         private const int MaxLogLines = 500;
@@ -41,9 +41,9 @@ namespace Maperitive.Gui.Views
         private TextBox promptTextBox;
         private RichTextBox textBoxLog;
 
-        public CommanderView(ITexoFactoryOfFactories texoFactory, IThemeProvider themeProvider, ISyncContext syncContext)
+        public CommanderView(ITexoFactoryOfFactories texoFactoryOfFactories, IThemeProvider themeProvider, ISyncContext syncContext)
         {
-            this.texoFactory = texoFactory;
+            this.texoFactoryOfFactories = texoFactoryOfFactories;
             this.themeProvider = themeProvider;
             this.syncContext = syncContext;
             this.normalColor = Color.FromKnownColor(KnownColor.WindowText);
@@ -89,7 +89,7 @@ namespace Maperitive.Gui.Views
             Theme theme = this.themeProvider.Theme;
 
             WinFormsPanel contentPanel = (WinFormsPanel)container.PrepareContentPanel(this, "Commander", false);
-            ITexoLayout layout = this.texoFactory.GetTexoLayout(contentPanel);
+            ITexoLayout layout = this.texoFactoryOfFactories.GetTexoLayout(contentPanel);
 
             this.textBoxLog = new RichTextBoxBuilder(new RichTextBox())
                 .Multiline()
@@ -118,18 +118,18 @@ namespace Maperitive.Gui.Views
             this.commandPromptLabelBuilder = panelBuilder
                 .AddLabel("Command prompt: ")
                 .Padding(5, theme.ComboBoxLabelTopPadding, 0, 0)
-                .Font(theme.MainFontFamilyName, theme.MainFontSmallerSize)
+                .Font(theme.MainFontFamilyName, theme.MainFontSizeSmaller)
                 .Dock(DockStyle.Left);
             if (log.IsDebugEnabled)
             {
-                log.DebugFormat("Setting command prompt label font to {0}/{1}", theme.MainFontFamilyName, theme.MainFontSmallerSize);
+                log.DebugFormat("Setting command prompt label font to {0}/{1}", theme.MainFontFamilyName, theme.MainFontSizeSmaller);
             }
 
             this.abortButtonBuilder = panelBuilder
                 .AddButton("Abort", "Abort task", AbortTaskClick)
                 .Padding(5, 0, 5, 0)
                 .Margin(5, 0, 5, 0)
-                .Font(theme.MainFontFamilyName, theme.MainFontSmallerSize)
+                .Font(theme.MainFontFamilyName, theme.MainFontSizeSmaller)
                 .AutoSize(true)
                 .Dock(DockStyle.Right)
                 .Disable();
