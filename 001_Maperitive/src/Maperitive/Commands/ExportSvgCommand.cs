@@ -198,7 +198,7 @@ namespace Maperitive.Commands
             }
             switch (printingBounds.DefinitionMode)
             {
-                case PrintingBoundsDefinitionMode.PreservingMap:
+                case PrintingBoundsDefinitionMode.FixedPaperSize:
                     if (this.zoom.HasValue)
                     {
                         this.printingProjectionData = printingBounds.ConstructPrintingProjection(null, null, this.zoom, null, this.ActualRenderingScale);
@@ -212,7 +212,7 @@ namespace Maperitive.Commands
                         this.printingProjectionData = printingBounds.ConstructPrintingProjection(null, null, null, null, this.ActualRenderingScale);
                     }
                     break;
-                case PrintingBoundsDefinitionMode.PreservingArea:
+                case PrintingBoundsDefinitionMode.FixedMap:
                     int paramCount = 0;
                     if (this.mapScale.HasValue)
                     {

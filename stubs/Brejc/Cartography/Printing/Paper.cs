@@ -14,13 +14,11 @@ namespace Brejc.Cartography.Printing
         PORTRAIT,
     }
 
-    // FixedPaperSize (PreservingMap in the newer code): a paper at a map scale; FixedMap (PreservingArea): a fixed map area.
+    // FixedPaperSize: a paper at a map scale; FixedMap: a fixed map area.
     public enum PrintingBoundsDefinitionMode
     {
         FixedPaperSize,
         FixedMap,
-        PreservingMap = FixedPaperSize,
-        PreservingArea = FixedMap,
     }
 
     public class PaperSize
